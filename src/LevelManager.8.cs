@@ -1,0 +1,105 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class LevelManager : MonoBehaviour
+{
+	System.Collections.IEnumerator Start ()
+	{
+		while (DataManager.Shared.inProgress)
+			yield return null;
+
+		// Waits only while both hold: either Data.mIsLoaded or a non-null mData ends the wait.
+		while (!Data.mIsLoaded && DataManager.Shared.mData == null)
+			yield return null;
+
+		var hash = LowerCheck.Sha1 + LowerCheck.Md5 + LowerCheck.Score;
+
+		var mData =  DataManager.Shared.mData [LowerCheck.MiscData];
+
+		int index = 0;
+		if (DataManager.Shared.mData [LowerCheck.SelectTrain] != null)
+		{
+			var type = DataManager.Shared.mData [LowerCheck.SelectTrain] as string;
+			var pData = Body.psDict [type];
+			index = (int)pData["MiscType"];
+		}
+		else if (DataManager.Shared.mData [LowerCheck.SelectPara] != null)
+		{
+			var type = DataManager.Shared.mData [LowerCheck.SelectPara] as string;
+			var pData = Body.psDict [type];
+			index = (int)pData["MiscType"];
+		}
+
+		HeroButton[] buttons = new HeroButton[2];
+		int numbuttons = 0;
+		{
+			var holders = GameObject.FindGameObjectsWithTag("HeroButton");
+			var cs = new List<HeroButton>();
+			for (int i = 0; i < holders.Length; i++)
+			{
+				var c = holders[i].GetComponent<HeroButton>();
+				cs.Add(c);
+			}
+			buttons = cs.ToArray();
+
+		}
+		
+		int ignore = 1;
+
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			if (buttons[i].mData == null)
+			{
+				continue;
+			}
+
+			numbuttons++;
+		}
+
+		// numbuttons was counted before this loop clears mData, so it counts buttons that held
+		// data on entry, not the ones filled here; the flip and reset loops below use that earlier
+		// count.
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			buttons[i].mData = null;
+			
+			if (mData is Dictionary<object, object>)
+			{
+				var mdic = (Dictionary<object, object>)mData;
+				
+				// The button at index + ignore gets the Hero entry; e.g. a MiscType of 0 puts it
+				// on button 1. Other buttons take the entry keyed by their own position, if
+				// present.
+				if (i == index + ignore)
+				{
+					yield return StartCoroutine(buttons[i].SetData(mdic[LowerCheck.Hero]));
+				}
+				else
+				{
+					if (!mdic.ContainsKey(i))
+					   continue;
+					
+					yield return StartCoroutine(buttons[i].SetData(mdic[i]));
+				}
+			}
+		}
+
+		for (int i = 0; i < numbuttons; i++)
+		{
+			buttons[i].Flip();
+
+			// Button 0 is flipped but never activated here.
+			if (i != 0)
+			buttons[i].gameObject.SetActive(true);
+
+			// Yields one frame per button so they flip and show in turn.
+			yield return null;
+		}
+		
+		for (int i = 0; i < numbuttons; i++)
+		{
+			buttons[i].Reset();
+			yield return null;
+		}
+	}
+}

@@ -1,0 +1,57 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using Facebook.MiniJSON;
+
+public partial class LevelManager : MonoBehaviour {
+
+/// <summary>
+/// Coroutine; run via StartCoroutine. On a transport error the callback gets the literal string
+/// "null", not a null reference, so callers must compare text.
+/// </summary>
+IEnumerator MyprocessRequest(bool getMissionRecord, OnResponse callback)
+{
+	string serializedFriends = Json.Serialize (friends);
+	string url = "https://game-server.example/test_api.php";
+	
+	WWWForm form = new WWWForm();
+	
+	form.AddField("remote_ids",serializedFriends);
+	
+	if (getMissionRecord)
+	{
+		form.AddField("grid_id", currentLevel);
+	}
+	
+	form.AddField("ver", ver);
+	// Throws if no Facebook login exists, since CurrentAccessToken is then null.
+	form.AddField("Id", Facebook.Unity.AccessToken.CurrentAccessToken.UserId);
+	form.AddField("token", Facebook.Unity.AccessToken.CurrentAccessToken.TokenString);
+	
+	WWW www = new WWW(url, form);
+	yield return www;
+	
+	string responses;
+	
+	if (!string.IsNullOrEmpty (www.error)) {
+		Debug.Log ("request error in ver : "+www.error);
+		responses = "null";
+	} 
+	else
+	{
+		responses = www.text;
+	}
+	
+	// Stored in a field, so a later request replaces this callback.
+	responseCallback = callback;
+	
+	if (responseCallback != null) 
+	{
+		responseCallback (responses);
+	}
+	
+	yield return true;
+}
+
+public delegate void OnResponse(string response);
+}

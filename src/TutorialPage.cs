@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class TutorialPage : MonoBehaviour
+{	
+	void Start ()
+	{
+	
+	}
+		
+	void Update ()
+	{
+	}
+}
