@@ -1071,7 +1071,7 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 		if (isBlocksMoveToAnim ())
 			return;
 
-		if (LM.popupContainer.current != PopupType.NONE)
+		if (LM.popupContainer.current != PopupsContainer.PopupType.NONE)
 			return;
 
 		// Input is polled every frame while the button is held. A press first selects a block, and

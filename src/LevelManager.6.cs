@@ -44,26 +44,6 @@ public partial class LevelManager : MonoBehaviour
             audioClips[clip] = Time.time;
     }
 
-    IEnumerator Start()
-    {
-        // The key table is replaced with a new five-entry array on every start, so these keys must
-        // be in place before any encrypted preference is read or written below.
-        EncryptedPlayerPrefs.keys = new string[5];
-        EncryptedPlayerPrefs.keys[0] = "KEY_PLACEHOLDER_1";
-        EncryptedPlayerPrefs.keys[1] = "KEY_PLACEHOLDER_2";
-        EncryptedPlayerPrefs.keys[2] = "KEY_PLACEHOLDER_3";
-        EncryptedPlayerPrefs.keys[3] = "KEY_PLACEHOLDER_4";
-        EncryptedPlayerPrefs.keys[4] = "KEY_PLACEHOLDER_5";
-
-        // Cache the audio manager before loading preferences.
-        AM = AudioManager.Instance;
-        InitPreferences();
-
-        // Yielding once lets Start finish on a later frame; any value other than a Unity yield
-        // instruction simply waits one frame.
-        yield return true;
-    }
-
     /// <summary>
     /// Each callback below ignores its success flag and always zeroes the listed stored counters,
     /// so progress is reset even when the unlock failed.

@@ -7,7 +7,6 @@ using UnityEngine.SocialPlatforms;
 
 public partial class LevelManager : MonoBehaviour {
     private int ver = 57;
-    public delegate void OnResponse(bool b);
     public static OnResponse responseCallback;
     private GameManager GM = null;
     private AudioManager AM = null;
@@ -44,7 +43,7 @@ public partial class LevelManager : MonoBehaviour {
     public static List<object> friends;
     public static Dictionary<string,string> profile;
     
-    public Dictionary<string, FbUser> fbUsersData;
+    public Dictionary<string, FbUser> fbUsersData = new Dictionary<string, FbUser>();
 
     public string[] hintsArray = new string[20];
 
@@ -82,11 +81,19 @@ public partial class LevelManager : MonoBehaviour {
     private static LevelManager _instance;
     #endregion
     
-    private Dictionary<AudioClip, float> audioClips;
+    private Dictionary<AudioClip, float> audioClips = new Dictionary<AudioClip, float>();
 
     public float speed = 1;
     
     private void OnEnable(){
+        // The key table is replaced with a new five-entry array on every start, so these keys must
+        // be in place before any encrypted preference is read or written below.
+        EncryptedPlayerPrefs.keys = new string[5];
+        EncryptedPlayerPrefs.keys[0] = "KEY_PLACEHOLDER_1";
+        EncryptedPlayerPrefs.keys[1] = "KEY_PLACEHOLDER_2";
+        EncryptedPlayerPrefs.keys[2] = "KEY_PLACEHOLDER_3";
+        EncryptedPlayerPrefs.keys[3] = "KEY_PLACEHOLDER_4";
+        EncryptedPlayerPrefs.keys[4] = "KEY_PLACEHOLDER_5";
         StartCoroutine(InitPrefs());
         adcManager = ADCAdManager.Instance;
         uiElms = FindObjectOfType<UIElements>();
@@ -96,7 +103,11 @@ public partial class LevelManager : MonoBehaviour {
         popupContainer = FindObjectOfType<PopupsContainer>();
     }
 
-    void Start(){
+    IEnumerator Start(){
+        // Cache the audio manager before loading preferences.
+        AM = AudioManager.Instance;
+        InitPreferences();
+
         UnityEngine.Object.Instantiate(mapUiElms.googleAnalytics.gameObject);
         // The method name comes from the prefs key table, so that entry must name a method on this
         // class or the call does nothing two seconds after start.
@@ -134,6 +145,10 @@ public partial class LevelManager : MonoBehaviour {
         // Set only after all three collections load, so other code can wait on this flag before
         // using them.
         LMLoaded = true;
+
+        // Yielding once lets Start finish on a later frame; any value other than a Unity yield
+        // instruction simply waits one frame.
+        yield return true;
     }
     
     void OnLevelWasLoaded(int level){
@@ -257,13 +272,13 @@ public partial class LevelManager : MonoBehaviour {
         // Waits for the end of the frame, so these writes land after Start and the first scene
         // callbacks of the frame have run.
         yield return new WaitForEndOfFrame();
-        // Each settings item is stored under its lowercase enum name and reset to 0, which also
-        // clears any saved value on every enable.
+        // Each settings item is stored under its lowercase enum name; a saved value is kept, and
+        // a missing one is written as 0.
         foreach(SettingsItem.ItemType type in (SettingsItem.ItemType[])Enum.GetValues(typeof(SettingsItem.ItemType))){
-                EncryptedPlayerPrefs.SetInt(type.ToString().ToLower(), 0);
+                EncryptedPlayerPrefs.SetInt(type.ToString().ToLower(), EncryptedPlayerPrefs.GetInt(type.ToString().ToLower(), 0));
         }
         // These two are keyed by the numeric enum value, not the lowercase name used above, so
-        // they set different prefs than the loop cleared.
+        // they set different prefs than the loop writes.
         EncryptedPlayerPrefs.SetInt(((int)SettingsItem.ItemType.MUSIC_ENABLED).ToString(), 1);
         EncryptedPlayerPrefs.SetInt(((int)SettingsItem.ItemType.SOUND_ENABLED).ToString(), 1);
     }

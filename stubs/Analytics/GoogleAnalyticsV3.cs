@@ -1,0 +1,18 @@
+// Stand-in for Google Analytics (GoogleAnalyticsV3): a component that logs the hits it is sent instead of sending them.
+using System;
+using UnityEngine;
+
+public class GoogleAnalyticsV3 : MonoBehaviour
+{
+    private void Start() {
+        Debug.Log("Google Analytics: session started");
+    }
+
+    public void LogScreen(string title) {
+        Debug.Log("Google Analytics: screen " + title);
+    }
+
+    public void LogEvent(string eventCategory, string eventAction, string eventLabel, long value) {
+        Debug.Log("Google Analytics: event " + eventCategory + "/" + eventAction + "/" + eventLabel + " " + value);
+    }
+}
