@@ -386,8 +386,8 @@ public class MainGameSystem : MonoBehaviour {
     }
 
     /// <summary>
-    /// Sizes the cells to the board texture, or the board texture to the cells when it has no
-    /// size of its own.
+    /// Makes the board texture fit the cells: padding round the edge, cells of _tileSize and the
+    /// margins between them. tilePos counts from the texture's edges.
     /// </summary>
     void SetupBoard() {
         int nx = (int)_tilesNum.x;
@@ -398,14 +398,8 @@ public class MainGameSystem : MonoBehaviour {
         if (board == null) {
             board = LM.uiElms._board.AddComponent<UITexture>();
         }
-        if (board.width > 0 && board.height > 0) {
-            _tileSize = new Vector2(
-                (board.width - 2f * _boardPadding.x - (nx - 1) * _tilesMargin.x) / nx,
-                (board.height - 2f * _boardPadding.y - (ny - 1) * _tilesMargin.y) / ny);
-        } else {
-            board.width = (int)(2f * _boardPadding.x + nx * _tileSize.x + (nx - 1) * _tilesMargin.x);
-            board.height = (int)(2f * _boardPadding.y + ny * _tileSize.y + (ny - 1) * _tilesMargin.y);
-        }
+        board.width = Mathf.RoundToInt(2f * _boardPadding.x + nx * _tileSize.x + (nx - 1) * _tilesMargin.x);
+        board.height = Mathf.RoundToInt(2f * _boardPadding.y + ny * _tileSize.y + (ny - 1) * _tilesMargin.y);
     }
 
     /// <summary>
@@ -1838,10 +1832,12 @@ public class MainGameSystem : MonoBehaviour {
         LM.uiElms._shade.transform.localPosition = _shadeShowPos;
         LM.uiElms.damageMultiply.SetActive(false);
 
-        if (won && LM.currentLevel > 0) {
-            if (LM.currentLevel > EncryptedPlayerPrefs.GetInt(EPPrefs.SEASON_LEVEL, 0)) {
-                EncryptedPlayerPrefs.SetInt(EPPrefs.SEASON_LEVEL, LM.currentLevel);
-            }
+        if (won && playMode != PlayMode.SURVIVAL && LM.currentLevel > EncryptedPlayerPrefs.GetInt(EPPrefs.SEASON_LEVEL, 0)) {
+            EncryptedPlayerPrefs.SetInt(EPPrefs.SEASON_LEVEL, LM.currentLevel);
+        }
+        // A mission's best score counts when it is won; survival always ends in defeat and keeps
+        // its best score as well.
+        if (won || playMode == PlayMode.SURVIVAL) {
             string scoreKey = LM.LEVEL_KEY + LM.currentLevel;
             if (missionRecord > EncryptedPlayerPrefs.GetInt(scoreKey, 0)) {
                 EncryptedPlayerPrefs.SetInt(scoreKey, missionRecord);
