@@ -61,12 +61,12 @@ public class Achievement : MonoBehaviour {
 		if (!initAchievement)
 			return;
 
-		// Saved progress is keyed by the enum name; "<name>_received" holds 1 once the current
+		// Saved progress is keyed by the enum name; "<name>_REWARD" holds 1 once the current
 		// reward has been claimed.
 		nb = EncryptedPlayerPrefs.GetInt(name.ToString());
 		goals = GPGSIds.goals[name];
 		rewards = GPGSIds.rewards[name];
-		received = EncryptedPlayerPrefs.GetInt(name + "_received") == 1;
+		received = EncryptedPlayerPrefs.GetInt(name + "_REWARD") == 1;
 		// Stops any earlier ping-pong tween and resets the icon to its rest position before a new
 		// tween may start, so refreshes do not stack tweens or drift.
 		LeanTween.cancel(rewardAvailable.gameObject);

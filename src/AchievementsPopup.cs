@@ -81,9 +81,9 @@ public class AchievementsPopup : MonoBehaviour {
         // The claimed flag is saved before the cash is added, so a second click sees it and
         // returns.
         EncryptedPlayerPrefs.SetInt(achievement.name + "_REWARD", 1);
-        int _cashValue = EncryptedPlayerPrefs.GetInt("MAP_CASH", 0);
+        int _cashValue = EncryptedPlayerPrefs.GetInt("cash", 0);
         _cashValue += achievement.currentReward;
-        EncryptedPlayerPrefs.SetInt("MAP_CASH", _cashValue);
+        EncryptedPlayerPrefs.SetInt("cash", _cashValue);
         // Shows the new total at step 50 with no prefix text.
         LM.mapUiElms._cashLabel.setNumberTo(_cashValue, 50, string.Empty, false);
         LM.PlaySingleShot(LM.mapLevelData.buttonClick);

@@ -74,7 +74,7 @@ public class AudioManager : MonoBehaviour {
 		if (LM.LMLoaded && !initAudio) {
 
 			// Runs once, when LM first reports loaded; with no saved volume it plays at 1.
-			initVolume = PlayerPrefs.GetFloat("MusicVolume", 1f);
+			initVolume = PlayerPrefs.GetFloat("music_value", 1f);
 			audio.volume = initVolume;
 			audio.Play();
 			initAudio = true;

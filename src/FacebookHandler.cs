@@ -676,9 +676,9 @@ public class FacebookHandler : MonoBehaviour
 
         // The invite dialog opens on its own only once per install, after the first successful
         // save response.
-        if (PlayerPrefs.GetInt("invite_shown", 0) == 0)
+        if (PlayerPrefs.GetInt("visit_tutorial", 0) == 0)
         {
-            PlayerPrefs.SetInt("invite_shown", 1);
+            PlayerPrefs.SetInt("visit_tutorial", 1);
             InviteFriends();
         }
 
@@ -739,9 +739,9 @@ public class FacebookHandler : MonoBehaviour
             user.recordDamageNumber = EncryptedPlayerPrefs.GetInt(PrefsKeys.RecordsDamageNumber.ToString().ToLower(), 0);
             user.recordSurvivalMonsters = EncryptedPlayerPrefs.GetInt(PrefsKeys.RecordSurvivalMonsters.ToString().ToLower(), 0);
             user.currentMissionScore = EncryptedPlayerPrefs.GetInt("level" + LM.currentLevel, 0);
-            user.totalKills = EncryptedPlayerPrefs.GetInt(Hero.Name.BOB.ToString().ToLower() + "kills", 0)
-                + EncryptedPlayerPrefs.GetInt(Hero.Name.HUNTER.ToString().ToLower() + "kills", 0)
-                + EncryptedPlayerPrefs.GetInt(Hero.Name.CRASHGIRL.ToString().ToLower() + "kills", 0);
+            user.totalKills = EncryptedPlayerPrefs.GetInt(Hero.Name.BOB.ToString().ToLower() + "_kills", 0)
+                + EncryptedPlayerPrefs.GetInt(Hero.Name.HUNTER.ToString().ToLower() + "_kills", 0)
+                + EncryptedPlayerPrefs.GetInt(Hero.Name.CRASHGIRL.ToString().ToLower() + "_kills", 0);
             LM.fbUsersData.Add(AccessToken.CurrentAccessToken.UserId, user);
         }
         else
@@ -751,9 +751,9 @@ public class FacebookHandler : MonoBehaviour
             LM.fbUsersData[AccessToken.CurrentAccessToken.UserId].recordDamageNumber = EncryptedPlayerPrefs.GetInt(PrefsKeys.RecordsDamageNumber.ToString().ToLower(), 0);
             LM.fbUsersData[AccessToken.CurrentAccessToken.UserId].recordSurvivalMonsters = EncryptedPlayerPrefs.GetInt(PrefsKeys.RecordSurvivalMonsters.ToString().ToLower(), 0);
             LM.fbUsersData[AccessToken.CurrentAccessToken.UserId].currentMissionScore = EncryptedPlayerPrefs.GetInt("level" + LM.currentLevel, 0);
-            LM.fbUsersData[AccessToken.CurrentAccessToken.UserId].totalKills = EncryptedPlayerPrefs.GetInt(Hero.Name.BOB.ToString().ToLower() + "kills", 0)
-                + EncryptedPlayerPrefs.GetInt(Hero.Name.HUNTER.ToString().ToLower() + "kills", 0)
-                + EncryptedPlayerPrefs.GetInt(Hero.Name.CRASHGIRL.ToString().ToLower() + "kills", 0);
+            LM.fbUsersData[AccessToken.CurrentAccessToken.UserId].totalKills = EncryptedPlayerPrefs.GetInt(Hero.Name.BOB.ToString().ToLower() + "_kills", 0)
+                + EncryptedPlayerPrefs.GetInt(Hero.Name.HUNTER.ToString().ToLower() + "_kills", 0)
+                + EncryptedPlayerPrefs.GetInt(Hero.Name.CRASHGIRL.ToString().ToLower() + "_kills", 0);
         }
 
         if (LM.fbUsersData[AccessToken.CurrentAccessToken.UserId].fbTexture == null)

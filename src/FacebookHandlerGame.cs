@@ -211,7 +211,7 @@ public class FacebookHandlerGame : MonoBehaviour
 
     private List<string> ParseInvitedFriends()
     {
-        string invitedString = EncryptedPlayerPrefs.GetString("invitedFriends", string.Empty);
+        string invitedString = EncryptedPlayerPrefs.GetString("invitedfriends", string.Empty);
         List<string> friendsIds = new List<string>(0);
 
         // An empty stored string yields an empty list instead of a single empty id.

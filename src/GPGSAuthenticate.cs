@@ -38,7 +38,7 @@ public class GPGSAuthenticate : MonoBehaviour {
 		LeanTween.cancel (achAvailable.gameObject);
 		achAvailable.transform.localPosition = new Vector3 (58, 64, 0);
 
-		if (EncryptedPlayerPrefs.GetInt ("ach_avaiable", 0) == 1) {
+		if (EncryptedPlayerPrefs.GetInt ("HAS_REWARDS", 0) == 1) {
 			achAvailable.gameObject.SetActive (true);
 			// Bounces between y 64 and 56 every half second until cancelled.
 			LeanTween.moveLocalY (achAvailable.gameObject, 56f, 0.5f).setLoopPingPong ();

@@ -163,7 +163,7 @@ public class Hero : MonoBehaviour
 		Dictionary<string, float> heroParameters;
 
 		//INIT SOUND PARAMETERS
-		audio.volume = PlayerPrefs.GetFloat("volumesavesounds", 1.0f);
+		audio.volume = PlayerPrefs.GetFloat("sfx_value", 1.0f);
 
 		//ENABLE HERO IMAGES
 		LM.uiElms._UI_PlayerAvatar.spriteName = _name.ToString().ToLower();
@@ -177,7 +177,7 @@ public class Hero : MonoBehaviour
 		// Saved values are keyed by the lower-case hero name plus a suffix. For example,
 		// "bob_rank".
 		_rank = EncryptedPlayerPrefs.GetInt(_name.ToString().ToLower() + "_rank", 1);
-		_hpRank = EncryptedPlayerPrefs.GetInt(_name.ToString().ToLower() + "_hprank", 1);
+		_hpRank = EncryptedPlayerPrefs.GetInt(_name.ToString().ToLower() + "_hp_rank", 1);
 		// HP is read from an integer preference, so any fractional part is not kept by this save.
 		_hp = EncryptedPlayerPrefs.GetInt(_name.ToString().ToLower() + "_hp", 0);
 		_exp = EncryptedPlayerPrefs.GetInt(_name.ToString().ToLower() + "_exp", 0);
@@ -204,7 +204,7 @@ public class Hero : MonoBehaviour
 					EncryptedPlayerPrefs.SetInt(_name.ToString().ToLower() + "_levelFinish", 0);
 				}
 				else {
-					weaponRange = EncryptedPlayerPrefs.GetString("playerHasWeapon2", Weapon.Name.RIFLE.ToString().ToLower());
+					weaponRange = EncryptedPlayerPrefs.GetString("bob_weapon", Weapon.Name.RIFLE.ToString().ToLower());
 					rangeWeaponRank = EncryptedPlayerPrefs.GetInt(weaponRange + "_rank", 1);
 				}
 
@@ -225,7 +225,7 @@ public class Hero : MonoBehaviour
 					EncryptedPlayerPrefs.SetInt(_name.ToString().ToLower() + "_levelFinish", 0);
 				}
 				else {
-					weaponRange = EncryptedPlayerPrefs.GetString("hunterHasWeapon2", Weapon.Name.BOW.ToString().ToLower());
+					weaponRange = EncryptedPlayerPrefs.GetString("hunter_weapon", Weapon.Name.BOW.ToString().ToLower());
 					rangeWeaponRank = EncryptedPlayerPrefs.GetInt(weaponRange + "_rank", 1);
 				}
 
@@ -264,7 +264,7 @@ public class Hero : MonoBehaviour
 					EncryptedPlayerPrefs.SetInt(_name.ToString().ToLower() + "_levelFinish", 0);
 				}
 				else {
-					weaponRange = EncryptedPlayerPrefs.GetString("crashgirlHasWeapon2", Weapon.Name.KNIFE_RANGE.ToString().ToLower());
+					weaponRange = EncryptedPlayerPrefs.GetString("crashgirl_range_weapon", Weapon.Name.KNIFE_RANGE.ToString().ToLower());
 					rangeWeaponRank = EncryptedPlayerPrefs.GetInt(weaponRange + "_rank", 1);
 				}
 
@@ -276,7 +276,7 @@ public class Hero : MonoBehaviour
 					EncryptedPlayerPrefs.SetInt(_name.ToString().ToLower() + "_stats", 0);
 				}
 				else {
-					weaponMelee = EncryptedPlayerPrefs.GetString("playerHasWeapon1", Weapon.Name.KNIFE_MELEE.ToString().ToLower());
+					weaponMelee = EncryptedPlayerPrefs.GetString("crashgirl_melee_weapon", Weapon.Name.KNIFE_MELEE.ToString().ToLower());
 					meleeWeaponRank = EncryptedPlayerPrefs.GetInt(weaponMelee + "_rank", 1);
 				}
 
@@ -348,6 +348,12 @@ public class Hero : MonoBehaviour
 			heroParameters["maxhp"] = hp;
 			heroParameters["price"] = bonusDamage;
 			heroParameters["bonusHP"] = bonusHp;
+			// The same values under the names the hero screens read: the maximum hp, and the gold
+			// price of a full hp restore.
+			heroParameters["hp"] = hp;
+			heroParameters["health"] = hp;
+			heroParameters["restore_price"] = bonusHp;
+			heroParameters["hpRestorePrice"] = bonusHp;
 			return heroParameters;
 		}
 
@@ -369,6 +375,10 @@ public class Hero : MonoBehaviour
 		heroParameters["maxhp"] = hp;
 		heroParameters["price"] = bonusDamage;
 		heroParameters["bonusHP"] = bonusHp;
+		heroParameters["hp"] = hp;
+		heroParameters["health"] = hp;
+		heroParameters["restore_price"] = bonusHp;
+		heroParameters["hpRestorePrice"] = bonusHp;
 		return heroParameters;
 	}
 
@@ -470,6 +480,15 @@ public class Hero : MonoBehaviour
 		weaponParameters["price"] = r.Price;
 		weaponParameters["earlyaccess"] = r.EarlyAccess;
 		weaponParameters["openatmission"] = r.OpenAtMission;
+		// The same values under the names the hero screens read: the upgrade and early access
+		// prices, and the mission that opens the rank, compared with the mission reached.
+		weaponParameters["damage"] = r.Damage;
+		weaponParameters["critChance"] = r.Crit;
+		weaponParameters["points"] = r.Price;
+		weaponParameters["commandPoints"] = r.EarlyAccess;
+		weaponParameters["price_gold"] = r.EarlyAccess;
+		weaponParameters["playerLevel"] = r.OpenAtMission;
+		weaponParameters["recovered"] = r.OpenAtMission;
 
 		return weaponParameters;
 

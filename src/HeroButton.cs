@@ -82,10 +82,10 @@ public class HeroButton : MonoBehaviour
 		if (initHeroButton == true)
 			return;
 
-		int playerRank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "Rank", 0);
-		int playerExp = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "Exp", 0);
-		int playerHP = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "Hp", 0);
-		int hpRank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "HpRank", 0);
+		int playerRank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_rank", 0);
+		int playerExp = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_exp", 0);
+		int playerHP = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_hp", 0);
+		int hpRank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_hp_rank", 0);
 		float experience = Hero.GetExperienceByRank(playerRank);
 		float nextRankExperience;
 

@@ -75,10 +75,10 @@ public class HeroItem : MonoBehaviour
         // A hero with zero health that is not dead is read from saved prefs. A rank or hp rank
         // missing from prefs defaults to 1 here.
         if (heroParams._hp == 0 && !heroParams.isDead) {
-            rank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "Rank", 1);
-            exp = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "Exp", 0);
-            hp = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "Hp", 0);
-            hpRank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "HpRank", 1);
+            rank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_rank", 1);
+            exp = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_exp", 0);
+            hp = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_hp", 0);
+            hpRank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_hp_rank", 1);
         } else {
             rank = heroParams._rank;
             exp = heroParams._exp;

@@ -440,7 +440,7 @@ public class HeroPopup : MonoBehaviour
 
             crashgirlHpParams = Hero.GetHeroHealth(crashgirlHpRank, Hero.Name.CRASHGIRL);
 
-            unlimitedHp = EncryptedPlayerPrefs.GetInt("unlimited_hp", 0) == 1;
+            unlimitedHp = EncryptedPlayerPrefs.GetInt("RemoveAds", 0) == 1;
 
             initHeroesParams = true;
         }
@@ -697,7 +697,7 @@ public class HeroPopup : MonoBehaviour
 
 		int curRank = (curWeaponRank + 1);
 
-        int recoveredWeapons = EncryptedPlayerPrefs.GetInt("wp_recovered", 1);
+        int recoveredWeapons = EncryptedPlayerPrefs.GetInt("achieved_level", 1);
 
         // The rank-5 check comes before the parameter lookup, so GetWeaponParameters is never
         // asked for rank 6.

@@ -106,12 +106,12 @@ public class HeroSlide : MonoBehaviour
             return;
         }
 
-        // Pref keys follow hero-name lowercase, separator, field, separator, "equipment"; keep
+        // Pref keys follow hero-name lowercase, separator, "_" and the field, separator; keep
         // them identical to where they are written.
-        rank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "rank" + LevelManager.STORY_SEPARATOR + "equipment", 0);
-        exp = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "exp" + LevelManager.STORY_SEPARATOR + "equipment", 0);
-        hp = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "hp" + LevelManager.STORY_SEPARATOR + "equipment", 0);
-        hpRank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "hpRank" + LevelManager.STORY_SEPARATOR + "equipment", 0);
+        rank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "_rank" + LevelManager.STORY_SEPARATOR + "", 0);
+        exp = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "_exp" + LevelManager.STORY_SEPARATOR + "", 0);
+        hp = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "_hp" + LevelManager.STORY_SEPARATOR + "", 0);
+        hpRank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "_hp_rank" + LevelManager.STORY_SEPARATOR + "", 0);
 
         float thisRankExp = Hero.GetExperienceByRank(rank);
         // Rank 50 is the cap; there next equals current, so the bar is pinned full below instead
@@ -161,7 +161,7 @@ public class HeroSlide : MonoBehaviour
 
             EncryptedPlayerPrefs.SetInt(LevelManager.GOLD_PP, gold);
             LevelManager.Instance.mapUiElms._goldLabel.setNumberTo(gold, 10, string.Empty, false);
-            EncryptedPlayerPrefs.SetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "hp" + LevelManager.STORY_SEPARATOR + "equipment", (int)heroHealthSet["hp"]);
+            EncryptedPlayerPrefs.SetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "_hp" + LevelManager.STORY_SEPARATOR + "", (int)heroHealthSet["hp"]);
             timerLabel.text = string.Empty;
             // Clearing these flags makes this card, the hero popup and every hero button reload
             // from prefs on their next update.

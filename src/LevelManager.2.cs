@@ -60,24 +60,24 @@ public partial class LevelManager : MonoBehaviour
         EncryptedPlayerPrefs.SetInt("running" + "Enabled", 1);
         EncryptedPlayerPrefs.SetInt("gold" + "Purchased", 500);
         EncryptedPlayerPrefs.SetInt("earlyAccess" + "Mode", 1);
-        // Weapon keys are the lowercased enum name, and ownership uses that name plus "Owned", so
+        // Weapon keys are the lowercased enum name, and the rank uses that name plus "_rank", so
         // changing the casing here orphans saved data.
-        EncryptedPlayerPrefs.SetString("equipped" + "Pets", Weapon.Name.RIFLE.ToString().ToLower());
-        EncryptedPlayerPrefs.SetInt(Weapon.Name.RIFLE.ToString().ToLower() + "Owned", 1);
+        EncryptedPlayerPrefs.SetString("bob" + "_weapon", Weapon.Name.RIFLE.ToString().ToLower());
+        EncryptedPlayerPrefs.SetInt(Weapon.Name.RIFLE.ToString().ToLower() + "_rank", 1);
         EncryptedPlayerPrefs.SetInt("petMode" + "Sound", 1);
         EncryptedPlayerPrefs.SetInt("offerWallView" + "Flag", 1);
         EncryptedPlayerPrefs.SetInt("idle" + "Earning", 1000);
         EncryptedPlayerPrefs.SetInt("coin" + "lastAdsTime", 0);
-        EncryptedPlayerPrefs.SetString("active" + "Pets", Weapon.Name.BOW.ToString().ToLower());
-        EncryptedPlayerPrefs.SetInt(Weapon.Name.BOW.ToString().ToLower() + "Owned", 1);
+        EncryptedPlayerPrefs.SetString("hunter" + "_weapon", Weapon.Name.BOW.ToString().ToLower());
+        EncryptedPlayerPrefs.SetInt(Weapon.Name.BOW.ToString().ToLower() + "_rank", 1);
         EncryptedPlayerPrefs.SetInt("pref59706", 1);
         EncryptedPlayerPrefs.SetInt("pref59738", 1);
         EncryptedPlayerPrefs.SetInt("nextLoot" + "Time", 600);
         EncryptedPlayerPrefs.SetInt("tutorial" + "_Done", 0);
-        EncryptedPlayerPrefs.SetString("equipped" + "Weapon", Weapon.Name.KNIFE_MELEE.ToString().ToLower());
-        EncryptedPlayerPrefs.SetString("active" + "Weapon", Weapon.Name.KNIFE_RANGE.ToString().ToLower());
-        EncryptedPlayerPrefs.SetInt(Weapon.Name.KNIFE_MELEE.ToString().ToLower() + "Owned", 1);
-        EncryptedPlayerPrefs.SetInt(Weapon.Name.KNIFE_RANGE.ToString().ToLower() + "Owned", 1);
+        EncryptedPlayerPrefs.SetString("crashgirl_melee" + "_weapon", Weapon.Name.KNIFE_MELEE.ToString().ToLower());
+        EncryptedPlayerPrefs.SetString("crashgirl_range" + "_weapon", Weapon.Name.KNIFE_RANGE.ToString().ToLower());
+        EncryptedPlayerPrefs.SetInt(Weapon.Name.KNIFE_MELEE.ToString().ToLower() + "_rank", 1);
+        EncryptedPlayerPrefs.SetInt(Weapon.Name.KNIFE_RANGE.ToString().ToLower() + "_rank", 1);
         EncryptedPlayerPrefs.SetInt("pref59838", 1);
         EncryptedPlayerPrefs.SetInt("dontShow" + "OfferWall", 0);
         EncryptedPlayerPrefs.SetInt("autoStart" + "Map", 0);

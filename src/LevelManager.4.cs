@@ -72,7 +72,7 @@ public partial class LevelManager : MonoBehaviour
         }
 
         // Experience achievements
-        var xp = EncryptedPlayerPrefs.GetInt("xp", 0);
+        var xp = EncryptedPlayerPrefs.GetInt("lastlevelpointer", 0);
 
         // XP achievements are one-shot: the stored flag is 0 until unlocked and 1 after. A _doing
         // value of 1 marks the achievement for reporting.
@@ -119,7 +119,7 @@ public partial class LevelManager : MonoBehaviour
         }
 
         // Completed missions
-        var missions = EncryptedPlayerPrefs.GetInt("missions_completed", 0);
+        var missions = EncryptedPlayerPrefs.GetInt("lastlevelpointer", 0);
 
         // Same tier check as zombie kills, except that no _sent flag is reset here.
         if (missions > 0)
@@ -168,22 +168,22 @@ public partial class LevelManager : MonoBehaviour
         }
 
         // Weapon levels
-        var rifleLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.RIFLE).ToString().ToLower() + "_level", 1);
-        var mossbergLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.MOSSBERG).ToString().ToLower() + "_level", 0);
-        var shotgunLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.SHOTGUN).ToString().ToLower() + "_level", 0);
-        var m16Level = EncryptedPlayerPrefs.GetInt((Weapon.Name.M16).ToString().ToLower() + "_level", 0);
-        var ak74Level = EncryptedPlayerPrefs.GetInt((Weapon.Name.AK74).ToString().ToLower() + "_level", 0);
-        var bowLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.BOW).ToString().ToLower() + "_level", 1);
-        var advancedBowLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.ADVANCED_BOW).ToString().ToLower() + "_level", 0);
-        var crossbowLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.CROSSBOW).ToString().ToLower() + "_level", 0);
-        var advancedCrossbowLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.ADVANCED_CROSSBOW).ToString().ToLower() + "_level", 0);
-        var autocrossbowLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.AUTOCROSSBOW).ToString().ToLower() + "_level", 0);
-        var knifeMeleeLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.KNIFE_MELEE).ToString().ToLower() + "_level", 1);
-        var knifeRangeLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.KNIFE_RANGE).ToString().ToLower() + "_level", 1);
-        var shurikenLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.SHURIKEN).ToString().ToLower() + "_level", 0);
-        var axeLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.AXE).ToString().ToLower() + "_level", 0);
-        var chainsawLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.CHAINSAW).ToString().ToLower() + "_level", 0);
-        var katanaLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.KATANA).ToString().ToLower() + "_level", 0);
+        var rifleLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.RIFLE).ToString().ToLower() + "_rank", 1);
+        var mossbergLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.MOSSBERG).ToString().ToLower() + "_rank", 0);
+        var shotgunLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.SHOTGUN).ToString().ToLower() + "_rank", 0);
+        var m16Level = EncryptedPlayerPrefs.GetInt((Weapon.Name.M16).ToString().ToLower() + "_rank", 0);
+        var ak74Level = EncryptedPlayerPrefs.GetInt((Weapon.Name.AK74).ToString().ToLower() + "_rank", 0);
+        var bowLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.BOW).ToString().ToLower() + "_rank", 1);
+        var advancedBowLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.ADVANCED_BOW).ToString().ToLower() + "_rank", 0);
+        var crossbowLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.CROSSBOW).ToString().ToLower() + "_rank", 0);
+        var advancedCrossbowLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.ADVANCED_CROSSBOW).ToString().ToLower() + "_rank", 0);
+        var autocrossbowLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.AUTOCROSSBOW).ToString().ToLower() + "_rank", 0);
+        var knifeMeleeLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.KNIFE_MELEE).ToString().ToLower() + "_rank", 1);
+        var knifeRangeLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.KNIFE_RANGE).ToString().ToLower() + "_rank", 1);
+        var shurikenLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.SHURIKEN).ToString().ToLower() + "_rank", 0);
+        var axeLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.AXE).ToString().ToLower() + "_rank", 0);
+        var chainsawLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.CHAINSAW).ToString().ToLower() + "_rank", 0);
+        var katanaLevel = EncryptedPlayerPrefs.GetInt((Weapon.Name.KATANA).ToString().ToLower() + "_rank", 0);
 
         if (EncryptedPlayerPrefs.GetInt(GPGSIds.Achievement.ACHIEVEMENT_GUN_LOVER.ToString(), 0) == 0)
         {
@@ -282,7 +282,7 @@ public partial class LevelManager : MonoBehaviour
         }
 
         // Buildings
-        var buildings = EncryptedPlayerPrefs.GetInt("buildings_built", 0);
+        var buildings = EncryptedPlayerPrefs.GetInt("current_wall", 0);
         // Unlike the blocks above, this runs even when buildings is 0, and the stored count
         // changes only when a goal is newly crossed.
         var builder = GPGSIds.Achievement.ACHIEVEMENT_BUILDER.ToString();
@@ -303,11 +303,11 @@ public partial class LevelManager : MonoBehaviour
         }
 
         // Hero levels
-        var terminatorLevel = EncryptedPlayerPrefs.GetInt("terminator_level", 1);
-        var doctorLevel = EncryptedPlayerPrefs.GetInt("doctor_level", 1);
-        var firemanLevel = EncryptedPlayerPrefs.GetInt("fireman_level", 1);
-        var subzeroLevel = EncryptedPlayerPrefs.GetInt("subzero_level", 1);
-        var bombermanLevel = EncryptedPlayerPrefs.GetInt("bomberman_level", 1);
+        var terminatorLevel = EncryptedPlayerPrefs.GetInt("minigun_activated", 1);
+        var doctorLevel = EncryptedPlayerPrefs.GetInt("medkit_activated", 1);
+        var firemanLevel = EncryptedPlayerPrefs.GetInt("flamethrower_activated", 1);
+        var subzeroLevel = EncryptedPlayerPrefs.GetInt("icethrower_activated", 1);
+        var bombermanLevel = EncryptedPlayerPrefs.GetInt("launcher_activated", 1);
 
         if (EncryptedPlayerPrefs.GetInt(GPGSIds.Achievement.ACHIEVEMENT_TERMINATOR.ToString(), 0) == 0 && terminatorLevel > 1)
         {
@@ -391,9 +391,9 @@ public partial class LevelManager : MonoBehaviour
         {
             // The upgrade levels start at 1; reaching 50 on any one of them unlocks the
             // achievement.
-            var firstUpgrade = EncryptedPlayerPrefs.GetInt("upgrade_level_1", 1);
-            var secondUpgrade = EncryptedPlayerPrefs.GetInt("upgrade_level_2", 1);
-            var thirdUpgrade = EncryptedPlayerPrefs.GetInt("upgrade_level_3", 1);
+            var firstUpgrade = EncryptedPlayerPrefs.GetInt("bob_hp_rank", 1);
+            var secondUpgrade = EncryptedPlayerPrefs.GetInt("hunter_hp_rank", 1);
+            var thirdUpgrade = EncryptedPlayerPrefs.GetInt("crashgirl_hp_rank", 1);
 
             if (firstUpgrade == 50 || secondUpgrade == 50 || thirdUpgrade == 50)
             {

@@ -5,8 +5,9 @@ using UnityEngine;
 public partial class LevelManager : MonoBehaviour {
     // The gold the heroes' hit points are restored with: the same purse as the map's gold label.
     public static readonly string GOLD_PP = GameManager.playerPrefsData[PlayerPrefsItem.KEY_GOLD];
-    // Joins the parts of a hero's stored stats, e.g. "bob_hp_equipment".
-    public const string STORY_SEPARATOR = "_";
+    // Joins the parts of a hero's stored stats. Empty: the hero slide's keys are the hero's name
+    // and a suffix such as "_hp", the same keys the hero popup and the game use ("bob_hp").
+    public const string STORY_SEPARATOR = "";
     // Prefix, followed by the mission id, of a mission score in a player's server record.
     public readonly string LEVEL_KEY = "level";
 

@@ -68,14 +68,14 @@ public partial class LevelManager : MonoBehaviour {
 			ald.popupContainer.messagePopup.show = true;
 			yield break;
 		}
-		int restoredCash = Convert.ToInt32(pData["CashSaved"]);
+		int restoredCash = Convert.ToInt32(pData["cash"]);
 		if (type == "gh_cash") {
 			// When RewardPopupOpened is 0 in the saved data, only 10 is added to the local cash
 			// and nothing else is restored; the full restore below runs only when it is nonzero.
 			if (Convert.ToInt32(pData["RewardPopupOpened"]) == 0) {
-				int savedCash = EncryptedPlayerPrefs.GetInt("CashSaved", 0);
+				int savedCash = EncryptedPlayerPrefs.GetInt("cash", 0);
 				savedCash += 10;
-				EncryptedPlayerPrefs.SetInt("CashSaved", savedCash);
+				EncryptedPlayerPrefs.SetInt("cash", savedCash);
 				Scene b = SceneManager.GetActiveScene();
 				// The cash label exists only on the map scene, so other scenes just keep the
 				// stored value.
@@ -90,9 +90,9 @@ public partial class LevelManager : MonoBehaviour {
 
 		RestoreSavedInt("LevelPassed");
 		RestoreSavedInt("GameStarted");
-		RestoreSavedInt("GoldSaved");
+		RestoreSavedInt("gold");
 		// Written from restoredCash rather than RestoreSavedInt so the "gh_cash" bonus is kept.
-		EncryptedPlayerPrefs.SetInt("CashSaved", restoredCash);
+		EncryptedPlayerPrefs.SetInt("cash", restoredCash);
 		RestoreSavedInt("soldier_hp_value");
 		// Set to 1 so that a later "gh_cash" call takes the full-restore path instead of the local
 		// +10 path.
@@ -167,7 +167,7 @@ public partial class LevelManager : MonoBehaviour {
 
 		Scene c = SceneManager.GetActiveScene();
 		if (c.name == Levels.MAP) {
-			ald.mapUiElms._goldLabel.setNumberTo(Convert.ToInt32(pData["GoldSaved"]), 10, string.Empty, false);
+			ald.mapUiElms._goldLabel.setNumberTo(Convert.ToInt32(pData["gold"]), 10, string.Empty, false);
 			ald.mapUiElms._cashLabel.setNumberTo(restoredCash, 10, string.Empty, false);
 			// Clearing these flags makes the hero popup and buttons initialise again from the
 			// restored values.

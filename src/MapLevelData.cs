@@ -26,7 +26,7 @@ public class MapLevelData : MonoBehaviour {
 		if (initLevelData) return;
 
 		// With no saved "Sound" value, volume defaults to full (1).
-		audio.volume = PlayerPrefs.GetFloat ("Sound", 1);
+		audio.volume = PlayerPrefs.GetFloat ("sfx_value", 1);
 
 		initLevelData = true;
 	}

@@ -230,7 +230,7 @@ public class Monster : MonoBehaviour {
 	
 	void InitializeMonsterParameters()
 	{
-		audio.volume = PlayerPrefs.GetFloat ("SFXVolume", 1);
+		audio.volume = PlayerPrefs.GetFloat ("sfx_value", 1);
 
 		Dictionary<string, float > monsterParameters = GetMonsterParameters(enemy.Rank , enemy.Type );
 		// The first three levels start the enemy at 80% health while _maxhp stays at the full
@@ -318,7 +318,7 @@ public class Monster : MonoBehaviour {
 
 	void InitializeSpecialMonsterParameters()
 	{
-		audio.volume = PlayerPrefs.GetFloat ("SFXVolume", 1);
+		audio.volume = PlayerPrefs.GetFloat ("sfx_value", 1);
 
 		Dictionary<string, float > monsterParameters = GetMonsterParameters(monsterRankSurvival , specialEnemy.Type );
 		

@@ -49,7 +49,7 @@ public class Pointer : MonoBehaviour
 			return;
 		}
 		// Read every frame so a changed setting applies at once; full volume if none is saved.
-		audio.volume = PlayerPrefs.GetFloat("VOLUME_KEY_PLACEHOLDER", 1f);
+		audio.volume = PlayerPrefs.GetFloat("sfx_value", 1f);
 		if (LM.isMapBusy)
 		{
 			if (LeanTween.isTweening(base.gameObject))

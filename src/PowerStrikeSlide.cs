@@ -103,8 +103,8 @@ public class PowerStrikeSlide : MonoBehaviour
                     {
                         // The saved level is both shown as the rank and used to look up the price
                         // of the next charge.
-                        int num = EncryptedPlayerPrefs.GetInt("medkitLevel", 0);
-                        bool flag2 = EncryptedPlayerPrefs.GetInt("_medkitVideo", 0) == 1;
+                        int num = EncryptedPlayerPrefs.GetInt("medkit_activated", 0);
+                        bool flag2 = EncryptedPlayerPrefs.GetInt("medkit_used", 0) == 1;
                         this.rankLabel.text = num.ToString();
                         this.rankLabel.transform.parent.gameObject.SetActive(true);
                         rankById = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString()).GetRankById(num);
@@ -153,8 +153,8 @@ public class PowerStrikeSlide : MonoBehaviour
             case PowerStrike.Name.MINIGUN:
                 {
                     // MINIGUN has no vehicle check, so this branch runs for every vehicle.
-                    int int2 = EncryptedPlayerPrefs.GetInt("minigunLevel", 0);
-                    bool flag3 = EncryptedPlayerPrefs.GetInt("minigunVideo", 0) == 1;
+                    int int2 = EncryptedPlayerPrefs.GetInt("minigun_activated", 0);
+                    bool flag3 = EncryptedPlayerPrefs.GetInt("minigun_used", 0) == 1;
                     this.rankLabel.text = int2.ToString();
                     rankById = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString()).GetRankById(int2);
                     this.infoPopup.GetComponent<PowerInfoPopup>().powerStrike = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString());
@@ -187,8 +187,8 @@ public class PowerStrikeSlide : MonoBehaviour
                     // available and hidden otherwise.
                     if (text == "bus3" || text == "bus4" || text == "bus5")
                     {
-                        int int3 = EncryptedPlayerPrefs.GetInt("flamethrowerLevel", 0);
-                        bool flag4 = EncryptedPlayerPrefs.GetInt("flamethrowerVideo", 0) == 1;
+                        int int3 = EncryptedPlayerPrefs.GetInt("flamethrower_activated", 0);
+                        bool flag4 = EncryptedPlayerPrefs.GetInt("flamethrower_used", 0) == 1;
                         this.rankLabel.text = int3.ToString();
                         this.rankLabel.transform.parent.gameObject.SetActive(true);
                         rankById = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString()).GetRankById(int3);
@@ -236,8 +236,8 @@ public class PowerStrikeSlide : MonoBehaviour
                     // available and hidden otherwise.
                     if (text == "bus4" || text == "bus5")
                     {
-                        int int4 = EncryptedPlayerPrefs.GetInt("icethrowerLevel", 0);
-                        bool flag5 = EncryptedPlayerPrefs.GetInt("icethrowerVideo", 0) == 1;
+                        int int4 = EncryptedPlayerPrefs.GetInt("icethrower_activated", 0);
+                        bool flag5 = EncryptedPlayerPrefs.GetInt("icethrower_used", 0) == 1;
                         this.rankLabel.text = int4.ToString();
                         this.rankLabel.transform.parent.gameObject.SetActive(true);
                         rankById = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString()).GetRankById(int4);
@@ -284,8 +284,8 @@ public class PowerStrikeSlide : MonoBehaviour
                     // Only "bus5" makes the launcher available.
                     if (text == "bus5")
                     {
-                        int num2 = EncryptedPlayerPrefs.GetInt("launcherLevel", 0);
-                        bool flag6 = EncryptedPlayerPrefs.GetInt("launcherVideo", 0) == 1;
+                        int num2 = EncryptedPlayerPrefs.GetInt("launcher_activated", 0);
+                        bool flag6 = EncryptedPlayerPrefs.GetInt("launcher_used", 0) == 1;
                         this.rankLabel.text = num2.ToString();
                         this.rankLabel.transform.parent.gameObject.SetActive(true);
                         rankById = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString()).GetRankById(num2);
@@ -334,10 +334,10 @@ public class PowerStrikeSlide : MonoBehaviour
     public void OnButtonChargeClick()
     {
         LevelManager.Instance.PlaySingleShot(LevelManager.Instance.mapLevelData.buttonClick);
-        // The rank is read from the lower-cased name plus "_level", so an enum member such as
-        // FLAMETHROWER reads "flamethrower_level"; renaming an enum member changes which saved key
+        // The rank is read from the lower-cased name plus "_activated", so an enum member such as
+        // FLAMETHROWER reads "flamethrower_activated"; renaming an enum member changes which saved key
         // is read.
-        int @int = EncryptedPlayerPrefs.GetInt(this._name.ToString().ToLower() + "_level", 0);
+        int @int = EncryptedPlayerPrefs.GetInt(this._name.ToString().ToLower() + "_activated", 0);
         // A charge already marked used blocks another purchase, so gold is never taken twice for
         // the same charge.
         if (EncryptedPlayerPrefs.GetInt(this._name.ToString().ToLower() + "_used", 0) == 1)

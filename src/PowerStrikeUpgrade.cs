@@ -96,7 +96,7 @@ public class PowerStrikeUpgrade : MonoBehaviour {
 		_elementalPowerActual = EncryptedPlayerPrefs.GetString("elementalPowerActual", "minigun");
 
 		int _level;
-		_level = EncryptedPlayerPrefs.GetInt("_level", 1);
+		_level = EncryptedPlayerPrefs.GetInt("achieved_level", 1);
 
 		int _currentRank;
 		PowerStrikeCollection.Rank _rankCurrent;

@@ -255,7 +255,7 @@ public partial class RecordsPopup : MonoBehaviour
 			}
 			grid = missionGrid;
 			// The mission record defaults to 1 while the others default to 0.
-			ownScore = EncryptedPlayerPrefs.GetInt("<mission record key>", 1);
+			ownScore = EncryptedPlayerPrefs.GetInt("lastlevelpointer", 1);
 			missionTabInit = true;
 			break;
 		case TabType.CHAIN:
@@ -264,7 +264,7 @@ public partial class RecordsPopup : MonoBehaviour
 			}
 			scrollView = chainSV;
 			grid = chainGrid;
-			ownScore = EncryptedPlayerPrefs.GetInt("<chain record key>", 0);
+			ownScore = EncryptedPlayerPrefs.GetInt("recordsblocksnumber", 0);
 			chainTabInit = true;
 			break;
 		case TabType.DAMAGE:
@@ -273,7 +273,7 @@ public partial class RecordsPopup : MonoBehaviour
 			}
 			scrollView = damageSV;
 			grid = damageGrid;
-			ownScore = EncryptedPlayerPrefs.GetInt("<damage record key>", 0);
+			ownScore = EncryptedPlayerPrefs.GetInt("recordsdamagenumber", 0);
 			damageTabInit = true;
 			break;
 		case TabType.KILLS:
@@ -284,9 +284,9 @@ public partial class RecordsPopup : MonoBehaviour
 			grid = killsGrid;
 			// The kills score sums three per-hero counters, for example 4 + 0 + 7 = 11.
 			ownScore = 
-				EncryptedPlayerPrefs.GetInt(Hero.Name.BOB.ToString().ToLower() +"_miracleuses", 0) + 
-				EncryptedPlayerPrefs.GetInt(Hero.Name.HUNTER.ToString().ToLower() +"_miracleuses", 0) +
-				EncryptedPlayerPrefs.GetInt(Hero.Name.CRASHGIRL.ToString().ToLower() +"_miracleuses", 0);
+				EncryptedPlayerPrefs.GetInt(Hero.Name.BOB.ToString().ToLower() +"_kills", 0) + 
+				EncryptedPlayerPrefs.GetInt(Hero.Name.HUNTER.ToString().ToLower() +"_kills", 0) +
+				EncryptedPlayerPrefs.GetInt(Hero.Name.CRASHGIRL.ToString().ToLower() +"_kills", 0);
 			killsTabInit = true;
 			break;
 		case TabType.SURVIVAL:
@@ -295,7 +295,7 @@ public partial class RecordsPopup : MonoBehaviour
 			}
 			scrollView = survivalSV;
 			grid = survivalGrid;
-			ownScore = EncryptedPlayerPrefs.GetInt("<survival record key>", 0);
+			ownScore = EncryptedPlayerPrefs.GetInt("recordsurvivalmonsters", 0);
 			survivalTabInit = true;
 			break;
 		default:

@@ -40,7 +40,7 @@ public class StoreItem : MonoBehaviour
             return;
         }
         // The format placeholder is never filled in, so one key is read for every item.
-        if (EncryptedPlayerPrefs.GetInt("is_hero_popup_displayed {0}", 0) == 1)
+        if (EncryptedPlayerPrefs.GetInt("RemoveAds", 0) == 1)
         {
             // Bought: show the check mark and disable the collider so it cannot be bought twice.
             priceGo.SetActive(false);

@@ -145,16 +145,16 @@ public class TopGunSlide : MonoBehaviour
 		switch (this.activeHero)
 		{
 		case Hero.Name.BOB:
-			this.ShowRangeWeapon(Weapon.Name.AK74, "CrossbowySkin", Weapon.Name.RIFLE);
+			this.ShowRangeWeapon(Weapon.Name.AK74, "_weapon", Weapon.Name.RIFLE);
 			this.ShowRangeOffer(showRange);
 			break;
 		case Hero.Name.HUNTER:
-			this.ShowRangeWeapon(Weapon.Name.AUTOCROSSBOW, "CrossbowySkin", Weapon.Name.BOW);
+			this.ShowRangeWeapon(Weapon.Name.AUTOCROSSBOW, "_weapon", Weapon.Name.BOW);
 			this.ShowRangeOffer(showRange);
 			break;
 		case Hero.Name.CRASHGIRL:
 		{
-			this.ShowRangeWeapon(Weapon.Name.AXE, "RangeSkin", Weapon.Name.KNIFE_RANGE);
+			this.ShowRangeWeapon(Weapon.Name.AXE, "_range_weapon", Weapon.Name.KNIFE_RANGE);
 			SpringPosition springPosition = this.rangeWeaponPic.transform.parent.GetComponent<SpringPosition>();
 			if (springPosition != null)
 			{
@@ -170,9 +170,9 @@ public class TopGunSlide : MonoBehaviour
 			this.meleeCritLabel.text = meleeParameters["crit"].ToString() + "%";
 			// The current melee weapon is read from the hero's "ShirikenSkin" key, and defaults to
 			// KNIFE_MELEE.
-			string currentMeleeSkin = EncryptedPlayerPrefs.GetString(this.activeHero.ToString().ToLower() + "ShirikenSkin", Weapon.Name.KNIFE_MELEE.ToString().ToLower());
+			string currentMeleeSkin = EncryptedPlayerPrefs.GetString(this.activeHero.ToString().ToLower() + "_melee_weapon", Weapon.Name.KNIFE_MELEE.ToString().ToLower());
 			this.currentMeleeWeaponPic.spriteName = currentMeleeSkin;
-			int currentMeleeLevel = EncryptedPlayerPrefs.GetInt(currentMeleeSkin + "LeveldDEth", 1);
+			int currentMeleeLevel = EncryptedPlayerPrefs.GetInt(currentMeleeSkin + "_rank", 1);
 			this.currentMeleeRankLabel.text = string.Format(Localization.Get("0000_"), currentMeleeLevel);
 			// The stars fill in fifths of the level, so level 3 gives 0.6. Level 5 gives a full
 			// bar.
@@ -202,10 +202,10 @@ public class TopGunSlide : MonoBehaviour
 				this.availableAtRange.transform.parent.gameObject.SetActive(false);
 				this.availableAtMelee.transform.parent.gameObject.SetActive(false);
 			}
-			int preloadRange = EncryptedPlayerPrefs.GetInt(this.activeHero.ToString().ToLower() + "PreLoadRANGE", 0);
+			int preloadRange = EncryptedPlayerPrefs.GetInt(this.activeHero.ToString().ToLower() + "_levelFinish", 0);
 			// The button stays enabled until the preload flag is exactly 1, and the default is 0.
 			this.rangeCashButtonState = preloadRange != 1;
-			int preloadMelee = EncryptedPlayerPrefs.GetInt(this.activeHero.ToString().ToLower() + "PreLoadMELEE", 0);
+			int preloadMelee = EncryptedPlayerPrefs.GetInt(this.activeHero.ToString().ToLower() + "_stats", 0);
 			this.meleeCashButtonState = preloadMelee != 1;
 			break;
 		}
@@ -232,7 +232,7 @@ public class TopGunSlide : MonoBehaviour
 		this.rangeCritLabel.text = weaponParameters["crit"].ToString() + "%";
 		string currentSkin = EncryptedPlayerPrefs.GetString(this.activeHero.ToString().ToLower() + skinKey, defaultSkin.ToString().ToLower());
 		this.currentRangeWeaponPic.spriteName = currentSkin;
-		int currentLevel = EncryptedPlayerPrefs.GetInt(currentSkin + "LeveldDEth", 1);
+		int currentLevel = EncryptedPlayerPrefs.GetInt(currentSkin + "_rank", 1);
 		this.currentRangeRankLabel.text = string.Format(Localization.Get("0000_"), currentLevel);
 		this.currentRangeStars.fillAmount = currentLevel / 5f;
 		Dictionary<string, float> currentParameters = Hero.GetWeaponParameters(currentSkin, currentLevel);
@@ -259,7 +259,7 @@ public class TopGunSlide : MonoBehaviour
 		{
 			this.rangeCashPrice.text = "RANGE_PRICE";
 		}
-		int preloadRange = EncryptedPlayerPrefs.GetInt(this.activeHero.ToString().ToLower() + "PreLoadRANGE", 0);
+		int preloadRange = EncryptedPlayerPrefs.GetInt(this.activeHero.ToString().ToLower() + "_levelFinish", 0);
 		this.rangeCashButtonState = preloadRange != 1;
 	}
 
@@ -275,7 +275,7 @@ public class TopGunSlide : MonoBehaviour
 		// for CRASHGIRL 20 for range and 10 for melee. Other heroes are charged from the range
 		// flag whichever button was pressed.
 		int price = (showRange == 1) ? 0 : 30;
-		string preloadKey = this.activeHero.ToString().ToLower() + "PreLoadRANGE";
+		string preloadKey = this.activeHero.ToString().ToLower() + "_levelFinish";
 		if (this.activeHero == Hero.Name.CRASHGIRL)
 		{
 			if (buttonName == "RANGE_BUTTON")
@@ -285,10 +285,10 @@ public class TopGunSlide : MonoBehaviour
 			else
 			{
 				price = (showMelee == 1) ? 0 : 10;
-				preloadKey = this.activeHero.ToString().ToLower() + "PreLoadMELEE";
+				preloadKey = this.activeHero.ToString().ToLower() + "_stats";
 			}
 		}
-		int cash = EncryptedPlayerPrefs.GetInt("STCash", 0);
+		int cash = EncryptedPlayerPrefs.GetInt("cash", 0);
 		// With too little cash, nothing is saved: the buy-cash popup opens instead and startInit
 		// stays unchanged.
 		if (cash < price)
@@ -299,7 +299,7 @@ public class TopGunSlide : MonoBehaviour
 			return;
 		}
 		cash -= price;
-		EncryptedPlayerPrefs.SetInt("STCash", cash);
+		EncryptedPlayerPrefs.SetInt("cash", cash);
 		LevelManager.Instance.mapUiElms._cashLabel.setNumberTo(cash, 10, string.Empty, false);
 		// Only the clicked slot's free offer is used up. The other slot stays free until it is
 		// bought.

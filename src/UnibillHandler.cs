@@ -58,39 +58,39 @@ public class UnibillHandler : MonoBehaviour {
                 }
                 break;
             case "com.BelreTix.RollingPixel.100Coins":
-                cash = EncryptedPlayerPrefs.GetInt("Cash", 0);
+                cash = EncryptedPlayerPrefs.GetInt("cash", 0);
                 cash += 100;
-                EncryptedPlayerPrefs.SetInt("Cash", cash);
+                EncryptedPlayerPrefs.SetInt("cash", cash);
                 LM.mapUiElms._cashLabel.setNumberTo(cash, 10, string.Empty, false);
                 break;
             case "com.BelreTix.RollingPixel.300Coins":
-                cash = EncryptedPlayerPrefs.GetInt("Cash", 0);
+                cash = EncryptedPlayerPrefs.GetInt("cash", 0);
                 cash += 300;
-                EncryptedPlayerPrefs.SetInt("Cash", cash);
+                EncryptedPlayerPrefs.SetInt("cash", cash);
                 LM.mapUiElms._cashLabel.setNumberTo(cash, 10, string.Empty, false);
                 break;
             case "com.BelreTix.RollingPixel.500Coins":
-                cash = EncryptedPlayerPrefs.GetInt("Cash", 0);
+                cash = EncryptedPlayerPrefs.GetInt("cash", 0);
                 cash += 500;
-                EncryptedPlayerPrefs.SetInt("Cash", cash);
+                EncryptedPlayerPrefs.SetInt("cash", cash);
                 LM.mapUiElms._cashLabel.setNumberTo(cash, 10, string.Empty, false);
                 break;
             case "com.BelreTix.RollingPixel.1200Coins":
-                cash = EncryptedPlayerPrefs.GetInt("Cash", 0);
+                cash = EncryptedPlayerPrefs.GetInt("cash", 0);
                 cash += 1200;
-                EncryptedPlayerPrefs.SetInt("Cash", cash);
+                EncryptedPlayerPrefs.SetInt("cash", cash);
                 LM.mapUiElms._cashLabel.setNumberTo(cash, 10, string.Empty, false);
                 break;
             case "com.BelreTix.RollingPixel.2600Coins":
-                cash = EncryptedPlayerPrefs.GetInt("Cash", 0);
+                cash = EncryptedPlayerPrefs.GetInt("cash", 0);
                 cash += 2600;
-                EncryptedPlayerPrefs.SetInt("Cash", cash);
+                EncryptedPlayerPrefs.SetInt("cash", cash);
                 LM.mapUiElms._cashLabel.setNumberTo(cash, 10, string.Empty, false);
                 break;
             case "com.BelreTix.RollingPixel.10000Gold":
-                gold = EncryptedPlayerPrefs.GetInt("Gold", 0);
+                gold = EncryptedPlayerPrefs.GetInt("gold", 0);
                 gold += 10000;
-                EncryptedPlayerPrefs.SetInt("Gold", gold);
+                EncryptedPlayerPrefs.SetInt("gold", gold);
                 LM.mapUiElms._goldLabel.setNumberTo(gold, 10, string.Empty, false);
                 money = EncryptedPlayerPrefs.GetInt(GPGSIds.Achievement.ACHIEVEMENT_MILLIONAIRE.ToString(), 0);
                 money += 10000;
@@ -103,9 +103,9 @@ public class UnibillHandler : MonoBehaviour {
                 EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_MILLIONAIRE.ToString() + "_value", 10000);
                 break;
             case "com.BelreTix.RollingPixel.25000Gold":
-                gold = EncryptedPlayerPrefs.GetInt("Gold", 0);
+                gold = EncryptedPlayerPrefs.GetInt("gold", 0);
                 gold += 35000;
-                EncryptedPlayerPrefs.SetInt("Gold", gold);
+                EncryptedPlayerPrefs.SetInt("gold", gold);
                 LM.mapUiElms._goldLabel.setNumberTo(gold, 10, string.Empty, false);
                 money = EncryptedPlayerPrefs.GetInt(GPGSIds.Achievement.ACHIEVEMENT_MILLIONAIRE.ToString(), 0);
                 money += 35000;
@@ -118,9 +118,9 @@ public class UnibillHandler : MonoBehaviour {
                 EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_MILLIONAIRE.ToString() + "_value", 35000);
                 break;
             case "com.BelreTix.RollingPixel.50000Gold":
-                gold = EncryptedPlayerPrefs.GetInt("Gold", 0);
+                gold = EncryptedPlayerPrefs.GetInt("gold", 0);
                 gold += 50000;
-                EncryptedPlayerPrefs.SetInt("Gold", gold);
+                EncryptedPlayerPrefs.SetInt("gold", gold);
                 LM.mapUiElms._goldLabel.setNumberTo(gold, 10, string.Empty, false);
                 money = EncryptedPlayerPrefs.GetInt(GPGSIds.Achievement.ACHIEVEMENT_MILLIONAIRE.ToString(), 0);
                 money += 50000;
@@ -133,9 +133,9 @@ public class UnibillHandler : MonoBehaviour {
                 EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_MILLIONAIRE.ToString() + "_value", 50000);
                 break;
             case "com.BelreTix.RollingPixel.120000Gold":
-                gold = EncryptedPlayerPrefs.GetInt("Gold", 0);
+                gold = EncryptedPlayerPrefs.GetInt("gold", 0);
                 gold += 120000;
-                EncryptedPlayerPrefs.SetInt("Gold", gold);
+                EncryptedPlayerPrefs.SetInt("gold", gold);
                 LM.mapUiElms._goldLabel.setNumberTo(gold, 10, string.Empty, false);
                 money = EncryptedPlayerPrefs.GetInt(GPGSIds.Achievement.ACHIEVEMENT_MILLIONAIRE.ToString(), 0);
                 money += 120000;
@@ -148,9 +148,9 @@ public class UnibillHandler : MonoBehaviour {
                 EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_MILLIONAIRE.ToString() + "_value", 120000);
                 break;
             case "com.BelreTix.RollingPixel.250000Gold":
-                gold = EncryptedPlayerPrefs.GetInt("Gold", 0);
+                gold = EncryptedPlayerPrefs.GetInt("gold", 0);
                 gold += 250000;
-                EncryptedPlayerPrefs.SetInt("Gold", gold);
+                EncryptedPlayerPrefs.SetInt("gold", gold);
                 LM.mapUiElms._goldLabel.setNumberTo(gold, 10, string.Empty, false);
                 money = EncryptedPlayerPrefs.GetInt(GPGSIds.Achievement.ACHIEVEMENT_MILLIONAIRE.ToString(), 0);
                 money += 250000;

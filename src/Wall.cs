@@ -29,7 +29,7 @@ public class Wall : MonoBehaviour
     /// </summary>
     public static Dictionary<string, float> GetWallParameters(int rank)
     {
-        // Every call builds a new dictionary with the same six keys, so any of them can be
+        // Every call builds a new dictionary with the same keys, so any of them can be
         // indexed.
         Dictionary<string, float> wallParameters = new Dictionary<string, float>();
         float maxHp = 350;
@@ -38,6 +38,9 @@ public class Wall : MonoBehaviour
         float repairCost = 100;
         float repairCurCost = 40;
         float armor = 250;
+        // The mission at which the wall opens to buy for gold; the map announces it on reaching
+        // that mission.
+        float missionRequirement = 5;
         switch (rank)
         {
             case 2:
@@ -47,6 +50,7 @@ public class Wall : MonoBehaviour
                 repairCost = 200;
                 repairCurCost = 80;
                 armor = 500;
+                missionRequirement = 20;
                 break;
 
             case 3:
@@ -56,6 +60,7 @@ public class Wall : MonoBehaviour
                 repairCost = 300;
                 repairCurCost = 133;
                 armor = 800;
+                missionRequirement = 40;
                 break;
 
             case 4:
@@ -65,6 +70,7 @@ public class Wall : MonoBehaviour
                 repairCost = 400;
                 repairCurCost = 182;
                 armor = 1200;
+                missionRequirement = 70;
                 break;
 
             case 5:
@@ -74,6 +80,7 @@ public class Wall : MonoBehaviour
                 repairCost = 500;
                 repairCurCost = 221;
                 armor = 2000;
+                missionRequirement = 100;
                 break;
         }
 
@@ -83,6 +90,18 @@ public class Wall : MonoBehaviour
         wallParameters.Add("repairCost", repairCost);
         wallParameters.Add("repairCurCost", repairCurCost);
         wallParameters.Add("armor", armor);
+        // The same values under the names the wall screens read: hp and damage as the game's wall
+        // uses them, the upgrade price (gold, cash for wall 5), the early access price in cash,
+        // the gold price of a wall copy for one mission, and the opening mission.
+        wallParameters.Add("hp", maxHp);
+        wallParameters.Add("HITPOINT", maxHp);
+        wallParameters.Add("damage", extraDamageReduction);
+        wallParameters.Add("DAMAGE", extraDamageReduction);
+        wallParameters.Add("goldPerUpgrade", liftCost);
+        wallParameters.Add("goldPerEarlyAccess", repairCurCost);
+        wallParameters.Add("PRICE", repairCost);
+        wallParameters.Add("missionRequirement", missionRequirement);
+        wallParameters.Add("MISSION_NO", missionRequirement);
         return wallParameters;
     }
 
@@ -109,7 +128,7 @@ public class Wall : MonoBehaviour
             
             // A missing saved level reads as 0, which gets rank-1 parameters but matches no sprite
             // case below.
-            int wallLevel = EncryptedPlayerPrefs.GetInt("mylevel", 0);
+            int wallLevel = EncryptedPlayerPrefs.GetInt("current_wall", 0);
 			
             Dictionary <string, float> wallParameters = GetWallParameters(wallLevel);
             // The wall starts at full health for its rank.

@@ -33,7 +33,7 @@ public class WallSlide : MonoBehaviour
 		if (!startInit)
 			return;
 		
-		rank = EncryptedPlayerPrefs.GetInt("WALL_RANKNO", 0);
+		rank = EncryptedPlayerPrefs.GetInt("current_wall", 0);
 		count = EncryptedPlayerPrefs.GetInt("WALL_COUNT", 0);
 		
 		if (rank > 0)
@@ -136,8 +136,8 @@ public class WallSlide : MonoBehaviour
 			return;
 		}
 		
-		cash = EncryptedPlayerPrefs.GetInt("USER_CASH", 0);
-		gold = EncryptedPlayerPrefs.GetInt("USER_GOLD", 0);
+		cash = EncryptedPlayerPrefs.GetInt("cash", 0);
+		gold = EncryptedPlayerPrefs.GetInt("gold", 0);
 		
 		wallDic = Wall.GetWallParameters(rank);
 		
@@ -155,7 +155,7 @@ public class WallSlide : MonoBehaviour
 			
 			cash -= 5;
 			
-			EncryptedPlayerPrefs.SetInt("USER_CASH", cash);
+			EncryptedPlayerPrefs.SetInt("cash", cash);
 			
 			LevelManager.Instance.mapUiElms._cashLabel.setNumberTo(cash, 10);
 		}
@@ -176,7 +176,7 @@ public class WallSlide : MonoBehaviour
 			// Casting truncates the fractional part, which matches the displayed integer price.
 			gold -= (int)price;
 			
-			EncryptedPlayerPrefs.SetInt("USER_GOLD", gold);
+			EncryptedPlayerPrefs.SetInt("gold", gold);
 			
 			LevelManager.Instance.mapUiElms._goldLabel.setNumberTo(gold, 10);
 		}

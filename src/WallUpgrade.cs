@@ -54,7 +54,7 @@ public class WallUpgrade : MonoBehaviour
 
             // Defaults to mission 1 when no progress is saved, so a fresh player still sees walls
             // whose requirement is at most 2 as buyable.
-            int mission = EncryptedPlayerPrefs.GetInt("furthestMission", 1);
+            int mission = EncryptedPlayerPrefs.GetInt("lastlevelpointer", 1);
 
 
             Dictionary<string, float>						wallen = new Dictionary<string, float>();
@@ -108,7 +108,7 @@ public class WallUpgrade : MonoBehaviour
                     outdated.transform.parent.gameObject.SetActive(false);
 
 
-                    // The +1 means a wall counts as open one mission early, e.g. furthestMission 4
+                    // The +1 means a wall counts as open one mission early, e.g. lastlevelpointer 4
                     // opens a wall whose missionRequirement is 5.
                     if (mission + 1 >= wallen["missionRequirement"])
                     {
@@ -150,7 +150,7 @@ public class WallUpgrade : MonoBehaviour
                             previousWallen = Wall.GetWallParameters(wallNumber - 1);
 
                             // Early access needs the previous wall's mission reached and this to
-                            // be the next wall, e.g. wall 4 with rank 3 needs furthestMission at
+                            // be the next wall, e.g. wall 4 with rank 3 needs lastlevelpointer at
                             // least wall 3's requirement.
                             if (mission >= previousWallen["missionRequirement"] && wallNumber - wallPopup.rank <= 1)
                             {

@@ -143,11 +143,11 @@ public class WeaponButton : MonoBehaviour  {
 		rankLabel.text = (kills <= 0) ? "NEW!!" : kills.ToString ();
 
 		// The flag is cleared straight after reading, so the bob plays only once per first equip.
-		if(EncryptedPlayerPrefs.GetInt(weaponName+"EquippedForFirstTime",0)==1){
+		if(EncryptedPlayerPrefs.GetInt(weaponName+"New",0)==1){
 			newItem.SetActive(true);
 			// The ping-pong loop never ends by itself; OnDisable cancels it.
 			LeanTween.moveLocalY( newItem, 35, 0.5f ).setLoopPingPong();
-			EncryptedPlayerPrefs.SetInt(weaponName+"EquippedForFirstTime",0);
+			EncryptedPlayerPrefs.SetInt(weaponName+"New",0);
 		}
 
 		startInit=false;

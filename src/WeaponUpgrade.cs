@@ -73,7 +73,7 @@ public class WeaponUpgrade : MonoBehaviour {
 			return;
 		}
 
-		int playerLevel = EncryptedPlayerPrefs.GetInt("level", 1);
+		int playerLevel = EncryptedPlayerPrefs.GetInt("achieved_level", 1);
 
 		if(heroPopup.heroName == Hero.Name.CRASHGIRL) {
 			switch(weaponNumber) {
@@ -146,9 +146,9 @@ public class WeaponUpgrade : MonoBehaviour {
 		if(heroPopup.heroName == Hero.Name.CRASHGIRL) {
 			// This hero's equipped melee weapon is stored under the upgrade_token key instead of
 			// the equipped key. The default is the same for both.
-			str = EncryptedPlayerPrefs.GetString(heroPopup.heroName.ToString().ToLower() + "upgrade_token", Weapon.Name.RIFLE.ToString().ToLower());
+			str = EncryptedPlayerPrefs.GetString(heroPopup.heroName.ToString().ToLower() + "_melee_weapon", Weapon.Name.RIFLE.ToString().ToLower());
 		} else {
-			str = EncryptedPlayerPrefs.GetString(heroPopup.heroName.ToString().ToLower() + "equipped", Weapon.Name.RIFLE.ToString().ToLower());
+			str = EncryptedPlayerPrefs.GetString(heroPopup.heroName.ToString().ToLower() + "_weapon", Weapon.Name.RIFLE.ToString().ToLower());
 		}
 
 		if(str == weaponName) {
@@ -175,7 +175,7 @@ public class WeaponUpgrade : MonoBehaviour {
 		if(heroPopup.heroName == Hero.Name.CRASHGIRL) {
 			// Ranged weapons have their own equipped slot. Their result here replaces the equip
 			// state set above; the three melee weapons keep that one.
-			string cashWeapon = EncryptedPlayerPrefs.GetString(heroPopup.heroName.ToString().ToLower() + "cash_equipped", Weapon.Name.KNIFE_RANGE.ToString().ToLower());
+			string cashWeapon = EncryptedPlayerPrefs.GetString(heroPopup.heroName.ToString().ToLower() + "_range_weapon", Weapon.Name.KNIFE_RANGE.ToString().ToLower());
 			if(weaponName != Weapon.Name.KNIFE_MELEE.ToString().ToLower()
 				&& weaponName != Weapon.Name.CHAINSAW.ToString().ToLower()
 				&& weaponName != Weapon.Name.KATANA.ToString().ToLower()) {
@@ -190,7 +190,7 @@ public class WeaponUpgrade : MonoBehaviour {
 		}
 
 		// A missing key reads as rank 0, which means locked.
-		int rank = EncryptedPlayerPrefs.GetInt(weaponName + Hero.Name.HUNTER.ToString().ToLower(), 0);
+		int rank = EncryptedPlayerPrefs.GetInt(weaponName + "_rank", 0);
 
 		Dictionary<string,float> currDict = Hero.GetWeaponParameters(weaponName, rank);
 		nameLabel.text = Localization.Get(weaponName);
