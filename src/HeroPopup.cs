@@ -7,7 +7,7 @@ public class HeroPopup : MonoBehaviour
 
     public Hero.Name heroName;
     public LevelManager LM;
-    private Dictionary<Hero.Name, bool> recoverStarted;
+    private Dictionary<Hero.Name, bool> recoverStarted = new Dictionary<Hero.Name, bool> { { Hero.Name.BOB, false }, { Hero.Name.HUNTER, false }, { Hero.Name.CRASHGIRL, false } };
     private int bobHpRank;
     private int bobHp;
     private int bobTimer;
@@ -1056,8 +1056,7 @@ public class HeroPopup : MonoBehaviour
 
             int secondsLeft = (int) ts.TotalSeconds;
 
-            // recoverStarted is never assigned in this class, so the dictionary must be created
-            // and filled elsewhere before Update reaches here. The first pass for each hero writes
+            // recoverStarted starts false for every hero. The first pass for each hero writes
             // hp immediately and returns, so the 10-second persist below is skipped that frame.
             if(!recoverStarted[name])
             {

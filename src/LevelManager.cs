@@ -212,8 +212,7 @@ public partial class LevelManager : MonoBehaviour {
         if(mapLevelData != null){
             mapLevelData.audio.PlayOneShot(clip);
         }
-        // audioClips is never assigned in this class, so it must be created elsewhere before the
-        // first clip is played or checked, or this lookup throws.
+        // Records the clip on its first play.
         if(!audioClips.ContainsKey(clip)){
             audioClips.Add(clip, 0);
         }

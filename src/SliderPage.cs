@@ -66,6 +66,10 @@ public class SliderPage : MonoBehaviour {
         if (ownBus != null) {
             _bus = ownBus;
         }
+        // The strike slides try the zone's video first; its result pays out here as well.
+        if (pageType == SliderPopup.SliderPageType.BUS) {
+            ADCAdManager.onVideoFinished = OnUnityAdsResult;
+        }
     }
 
     void Update() {
