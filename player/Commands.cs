@@ -79,8 +79,10 @@ public class Commands
 
         Type type = FindType(typeName);
         if (type == null) { output.WriteLine("no such type: " + typeName); return; }
-        Component target = UnityEngine.Object.FindObjectsOfType(type).Cast<Component>().Where(c => c.gameObject.activeInHierarchy).Skip(index - 1).FirstOrDefault();
-        if (target == null) { output.WriteLine("no active " + typeName + (index > 1 ? " #" + index : "")); return; }
+        // A button may call a script on a hidden popup, so a hidden one serves when none is active.
+        Component target = UnityEngine.Object.FindObjectsOfType(type).Cast<Component>().Skip(index - 1).FirstOrDefault()
+            ?? PlayerLoop.InTree<Component>(null, true).Where(c => type.IsInstanceOfType(c)).Skip(index - 1).FirstOrDefault();
+        if (target == null) { output.WriteLine("no " + typeName + (index > 1 ? " #" + index : "")); return; }
         MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
             .FirstOrDefault(m => m.Name == words[2] && m.GetParameters().Length == args.Count);
         if (method == null) { output.WriteLine("no public method " + typeName + "." + words[2] + " with " + args.Count + " arguments"); return; }
@@ -155,7 +157,7 @@ public class Commands
 
     static void Write(StringBuilder b, Transform t, int depth) {
         GameObject go = t.gameObject;
-        if (!go.activeSelf || go.name.StartsWith("~")) return;
+        if (!go.activeSelf || go.name.StartsWith("~") || t.localScale.x == 0f || t.localScale.y == 0f) return;
         b.Append(' ', depth * 2).Append(go.name);
         foreach (Component c in go.GetComponents<Component>()) {
             if (c is UILabel) b.Append(" [label \"").Append(((UILabel)c).text).Append("\"]");

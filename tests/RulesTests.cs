@@ -27,6 +27,20 @@ public class RulesTests
     }
 
     [Fact]
+    public void TheStayConnectedChoiceOutlivesARestart() {
+        using (Play play = new Play(null)) {
+            Scenes.Start(null);
+            play.Do("wait 3");
+            Assert.Equal(0, EncryptedPlayerPrefs.GetInt("connect_facebook", -1));
+            EncryptedPlayerPrefs.SetInt("connect_facebook", 1);
+            PlayerPrefs.Save();
+            Scenes.Start(null);
+            play.Do("wait 3");
+            Assert.Equal(1, EncryptedPlayerPrefs.GetInt("connect_facebook", -1));
+        }
+    }
+
+    [Fact]
     public void AnEncryptedValueEditedByHandReadsAsTheDefault() {
         using (Play play = new Play()) {
             EncryptedPlayerPrefs.keys = new string[] { "a", "b", "c", "d", "e" };

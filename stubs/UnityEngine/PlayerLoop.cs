@@ -60,10 +60,17 @@ namespace UnityEngine
 
         /// <summary>Forgets every object, scene and prefab: a fresh player, for the start of a run or a test.</summary>
         public static void Reset() {
+            foreach (GameObject r in roots) Forget(r.transform);
             roots.Clear(); pendingStart.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
             scenes.Clear(); sceneOrder.Clear(); prefabMakers.Clear(); prefabs.Clear();
             Exceptions.Clear(); loading = null; pendingScene = null; activeScene = ""; QuitRequested = false;
             Time.Reset(); Input.Reset(); PlayerPrefs.Reload();
+        }
+
+        static void Forget(Transform t) {
+            foreach (Transform child in t.children) Forget(child);
+            foreach (Component c in t.gameObject.components) c.destroyed = true;
+            t.gameObject.destroyed = true;
         }
 
         public static void LoadScene(string name) {
@@ -101,7 +108,8 @@ namespace UnityEngine
         internal static void RemoveRoot(GameObject go) { roots.Remove(go); }
         public static IEnumerable<GameObject> Roots() { return roots.Where(r => !r.destroyed).ToArray(); }
 
-        internal static IEnumerable<T> InTree<T>(Transform top, bool includeInactive) {
+        /// <summary>Components of type T in a tree (every scene root when top is null), depth first.</summary>
+        public static IEnumerable<T> InTree<T>(Transform top, bool includeInactive) {
             List<T> found = new List<T>();
             if (top == null) { foreach (GameObject r in Roots()) Collect(r.transform, includeInactive, found); }
             else Collect(top, includeInactive, found);
