@@ -566,8 +566,9 @@ public class MainGameSystem : MonoBehaviour {
     }
 
     /// <summary>
-    /// The hero team: every hero that still has health, in the order BOB, HUNTER, CRASHGIRL. The
-    /// first one fights; the others wait off the field. The queue shows the whole team.
+    /// The hero team: every hero that still has health, in the line-up order chosen on the
+    /// mission's heroes page. The first one fights; the others wait off the field. The queue shows
+    /// the whole team.
     /// </summary>
     void SetupHeroes() {
         List<Hero> all = new List<Hero>();
@@ -575,7 +576,7 @@ public class MainGameSystem : MonoBehaviour {
             all.AddRange(heroes);
         } else {
             all.AddRange(FindObjectsOfType<Hero>());
-            all.Sort((a, b) => ((int)a._name).CompareTo((int)b._name));
+            all.Sort((a, b) => SliderPage.GetHeroOrder(a._name).CompareTo(SliderPage.GetHeroOrder(b._name)));
         }
 
         team.Clear();

@@ -36,7 +36,7 @@ public class JourneyTests
     }
 
     [Fact]
-    public void DraggingAHeroToTheEndOfTheLineUpMakesItLastAndIsSaved() {
+    public void DraggingAHeroToTheEndOfTheLineUpSavesTheOrderThatTheMissionFightsIn() {
         using (Play play = new Play(null)) {
             Scenes.Start(null);
             play.Do("wait 5");
@@ -51,6 +51,9 @@ public class JourneyTests
             Assert.Equal(3, bob.order);
             Assert.Equal(new[] { 1, 2 }, new[] { "HUNTER", "CRASHGIRL" }.Select(h => Commands.Find(grid + h).GetComponent<HeroSlide>().order).OrderBy(o => o));
             Assert.Equal(3, SliderPage.GetHeroOrder(Hero.Name.BOB));
+            for (int i = 0; i < 4; i++) play.Do("call SliderPopup OnSliderButtonClick from \"UI Root/Popups/SliderPopup/Next\"", "wait 0.5");
+            play.Do("wait 6");
+            Assert.NotEqual(Hero.Name.BOB, Object.FindObjectOfType<MainGameSystem>()._hero._name);
             play.NoExceptions();
         }
     }
