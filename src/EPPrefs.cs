@@ -18,7 +18,7 @@ public class EPPrefs {
     // Suffix of the badge flag of a newly opened item, as the hero buttons read it.
     public const string IS_NEW = "New";
     // Suffix of the highest rank of an item announced as opened.
-    public const string OPENED_RANK = "_opened_rank";
+    public const string OPENED_RANK = "_activated";
     // Sprite name suffix of a power strike's full picture.
     public const string FULL = "_full";
 

@@ -85,7 +85,7 @@ public class HeroButton : MonoBehaviour
 		int playerRank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_rank", 0);
 		int playerExp = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_exp", 0);
 		int playerHP = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_hp", 0);
-		int hpRank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_hp_rank", 0);
+		int hpRank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_hp_rank", 1);
 		float experience = Hero.GetExperienceByRank(playerRank);
 		float nextRankExperience;
 

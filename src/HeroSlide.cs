@@ -111,7 +111,7 @@ public class HeroSlide : MonoBehaviour
         rank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "_rank" + LevelManager.STORY_SEPARATOR + "", 0);
         exp = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "_exp" + LevelManager.STORY_SEPARATOR + "", 0);
         hp = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "_hp" + LevelManager.STORY_SEPARATOR + "", 0);
-        hpRank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "_hp_rank" + LevelManager.STORY_SEPARATOR + "", 0);
+        hpRank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "_hp_rank" + LevelManager.STORY_SEPARATOR + "", 1);
 
         float thisRankExp = Hero.GetExperienceByRank(rank);
         // Rank 50 is the cap; there next equals current, so the bar is pinned full below instead

@@ -1883,8 +1883,12 @@ public class MainGameSystem : MonoBehaviour {
     /// </summary>
     void SaveHeroHealth() {
         for (int i = 0; i < team.Count; i++) {
-            if (team[i].isInit) {
-                EncryptedPlayerPrefs.SetInt(HeroKey(team[i], "_hp"), Mathf.Max(0, Mathf.CeilToInt(team[i]._hp)));
+            Hero hero = team[i];
+            if (hero.isInit) {
+                EncryptedPlayerPrefs.SetInt(HeroKey(hero, "_hp"), Mathf.Max(0, Mathf.CeilToInt(hero._hp)));
+                // A hurt hero heals back over the map's restore time, in proportion to the health lost.
+                float lost = hero._maxhp > 0f ? 1f - Mathf.Clamp01(hero._hp / hero._maxhp) : 0f;
+                EncryptedPlayerPrefs.SetString(HeroKey(hero, "_restore_time"), System.DateTime.Now.AddMinutes(lost * LM.hpRestoreMins).ToString());
             }
         }
     }

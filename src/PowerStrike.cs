@@ -157,13 +157,13 @@ public class PowerStrike : MonoBehaviour
                 mgs._bus._currenAttack = "Medkit";
                 break;
             case FIRE_STRIKE:
-                mgs._bus._currenAttack = "Icethrower";
+                mgs._bus._currenAttack = "Flamethrower";
                 break;
             case ICE_STRIKE:
-                mgs._bus._currenAttack = "Launcher";
+                mgs._bus._currenAttack = "Icethrower";
                 break;
             case LAUNCHER_STRIKE:
-                mgs._bus._currenAttack = "Flamethrower";
+                mgs._bus._currenAttack = "Launcher";
                 break;
         }
 

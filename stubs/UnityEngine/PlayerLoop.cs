@@ -1,4 +1,4 @@
-// The Unity player's own loop: scenes, object lifetimes, script messages, Invoke, coroutines and frames.
+// Stand-in for the Unity player's own loop: scenes, object lifetimes, script messages, Invoke, coroutines and frames.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -69,7 +69,10 @@ namespace UnityEngine
 
         static void Forget(Transform t) {
             foreach (Transform child in t.children) Forget(child);
-            foreach (Component c in t.gameObject.components) c.destroyed = true;
+            foreach (Component c in t.gameObject.components) {
+                if (c is MonoBehaviour) Disable((MonoBehaviour)c);
+                c.destroyed = true;
+            }
             t.gameObject.destroyed = true;
         }
 
@@ -111,7 +114,7 @@ namespace UnityEngine
         /// <summary>Components of type T in a tree (every scene root when top is null), depth first.</summary>
         public static IEnumerable<T> InTree<T>(Transform top, bool includeInactive) {
             List<T> found = new List<T>();
-            if (top == null) { foreach (GameObject r in Roots()) Collect(r.transform, includeInactive, found); }
+            if (ReferenceEquals(top, null)) { foreach (GameObject r in Roots()) Collect(r.transform, includeInactive, found); }
             else Collect(top, includeInactive, found);
             return found;
         }
@@ -155,7 +158,7 @@ namespace UnityEngine
         }
 
         internal static void ActiveChanged(GameObject go, bool nowActive) {
-            if (go.isAsset) return;
+            if (go.isAsset || go.destroyed) return;
             List<Component> all = InTree<Component>(go.transform, true).ToList();
             if (nowActive) {
                 foreach (Component c in all) if (c.gameObject.activeInHierarchy && (loading == null || !loading.Contains(c))) Awaken(c);

@@ -1,4 +1,4 @@
-// What a scene file holds for a script's serialized fields, and how Instantiate copies them.
+// Stand-in for the Unity editor's scene files: what a scene holds for a script's serialized fields, and how Instantiate copies them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
