@@ -474,9 +474,12 @@ public static class MapScene
             GameObject up = Button(row, "UpgradeButton", strike, "OnButtonUpgradeClick");
             strike.upgradeLabel = Label(up, "upgradeLabel");
             strike.upgradePrice = Label(up, "upgradePrice");
-            GameObject early = Button(row, "EarlyAccessButton", strike, "OnButtonEarlyAccessClick");
-            strike.earlyAccessLabel = Label(early, "earlyAccessLabel");
-            strike.earlyAccessPrice = Label(early, "earlyAccessPrice");
+            // The minigun is open from the start: its row has no early access.
+            if (strikes[i] != PowerStrike.Name.MINIGUN) {
+                GameObject early = Button(row, "EarlyAccessButton", strike, "OnButtonEarlyAccessClick");
+                strike.earlyAccessLabel = Label(early, "earlyAccessLabel");
+                strike.earlyAccessPrice = Label(early, "earlyAccessPrice");
+            }
             Button(row, "InfoButton", strike, "OnButtonInfoClick");
             strike.infoPopup = MakeInfoPopup(row, strikes[i], strike, "OnInfoPopupCloseClick");
             Fill(strike, true);
@@ -649,6 +652,10 @@ public static class MapScene
             GameObject claim = Button(row, "ClaimButton", popup, "OnClaimRewardClick");
             achievement.reward = Label(claim, "reward");
             Fill(achievement);
+            // The reward and claimed marks show only once the row's script finds them earned.
+            foreach (UISprite mark in new UISprite[] { achievement.rewardBg, achievement.rewardAvailable, achievement.checkIcon }) {
+                mark.gameObject.SetActive(false);
+            }
             popup.achievements[i] = achievement;
         }
     }

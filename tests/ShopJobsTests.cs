@@ -36,10 +36,10 @@ public class ShopJobsTests
         for (int i = 0; i < page; i++) Click(play, Slider + "Next");
     }
 
-    /// <summary>The way to the store without cash: the bus's minigun for cash, then the message's button.</summary>
+    /// <summary>The way to the store without cash: the bus's flamethrower early for cash, then the message's button.</summary>
     static void OpenStore(Play play) {
         Click(play, "UI Root/BusButton");
-        Click(play, "UI Root/Popups/BusPopup/MINIGUN/EarlyAccessButton");
+        Click(play, "UI Root/Popups/BusPopup/FLAMETHROWER/EarlyAccessButton");
         Assert.Equal(MessagePopup.MessageType.BUY_CASH, Commands.Find(Message).GetComponent<MessagePopup>().messageType);
         Click(play, Message + "/Go");
         Assert.True(Commands.Find(Store).activeInHierarchy);
