@@ -50,7 +50,7 @@ public class Wall : MonoBehaviour
                 repairCost = 200;
                 repairCurCost = 80;
                 armor = 500;
-                missionRequirement = 20;
+                missionRequirement = 18;
                 break;
 
             case 3:
@@ -60,7 +60,7 @@ public class Wall : MonoBehaviour
                 repairCost = 300;
                 repairCurCost = 133;
                 armor = 800;
-                missionRequirement = 40;
+                missionRequirement = 38;
                 break;
 
             case 4:
@@ -70,7 +70,7 @@ public class Wall : MonoBehaviour
                 repairCost = 400;
                 repairCurCost = 182;
                 armor = 1200;
-                missionRequirement = 70;
+                missionRequirement = 68;
                 break;
 
             case 5:
@@ -80,7 +80,7 @@ public class Wall : MonoBehaviour
                 repairCost = 500;
                 repairCurCost = 221;
                 armor = 2000;
-                missionRequirement = 100;
+                missionRequirement = 98;
                 break;
         }
 

@@ -210,7 +210,7 @@ public class MapJobsTests
             Assert.Equal(1, EncryptedPlayerPrefs.GetInt(OptionsMenu.Key.CURRENTWALLRANK, 0));
             Assert.True(Shown(Walls + "Wall1/inUseBox"));
             Assert.False(Shown(Walls + "Wall1/UpgradeButton"));
-            // Wall 2 waits for mission 20: no gold button, only early access.
+            // Wall 2 waits for mission 18: no gold button, only early access.
             Assert.False(Shown(Walls + "Wall2/UpgradeButton"));
             Assert.True(Shown(Walls + "Wall2/opensAtMissionBox"));
             play.NoExceptions();
@@ -220,7 +220,7 @@ public class MapJobsTests
     [Fact]
     public void OnlyTheWallAfterTheOneInUseCanBeBoughtAndEarlyAccessNeedsCash() {
         using (Play play = new Play(null)) {
-            // Walls 1 to 3 open by mission 40; the player has wall 1.
+            // Walls 1 to 3 open by mission 38; the player has wall 1.
             Map(play, Won(45, "gold", 100000, "cash", 50, OptionsMenu.Key.CURRENTWALLRANK, 1));
             Click(play, "WallButton");
             Assert.True(Shown(Walls + "Wall2/UpgradeButton"));
@@ -228,7 +228,7 @@ public class MapJobsTests
             Assert.True(Shown(Walls + "Wall3/UpgradeButton"));
             Assert.False(Find(Walls + "Wall3/UpgradeButton").GetComponent<Collider>().enabled);
 
-            // Wall 4 opens at mission 70; after wall 3 its early access costs 182 cash.
+            // Wall 4 opens at mission 68; after wall 3 its early access costs 182 cash.
             Click(play, Walls + "Wall2/UpgradeButton");
             Click(play, Walls + "Wall3/UpgradeButton");
             Assert.Equal(3, EncryptedPlayerPrefs.GetInt(OptionsMenu.Key.CURRENTWALLRANK, 0));
