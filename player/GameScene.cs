@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using Spine;
 
@@ -61,7 +60,6 @@ public static partial class Scenes
         // One world unit is one screen pixel: the view is as many units high as the screen has pixels.
         Camera("Main Camera").orthographicSize = Screen.height / 2f;
         GameObject root = new GameObject("UI Root");
-        GameSceneFile file = root.AddComponent<GameSceneFile>();
 
         GameSystem_3Match game = new GameObject("GameSystem").AddComponent<GameSystem_3Match>();
         UIElements ui = Child<UIElements>(root, "UIElements");
@@ -109,7 +107,7 @@ public static partial class Scenes
         ui.sparkCenter = (GameObject)Resources.Load(SparkPrefab);
 
         LevelDataObject(root);
-        Popups(root, file);
+        Popups(root);
         new GameObject("FacebookHandlerGame").AddComponent<FacebookHandlerGame>();
     }
 
@@ -283,11 +281,11 @@ public static partial class Scenes
     }
 
     /// <summary>The mission's popups, hidden until shown.</summary>
-    static void Popups(GameObject root, GameSceneFile file) {
+    static void Popups(GameObject root) {
         GameObject go = Child(root, "Popups");
         PopupsContainer popups = go.AddComponent<PopupsContainer>();
         // The map's popups are not in this scene.
-        file.LeaveEmpty(popups, "internetChecker", "busPopup", "wallPopup", "heroPopup", "sliderPopup",
+        PlayerLoop.LeaveEmpty(popups, "internetChecker", "busPopup", "wallPopup", "heroPopup", "sliderPopup",
             "dialogPopup", "storePopup", "fbConnectPopup", "recordsPopup", "achievementsPopup");
 
         GameObject message = Child(go, "MessagePopup");
@@ -505,34 +503,5 @@ public static partial class Scenes
 
     static string Title(string word) {
         return word.Substring(0, 1) + word.Substring(1).ToLower();
-    }
-}
-
-/// <summary>
-/// The first script of the game scene: before any other wakes, it empties the slots the scene
-/// leaves empty, as a scene file leaves them.
-/// </summary>
-public class GameSceneFile : MonoBehaviour
-{
-    readonly List<KeyValuePair<MonoBehaviour, FieldInfo>> empty = new List<KeyValuePair<MonoBehaviour, FieldInfo>>();
-
-    /// <summary>Keeps a script's fields empty: until the scene wakes, a stand-in object holds each
-    /// slot, so that the scene's wiring puts nothing in it.</summary>
-    internal void LeaveEmpty(MonoBehaviour script, params string[] names) {
-        foreach (string name in names) {
-            FieldInfo field = script.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (field == null) {
-                throw new ArgumentException(script.GetType().Name + " has no field " + name);
-            }
-            field.SetValue(script, RuntimeHelpers.GetUninitializedObject(field.FieldType));
-            empty.Add(new KeyValuePair<MonoBehaviour, FieldInfo>(script, field));
-        }
-    }
-
-    void Awake() {
-        foreach (KeyValuePair<MonoBehaviour, FieldInfo> slot in empty) {
-            slot.Value.SetValue(slot.Key, null);
-        }
-        empty.Clear();
     }
 }

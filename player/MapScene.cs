@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public static partial class Scenes
@@ -35,8 +34,6 @@ public static class MapScene
         PowerStrike.Name.ICETHROWER, PowerStrike.Name.LAUNCHER
     };
 
-    static MapSceneFile file;
-
     public static void Register() {
         PlayerLoop.RegisterScene(GameManager.sceneData[SceneItem.WORLD_MAP], Build);
         PlayerLoop.RegisterPrefab(PointerPrefab, MakePointer);
@@ -51,7 +48,6 @@ public static class MapScene
         camera.AddComponent<Camera>();
 
         GameObject root = new GameObject("UI Root");
-        file = root.AddComponent<MapSceneFile>();
 
         GameObject uiCamera = Scenes.Child(root, "MapCamera");
         uiCamera.AddComponent<Camera>();
@@ -71,7 +67,7 @@ public static class MapScene
         HeroButton[] heroButtons = BuildHeroButtons(root);
         GameObject popups = Scenes.Child(root, "Popups");
         PopupsContainer container = popups.AddComponent<PopupsContainer>();
-        LeaveEmpty(container, "gameEndPopup", "pausePopup");
+        PlayerLoop.LeaveEmpty(container, "gameEndPopup", "pausePopup");
 
         GPGSAuthenticate gpgs = BuildAchievementsButton(root);
         FacebookHandler facebook = Add<FacebookHandler>(root, "FacebookHandler");
@@ -157,7 +153,7 @@ public static class MapScene
                 col = 9 - col;
             }
             button.transform.localPosition = new Vector3(col * MissionStep, row * MissionStep, 0f);
-            LeaveEmpty(button, "pointer", "waveRecord");
+            PlayerLoop.LeaveEmpty(button, "pointer", "waveRecord");
         }
 
         MissionButton survival = MakeMissionButton(map, "Survival", 0, MainGameSystem.PlayMode.SURVIVAL, missions);
@@ -281,7 +277,7 @@ public static class MapScene
         SliderPage page = Add<SliderPage>(scroll, name);
         page.pageType = type;
         if (type != SliderPopup.SliderPageType.BUS) {
-            LeaveEmpty(page, "_bus");
+            PlayerLoop.LeaveEmpty(page, "_bus");
         }
         return page;
     }
@@ -402,7 +398,7 @@ public static class MapScene
     static void BuildHeroPopup(GameObject popups, HeroButton[] heroButtons, SliderPopup slider) {
         GameObject go = Scenes.Child(popups, "HeroPopup");
         HeroPopup popup = go.AddComponent<HeroPopup>();
-        LeaveEmpty(popup, "LM");
+        PlayerLoop.LeaveEmpty(popup, "LM");
         popup.heroName = Hero.Name.NONE;
         foreach (HeroButton heroButton in heroButtons) {
             Clickable(heroButton.gameObject, popup, "OnHeroPageClick");
@@ -462,7 +458,7 @@ public static class MapScene
         GameObject go = Popup(popups, "BusPopup");
         BusPopup popup = go.AddComponent<BusPopup>();
         MakePowerupButton(root, "BusButton", PowerupButton.PowerupType.BUS, popup, "OnBusPageClick");
-        LeaveEmpty(popup, "LM");
+        PlayerLoop.LeaveEmpty(popup, "LM");
         Button(go, "Close", popup, "OnBusPageCloseClick");
         popup._bus = MakeBusSprite(go);
         popup.pStrikes = new List<PowerStrikeUpgrade>();
@@ -492,7 +488,7 @@ public static class MapScene
         GameObject go = Popup(popups, "WallPopup");
         WallPopup popup = go.AddComponent<WallPopup>();
         MakePowerupButton(root, "WallButton", PowerupButton.PowerupType.WALL, popup, "OnWallPageClick");
-        LeaveEmpty(popup, "LM");
+        PlayerLoop.LeaveEmpty(popup, "LM");
         Button(go, "Close", popup, "OnButtonCloseClick");
         popup.scrollView = Scenes.Child<UIScrollView>(go, "ScrollView");
         popup.walls = new List<WallUpgrade>();
@@ -760,19 +756,6 @@ public static class MapScene
         throw new ArgumentException(script.GetType().Name + " has no field " + name);
     }
 
-    /// <summary>
-    /// Fields the scene leaves empty, as a scene file does, for scripts that find or create the
-    /// object themselves (the level manager, popups of the game scene).
-    /// </summary>
-    static void LeaveEmpty(MonoBehaviour script, params string[] names) {
-        foreach (string name in names) {
-            FieldInfo field = Field(script, name);
-            // Held by a stand-in object until the scene is awake, so that nothing is put in the slot.
-            field.SetValue(script, RuntimeHelpers.GetUninitializedObject(field.FieldType));
-            file.empty.Add(new KeyValuePair<MonoBehaviour, FieldInfo>(script, field));
-        }
-    }
-
     static IEnumerable<FieldInfo> ScriptFields(Type type) {
         const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
@@ -782,22 +765,6 @@ public static class MapScene
                 }
             }
         }
-    }
-}
-
-/// <summary>
-/// The first script of the map: before any other wakes, it empties the slots the scene leaves
-/// empty.
-/// </summary>
-public class MapSceneFile : MonoBehaviour
-{
-    internal readonly List<KeyValuePair<MonoBehaviour, FieldInfo>> empty = new List<KeyValuePair<MonoBehaviour, FieldInfo>>();
-
-    void Awake() {
-        foreach (KeyValuePair<MonoBehaviour, FieldInfo> slot in empty) {
-            slot.Value.SetValue(slot.Key, null);
-        }
-        empty.Clear();
     }
 }
 

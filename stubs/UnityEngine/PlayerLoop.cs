@@ -39,6 +39,9 @@ namespace UnityEngine
         }
         public static void RegisterPrefab(string path, Func<GameObject> make) { prefabMakers[path] = make; prefabs.Remove(path); }
 
+        /// <summary>Script fields that the scene being built leaves empty, as a scene file may.</summary>
+        public static void LeaveEmpty(Component script, params string[] fields) { SceneWiring.LeaveEmpty(script, fields); }
+
         internal static GameObject Prefab(string path) {
             GameObject go;
             if (prefabs.TryGetValue(path, out go)) return go;
@@ -64,7 +67,7 @@ namespace UnityEngine
             roots.Clear(); pendingStart.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
             scenes.Clear(); sceneOrder.Clear(); prefabMakers.Clear(); prefabs.Clear();
             Exceptions.Clear(); loading = null; pendingScene = null; activeScene = ""; QuitRequested = false;
-            Time.Reset(); Input.Reset(); PlayerPrefs.Reload();
+            Time.Reset(); Input.Reset(); PlayerPrefs.Reload(); SceneWiring.Forget();
         }
 
         static void Forget(Transform t) {

@@ -20,6 +20,20 @@ namespace UnityEngine
             return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
         }
 
+        static readonly HashSet<KeyValuePair<Component, string>> empty = new HashSet<KeyValuePair<Component, string>>();
+
+        /// <summary>Fields that the scene file leaves empty: the wiring puts nothing in them.</summary>
+        internal static void LeaveEmpty(Component c, string[] fields) {
+            foreach (string name in fields) {
+                bool found = false;
+                foreach (FieldInfo f in AllFields(c.GetType())) if (f.Name == name) found = true;
+                if (!found) throw new ArgumentException(c.GetType().Name + " has no field " + name);
+                empty.Add(new KeyValuePair<Component, string>(c, name));
+            }
+        }
+
+        internal static void Forget() { empty.Clear(); }
+
         /// <summary>Gives a scene script's unset object fields what the scene file would hold.</summary>
         internal static void Wire(Component c, List<Component> scene) {
             Wire(c, scene, new Dictionary<Type, Component>());
@@ -32,7 +46,7 @@ namespace UnityEngine
             path = new Dictionary<Type, Component>(path);
             if (!path.ContainsKey(own)) path[own] = c;
             foreach (FieldInfo f in AllFields(own)) {
-                if (!Serialized(f)) continue;
+                if (!Serialized(f) || empty.Contains(new KeyValuePair<Component, string>(c, f.Name))) continue;
                 Type ft = f.FieldType;
                 if (!typeof(Object).IsAssignableFrom(ft)) continue;
                 if (!ReferenceEquals(f.GetValue(c), null)) continue;
