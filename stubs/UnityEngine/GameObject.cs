@@ -10,7 +10,6 @@ namespace UnityEngine
         internal bool activeSelfFlag = true;
         internal bool persistent;
         internal bool isAsset;
-        internal string sceneName;
         public string tag = "Untagged";
         public int layer;
 

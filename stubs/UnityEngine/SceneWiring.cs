@@ -16,7 +16,7 @@ namespace UnityEngine
         }
 
         static bool Serialized(FieldInfo f) {
-            if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
+            if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
         }
 
