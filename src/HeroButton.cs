@@ -121,7 +121,7 @@ public class HeroButton : MonoBehaviour
 			timerLabel.gameObject.SetActive(false);
 		}
 
-		// Lock state comes from the "Unlocked" pref. New-gear checks below run only for unlocked
+		// Lock state comes from the "<hero>Unlocked" pref. New-gear checks below run only for unlocked
 		// heroes.
 		isAvailable = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "Unlocked", 0) > 0;
 

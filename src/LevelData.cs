@@ -78,7 +78,7 @@ public class LevelData : MonoBehaviour
         {
             if (!initLevelData)
             {
-                // Reads the saved "MUSIC" setting, using full volume (1) when none is saved.
+                // Reads the saved sound effects volume, using full volume (1) when none is saved.
                 audio.volume = PlayerPrefs.GetFloat("sfx_value", 1f);
                 // Volume is set only once, so later changes to it are not overwritten each frame.
                 initLevelData = true;

@@ -25,7 +25,7 @@ public class MapLevelData : MonoBehaviour {
 		// Runs once after loading finishes; later frames return here.
 		if (initLevelData) return;
 
-		// With no saved "Sound" value, volume defaults to full (1).
+		// With no saved sound effects volume, volume defaults to full (1).
 		audio.volume = PlayerPrefs.GetFloat ("sfx_value", 1);
 
 		initLevelData = true;

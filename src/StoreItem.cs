@@ -39,7 +39,7 @@ public class StoreItem : MonoBehaviour
         {
             return;
         }
-        // The format placeholder is never filled in, so one key is read for every item.
+        // The store's one lasting purchase, RemoveAds, is what this item sells.
         if (EncryptedPlayerPrefs.GetInt("RemoveAds", 0) == 1)
         {
             // Bought: show the check mark and disable the collider so it cannot be bought twice.

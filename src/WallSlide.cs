@@ -141,7 +141,7 @@ public class WallSlide : MonoBehaviour
 		
 		wallDic = Wall.GetWallParameters(rank);
 		
-		// The third copy costs 5 from USER_CASH. The message popup opens the cash shop instead of
+		// The third copy costs 5 cash. The message popup opens the cash shop instead of
 		// the gold shop.
 		if (count >= 2)
 		{

@@ -144,8 +144,8 @@ public class WeaponUpgrade : MonoBehaviour {
 
 		string str;
 		if(heroPopup.heroName == Hero.Name.CRASHGIRL) {
-			// This hero's equipped melee weapon is stored under the upgrade_token key instead of
-			// the equipped key. The default is the same for both.
+			// This hero's equipped melee weapon is stored under its own melee key. The default is
+			// the same for both.
 			str = EncryptedPlayerPrefs.GetString(heroPopup.heroName.ToString().ToLower() + "_melee_weapon", Weapon.Name.RIFLE.ToString().ToLower());
 		} else {
 			str = EncryptedPlayerPrefs.GetString(heroPopup.heroName.ToString().ToLower() + "_weapon", Weapon.Name.RIFLE.ToString().ToLower());
