@@ -29,8 +29,6 @@ namespace UnityEngine
         public void SendMessage(string method) { owner.SendMessage(method); }
         public void SendMessage(string method, object value) { owner.SendMessage(method, value); }
         public void SendMessage(string method, object value, SendMessageOptions o) { owner.SendMessage(method, value, o); }
-        public void BroadcastMessage(string method) { owner.BroadcastMessage(method); }
-        public void BroadcastMessage(string method, object value) { owner.BroadcastMessage(method, value); }
     }
 
     public class Behaviour : Component
@@ -102,27 +100,6 @@ namespace UnityEngine
         public object Current { get { return null; } }
         public bool MoveNext() { return keepWaiting; }
         public void Reset() { }
-    }
-
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
     }
 
     public class AsyncOperation : YieldInstruction

@@ -134,8 +134,6 @@ namespace UnityEngine
         }
         public void Pause() { playing = false; }
         public void Clear() { }
-        public void Emit(int count) { playing = true; playedAt = Time.time; }
-        public void Simulate(float t) { }
     }
 
     public class AudioSource : Behaviour
@@ -155,13 +153,10 @@ namespace UnityEngine
         public bool isPlaying { get { return playing && clip != null && (loop || Time.time - startedAt < clip.length); } }
         public void Play() { playing = true; startedAt = Time.time; }
         public void Play(ulong delay) { Play(); }
-        public void PlayDelayed(float delay) { playing = true; startedAt = Time.time + delay; }
         public void Stop() { playing = false; }
         public void Pause() { playing = false; }
-        public void UnPause() { playing = true; }
         public void PlayOneShot(AudioClip c) { }
         public void PlayOneShot(AudioClip c, float volumeScale) { }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
     }
 
     public class AudioListener : Behaviour { public static float volume = 1f; public static bool pause; }
@@ -194,9 +189,6 @@ namespace UnityEngine
         public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
         public void SetTrigger(string name) { parameters[name] = true; }
         public void ResetTrigger(string name) { parameters.Remove(name); }
-        /// <summary>The state last played on a layer, or null.</summary>
-        public string PlayedState(int layer) { AnimatorStateInfo s; return states.TryGetValue(layer, out s) ? s.state : null; }
-        public bool HasParameter(string name) { return parameters.ContainsKey(name); }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { AnimatorStateInfo s; states.TryGetValue(layer, out s); return s; }
         public static int StringToHash(string name) { unchecked { int h = 17; foreach (char c in name) h = h * 31 + c; return h; } }
     }
@@ -245,9 +237,7 @@ namespace UnityEngine
             Vector3 local = transform.InverseTransformPoint(w);
             return new Vector3(local.x / UnitsPerPixel + Screen.width / 2f, local.y / UnitsPerPixel + Screen.height / 2f, local.z);
         }
-        public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
         public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z)); }
-        public Vector3 WorldToViewportPoint(Vector3 w) { Vector3 s = WorldToScreenPoint(w); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
     }
 
     public class Light : Behaviour { public Color color = Color.white; public float intensity = 1f; }

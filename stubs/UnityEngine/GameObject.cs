@@ -98,10 +98,6 @@ namespace UnityEngine
             if (!found && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + method + " has no receiver!");
         }
-        public void BroadcastMessage(string method) { BroadcastMessage(method, null); }
-        public void BroadcastMessage(string method, object value) {
-            foreach (MonoBehaviour m in PlayerLoop.InTree<MonoBehaviour>(transform, false)) PlayerLoop.CallByName(m, method, value, false);
-        }
 
         public static GameObject Find(string name) {
             if (name.Contains("/")) {
@@ -116,7 +112,6 @@ namespace UnityEngine
             foreach (Transform t in PlayerLoop.InTree<Transform>(null, false)) if (t.gameObject.name == name) return t.gameObject;
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag) {
             foreach (Transform t in PlayerLoop.InTree<Transform>(null, false)) if (t.gameObject.tag == tag) return t.gameObject;
             return null;

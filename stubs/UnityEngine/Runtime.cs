@@ -86,7 +86,6 @@ namespace UnityEngine
             button = pressed;
         }
         public static void PressKey(KeyCode key) { keysDown.Add(key); }
-        public static void SetTouches(params Touch[] t) { touchList.Clear(); touchList.AddRange(t); }
         internal static void EndFrame() { down = false; up = false; keysDown.Clear(); }
         internal static void Reset() { mouse = Vector3.zero; button = down = up = false; keysDown.Clear(); touchList.Clear(); }
     }
@@ -172,7 +171,6 @@ namespace UnityEngine
             }
             return asset;
         }
-        public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
         public static void UnloadAsset(Object o) { }
     }
@@ -197,7 +195,6 @@ namespace UnityEngine.SceneManagement
             else Debug.LogError("Scene with build index " + index + " couldn't be loaded");
         }
         public static void LoadScene(string name, LoadSceneMode mode) { LoadScene(name); }
-        public static AsyncOperation LoadSceneAsync(string name) { LoadScene(name); return new AsyncOperation(); }
         public static Scene GetActiveScene() {
             return new Scene { name = PlayerLoop.ActiveScene, buildIndex = PlayerLoop.SceneIndex(PlayerLoop.ActiveScene) };
         }
