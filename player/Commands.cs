@@ -93,6 +93,8 @@ public class Commands
             GameObject go = Find(from);
             button = go == null ? null : (Component)go.GetComponent(FindType("UIButton"));
             if (button == null) { output.WriteLine("no button at " + from); return; }
+            Collider hit = go.GetComponent<Collider>();
+            if (hit != null && !hit.enabled) { output.WriteLine("the button at " + from + " takes no tap: its collider is off"); return; }
         }
         FieldInfo current = FindType("UIButton").GetField("current", BindingFlags.Static | BindingFlags.Public);
         object before = current.GetValue(null);

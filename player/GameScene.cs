@@ -200,8 +200,10 @@ public static partial class Scenes
     static Transform PowerStrikeButton(GameObject parent, string name, int place, string colour) {
         GameObject go = Child(parent, name);
         go.transform.localPosition = new Vector3(120f * place, 0f, 0f);
-        go.AddComponent<BoxCollider>();
+        // The collider is off until the strike's gauge is full.
+        go.AddComponent<BoxCollider>().enabled = false;
         PowerStrike strike = go.AddComponent<PowerStrike>();
+        go.AddComponent<UIButton>().onClick.Add(new EventDelegate(strike.OnButtonClick));
         strike.emptyBar = Sprite(go, "EmptyBar", "damageBar_Inverted_" + colour);
         strike.bar = Sprite(go, "Gauge", "damageBar_" + colour);
         strike.bar.fillAmount = 0f;

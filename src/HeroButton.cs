@@ -82,7 +82,7 @@ public class HeroButton : MonoBehaviour
 		if (initHeroButton == true)
 			return;
 
-		int playerRank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_rank", 0);
+		int playerRank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_rank", 1);
 		int playerExp = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_exp", 0);
 		int playerHP = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_hp", 0);
 		int hpRank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_hp_rank", 1);

@@ -64,6 +64,9 @@ public partial class LevelManager : MonoBehaviour
         // changing the casing here orphans saved data.
         EncryptedPlayerPrefs.SetString("bob" + "_weapon", Weapon.Name.RIFLE.ToString().ToLower());
         EncryptedPlayerPrefs.SetInt(Weapon.Name.RIFLE.ToString().ToLower() + "_rank", 1);
+        EncryptedPlayerPrefs.SetInt("bob" + "Unlocked", 1);
+        EncryptedPlayerPrefs.SetInt("minigun" + "_activated", 1);
+        EncryptedPlayerPrefs.SetInt("medkit" + "_activated", 1);
         EncryptedPlayerPrefs.SetInt("petMode" + "Sound", 1);
         EncryptedPlayerPrefs.SetInt("offerWallView" + "Flag", 1);
         EncryptedPlayerPrefs.SetInt("idle" + "Earning", 1000);

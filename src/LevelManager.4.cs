@@ -303,11 +303,11 @@ public partial class LevelManager : MonoBehaviour
         }
 
         // Hero levels
-        var terminatorLevel = EncryptedPlayerPrefs.GetInt("minigun_activated", 1);
-        var doctorLevel = EncryptedPlayerPrefs.GetInt("medkit_activated", 1);
-        var firemanLevel = EncryptedPlayerPrefs.GetInt("flamethrower_activated", 1);
-        var subzeroLevel = EncryptedPlayerPrefs.GetInt("icethrower_activated", 1);
-        var bombermanLevel = EncryptedPlayerPrefs.GetInt("launcher_activated", 1);
+        var terminatorLevel = EncryptedPlayerPrefs.GetInt("minigun_activated", 0);
+        var doctorLevel = EncryptedPlayerPrefs.GetInt("medkit_activated", 0);
+        var firemanLevel = EncryptedPlayerPrefs.GetInt("flamethrower_activated", 0);
+        var subzeroLevel = EncryptedPlayerPrefs.GetInt("icethrower_activated", 0);
+        var bombermanLevel = EncryptedPlayerPrefs.GetInt("launcher_activated", 0);
 
         if (EncryptedPlayerPrefs.GetInt(GPGSIds.Achievement.ACHIEVEMENT_TERMINATOR.ToString(), 0) == 0 && terminatorLevel > 1)
         {

@@ -585,6 +585,11 @@ public class MainGameSystem : MonoBehaviour {
             if (hero == null) {
                 continue;
             }
+            // Only the heroes that the map counts as unlocked fight; the others stay out of the scene.
+            if (EncryptedPlayerPrefs.GetInt(HeroKey(hero, "Unlocked"), 0) == 0) {
+                hero.gameObject.SetActive(false);
+                continue;
+            }
             hero.Finish = OnFinishedHeroAnim;
             hero.Started = OnStartedHeroAnim;
             hero.EventDone = OnEventHeroAnim;
@@ -597,7 +602,7 @@ public class MainGameSystem : MonoBehaviour {
             if (string.IsNullOrEmpty(hero.DIE_ANIM)) {
                 hero.DIE_ANIM = "die";
             }
-            hero.queueOrder = i + 1;
+            hero.queueOrder = team.Count + 1;
             team.Add(hero);
             // A hero whose saved health is 0 was knocked out in an earlier mission and sits this
             // one out; a hero never saved comes with full health.
@@ -1391,6 +1396,10 @@ public class MainGameSystem : MonoBehaviour {
             _hero.currentExp += Mathf.RoundToInt(dead._maxhp / 2f);
             string killsKey = HeroKey(_hero, "_kills");
             EncryptedPlayerPrefs.SetInt(killsKey, EncryptedPlayerPrefs.GetInt(killsKey, 0) + 1);
+            // The weapon that struck last gets the kill too: the melee one once the monster had come all the way.
+            bool melee = !string.IsNullOrEmpty(_hero._currentMeleeAttack) && dead._currentStep >= dead._totalSteps;
+            string weaponKills = (melee ? _hero.weaponMelee : _hero.weaponRange) + generalManager.kills;
+            EncryptedPlayerPrefs.SetInt(weaponKills, EncryptedPlayerPrefs.GetInt(weaponKills, 0) + 1);
         }
         missionRecord += 100 * Mathf.Max(1, dead._rank);
         missionRecordScore.setNumberTo(missionRecord, 50, string.Empty, true);
@@ -1677,7 +1686,7 @@ public class MainGameSystem : MonoBehaviour {
             damage = _bus._icethrowerAttackPoint;
             if (_monster != null && _monster._hp > 0f) {
                 _monster.isFrozen = true;
-                _monster._turn = Mathf.Max(_monster._turn, Mathf.Max(1, _bus.freezeMoves));
+                _monster._turn += _bus.freezeMoves;
             }
         } else if (attack == Bus.MEDKIT) {
             PlayBusSound(_bus.medkitUseAudio);

@@ -89,8 +89,9 @@ public class PowerStrikeSlide : MonoBehaviour
         {
             return;
         }
-        // With no saved value the last used vehicle counts as "bus1".
-        string text = EncryptedPlayerPrefs.GetString("lastUsedBus", "bus1");
+        // The strikes open in turn up to the last one announced, as the bus popup shows them: the
+        // minigun and medkit stand for bus2, the flamethrower bus3, the icethrower bus4, the launcher bus5.
+        string text = "bus" + (2 + System.Array.IndexOf(new string[] { "minigun", "flamethrower", "icethrower", "launcher" }, EncryptedPlayerPrefs.GetString(EPPrefs.ROBOT, "minigun")));
         PowerStrikeCollection.Rank rankById;
         // Each power is available from a different vehicle onward: MINIGUN on every vehicle,
         // MEDKIT from bus2, FLAMETHROWER from bus3, ICETHROWER from bus4 and LAUNCHER only on

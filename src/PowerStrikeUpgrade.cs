@@ -167,7 +167,7 @@ public class PowerStrikeUpgrade : MonoBehaviour {
 				_rankCurrent = busPopup.LM.psCollection.GetPowerStrikeByName(_name.ToString()).GetRankById(_currentRank);
 
 				parameter1.text = _rankCurrent.HealthRestore.ToString();
-				parameter2.text = _rankCurrent.Invulnarable == "1" ? Localization.Get("POPUP_INVULNARABLE_YES") : Localization.Get("POPUP_INVULNARABLE_NO");
+				parameter2.text = _rankCurrent.Invulnarable == "on" ? Localization.Get("POPUP_INVULNARABLE_YES") : Localization.Get("POPUP_INVULNARABLE_NO");
 
 				parameter1.transform.parent.gameObject.SetActive(true);
 				parameter2.transform.parent.gameObject.SetActive(true);
@@ -206,7 +206,7 @@ public class PowerStrikeUpgrade : MonoBehaviour {
 				_rankBase = busPopup.LM.psCollection.GetPowerStrikeByName(_name.ToString()).GetRankById(1);
 
 				parameter1.text = _rankBase.HealthRestore.ToString();
-				parameter2.text = _rankBase.Invulnarable == "1" ? Localization.Get("POPUP_INVULNARABLE_YES") : Localization.Get("POPUP_INVULNARABLE_NO");
+				parameter2.text = _rankBase.Invulnarable == "on" ? Localization.Get("POPUP_INVULNARABLE_YES") : Localization.Get("POPUP_INVULNARABLE_NO");
 				earlyAccessPrice.text = _rankBase.EarlyAccess.ToString();
 				opensAtMission.text = string.Format(Localization.Get("RANK_OPEN_AT_MISSION"), _rankBase.OpenAtMission);
 

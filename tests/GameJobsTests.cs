@@ -15,7 +15,6 @@ public class GameJobsTests
     static MainGameSystem EnterMissionOne(Play play, Action seed) {
         Scenes.Start(null);
         play.Do("wait 5");
-        EncryptedPlayerPrefs.SetInt(EPPrefs.LEVEL_HINT + 1, 1);
         seed();
         play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission1\"", "wait 1");
         for (int i = 0; i < 5; i++) play.Do("call SliderPopup OnSliderButtonClick from \"UI Root/Popups/SliderPopup/Next\"", "wait 0.5");
@@ -106,9 +105,9 @@ public class GameJobsTests
 
     static PowerStrike Strike(string name) { return Commands.Find("UI Root/PowerStrikes/" + name).GetComponent<PowerStrike>(); }
 
-    /// <summary>A tap on a strike button (the button has no other way in).</summary>
+    /// <summary>A tap on a strike button: it takes one only while its collider is on.</summary>
     static void Tap(PowerStrike strike) {
-        PlayerLoop.Guard(strike.OnButtonClick);
+        strike.GetComponent<UIButton>().Click();
         PlayerLoop.Frame();
     }
 
@@ -152,7 +151,6 @@ public class GameJobsTests
             play.Do("wait 5");
             EncryptedPlayerPrefs.SetInt(EPPrefs.SEASON_LEVEL, 109);
             EncryptedPlayerPrefs.SetInt(EPPrefs.ACHIEVED_LEVEL, 110);
-            EncryptedPlayerPrefs.SetInt(EPPrefs.LEVEL_HINT + 0, 1);
             PlayerPrefs.Save();
             Scenes.Start(null);
             play.Do("wait 5", "call MapMissions OnMissionClick from \"UI Root/Map/Survival\"", "wait 1");
@@ -189,8 +187,8 @@ public class GameJobsTests
             play.Do("wait 0.6");
             Assert.Equal(LevelManager.Instance.uiElms._heroSpawnPoint.localPosition + new Vector3(-220f, -72f, -3f), game._bus.transform.localPosition);
             play.Do("wait 4");
-            Assert.Equal(hp - 15f, game._monster._hp);
-            Assert.Equal(((int)(hp - 15f)).ToString(), Text("UI Root/HUD/MonsterBar/HPLabel"));
+            Assert.Equal(hp - 20f, game._monster._hp);
+            Assert.Equal(((int)(hp - 20f)).ToString(), Text("UI Root/HUD/MonsterBar/HPLabel"));
             Assert.Equal(home, game._bus.transform.localPosition);
             Assert.Equal(0f, minigun.currentPower);
             Assert.Equal(MainGameSystem.GameState.GAME_PLAYING, game._gameState);
@@ -210,11 +208,15 @@ public class GameJobsTests
             Assert.Equal(new[] { true, true, true, true, false }, names.Select(n => Strike(n).available));
             Assert.Equal("damageBar_Inverted_white_full", Strike(PowerStrike.LAUNCHER_STRIKE).emptyBar.spriteName);
             Assert.Equal(100f, game._hero._hp);
+            // A locked strike and an empty one take no tap.
+            Tap(Strike(PowerStrike.LAUNCHER_STRIKE));
+            Tap(Strike(PowerStrike.FIRE_STRIKE));
+            Assert.Equal(MainGameSystem.GameState.GAME_PLAYING, game._gameState);
 
             Tap(Strike(PowerStrike.MEDKIT_STRIKE));
             play.Do("wait 4");
-            Assert.Equal(150f, game._hero._hp);
-            Assert.Equal("150", Text("UI Root/HUD/HeroBar/HPLabel"));
+            Assert.Equal(175f, game._hero._hp);
+            Assert.Equal("175", Text("UI Root/HUD/HeroBar/HPLabel"));
             play.NoExceptions();
         }
     }
@@ -234,6 +236,23 @@ public class GameJobsTests
                 play.Do("wait 5");
                 Assert.Equal(hp - LevelManager.Instance.psCollection.GetPowerStrikeByName(strike[1]).GetRankById(0).Damage, game._monster._hp);
             }
+            play.NoExceptions();
+        }
+    }
+
+    [Fact]
+    public void ARankOneIcethrowerPutsTheMonstersNextHitOffByOneMove() {
+        using (Play play = new Play(null)) {
+            MainGameSystem game = EnterMissionOne(play, () => {
+                EncryptedPlayerPrefs.SetString(EPPrefs.ROBOT, "icethrower");
+                EncryptedPlayerPrefs.SetInt("icethrower_activated", 1);
+                EncryptedPlayerPrefs.SetInt(Config.PS_ICETHROWER_AUTO, 1);
+            });
+            int turn = game._monster._turn;
+            Tap(Strike(PowerStrike.ICE_STRIKE));
+            play.Do("wait 5");
+            Assert.True(game._monster.isFrozen);
+            Assert.Equal(turn + 1, game._monster._turn);
             play.NoExceptions();
         }
     }
@@ -309,6 +328,8 @@ public class GameJobsTests
         using (Play play = new Play(null)) {
             MainGameSystem game = JourneyTests.EnterMissionOne(play);
             int gold = EncryptedPlayerPrefs.GetInt("gold", 0);
+            Assert.Equal(new[] { HeroQueue.State.NORMAL, HeroQueue.State.NONE, HeroQueue.State.NONE },
+                Object.FindObjectsOfType<HeroQueue>().OrderBy(q => q.order).Select(q => q.state));
             PlayUntil(play, game, true, () => game._gameEnd);
             play.Do("wait 3", "key Escape", "wait 0.5");
             Assert.True(Commands.Find(EndPopup + "Won").activeSelf);
@@ -327,6 +348,9 @@ public class GameJobsTests
             Assert.Equal((gold + 200).ToString(), Text("UI Root/MapUIElements/Gold"));
             Assert.Equal(2, EncryptedPlayerPrefs.GetInt(EPPrefs.ACHIEVED_LEVEL, 0));
             Assert.True(Commands.Find("UI Root/Map/MapMissions/Mission2").GetComponent<UISprite>().enabled);
+            Click(play, "UI Root/HeroButtons/BOB");
+            play.Do("wait 1.5");
+            Assert.Equal("2", Text("UI Root/Popups/HeroPopup/WeaponButtons/Weapon1/rankLabel"));
             play.NoExceptions();
         }
     }

@@ -27,7 +27,6 @@ public class JourneyTests
     internal static MainGameSystem EnterMissionOne(Play play) {
         Scenes.Start(null);
         play.Do("wait 5");
-        EncryptedPlayerPrefs.SetInt(EPPrefs.LEVEL_HINT + 1, 1);
         play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission1\"", "wait 1");
         for (int i = 0; i < 5; i++) play.Do("call SliderPopup OnSliderButtonClick from \"UI Root/Popups/SliderPopup/Next\"", "wait 0.5");
         play.Do("wait 6");
@@ -40,7 +39,7 @@ public class JourneyTests
         using (Play play = new Play(null)) {
             Scenes.Start(null);
             play.Do("wait 5");
-            EncryptedPlayerPrefs.SetInt(EPPrefs.LEVEL_HINT + 1, 1);
+            EncryptedPlayerPrefs.SetInt("hunterUnlocked", 1);
             play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission1\"", "wait 1",
                 "call SliderPopup OnSliderButtonClick from \"UI Root/Popups/SliderPopup/Next\"", "wait 1");
             const string grid = "UI Root/Popups/SliderPopup/ScrollView/HeroesPage/HeroesGrid/";

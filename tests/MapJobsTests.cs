@@ -145,6 +145,21 @@ public class MapJobsTests
     const string Bus = "Popups/BusPopup/";
 
     [Fact]
+    public void ANewPlayerUpgradesTheMinigunAndTheMedkitForGold() {
+        using (Play play = new Play(null)) {
+            Map(play, "gold", 600);
+            Click(play, "BusButton");
+            Click(play, Bus + "MINIGUN/UpgradeButton");
+            Click(play, Bus + "MEDKIT/UpgradeButton");
+            Assert.Equal("2", Text(Bus + "MINIGUN/rankBox/rank"));
+            Assert.Equal("2", Text(Bus + "MEDKIT/rankBox/rank"));
+            Assert.Equal("POPUP_INVULNARABLE_NO", Text(Bus + "MEDKIT/parameter2Box/parameter2"));
+            Assert.Equal(0, EncryptedPlayerPrefs.GetInt("gold", -1));
+            play.NoExceptions();
+        }
+    }
+
+    [Fact]
     public void AStrikeUpgradesForGoldUntilTheGoldRunsShort() {
         using (Play play = new Play(null)) {
             Map(play, Won(12, "cash", 100, "gold", 700));
@@ -183,6 +198,7 @@ public class MapJobsTests
 
             // At the top rank no upgrade is offered.
             Assert.False(Shown(Bus + "MEDKIT/UpgradeButton"));
+            Assert.Equal("POPUP_INVULNARABLE_YES", Text(Bus + "MEDKIT/parameter2Box/parameter2"));
 
             // The icethrower's early access costs 80 cash.
             Click(play, Bus + "ICETHROWER/EarlyAccessButton");

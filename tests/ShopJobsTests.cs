@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -31,9 +32,14 @@ public class ShopJobsTests
 
     /// <summary>Mission 1's preparation slider, paged forward to the given page (1 heroes ... 4 top gun).</summary>
     static void OpenSlider(Play play, int page) {
-        EncryptedPlayerPrefs.SetInt(EPPrefs.LEVEL_HINT + 1, 1);
         play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission1\"", "wait 1");
         for (int i = 0; i < page; i++) Click(play, Slider + "Next");
+    }
+
+    /// <summary>Mission 11 reached: past the medkit's mission, the flamethrower's early access can be pressed.</summary>
+    static void MedkitReached() {
+        EncryptedPlayerPrefs.SetInt(EPPrefs.SEASON_LEVEL, 10);
+        EncryptedPlayerPrefs.SetInt(EPPrefs.ACHIEVED_LEVEL, 11);
     }
 
     /// <summary>The way to the store without cash: the bus's flamethrower early for cash, then the message's button.</summary>
@@ -48,7 +54,6 @@ public class ShopJobsTests
     /// <summary>BOB's hero popup for a player who has him and has reached the given mission.</summary>
     static void OpenBob(Play play, int gold, int cash, int mission, Action progress) {
         Returning(play, gold, cash, () => {
-            EncryptedPlayerPrefs.SetInt("bobUnlocked", 1);
             EncryptedPlayerPrefs.SetInt(EPPrefs.SEASON_LEVEL, mission - 1);
             EncryptedPlayerPrefs.SetInt(EPPrefs.ACHIEVED_LEVEL, mission);
             progress();
@@ -101,8 +106,10 @@ public class ShopJobsTests
     [Fact]
     public void AStrikeChargedWithGoldOnTheBusPageStartsFullInTheMission() {
         using (Play play = new Play(null)) {
-            Returning(play, 100, 0, () => EncryptedPlayerPrefs.SetInt("minigun_activated", 1));
+            Returning(play, 100, 0, () => EncryptedPlayerPrefs.SetString(EPPrefs.ROBOT, "flamethrower"));
             OpenSlider(play, 2);
+            // The page opens the strikes that the bus popup opens: here up to the flamethrower.
+            Assert.Equal(new[] { "1", "1", "0", "" }, new[] { "MINIGUN", "MEDKIT", "FLAMETHROWER", "ICETHROWER" }.Select(n => Text(Bus + n + "/rankLabelBox/rankLabel")));
             Assert.Equal("10", Text(Bus + "MINIGUN/ChargeButton/chargePriceLabel"));
             Click(play, Bus + "MINIGUN/ChargeButton");
             AssertPurse(90, 0);
@@ -124,7 +131,7 @@ public class ShopJobsTests
     [Fact]
     public void AStrikeChargedByVideoCostsNoGoldAndShowsCharged() {
         using (Play play = new Play(null)) {
-            Returning(play, 100, 0, () => EncryptedPlayerPrefs.SetInt("minigun_activated", 1));
+            Returning(play, 100, 0, null);
             OpenSlider(play, 2);
             Click(play, Bus + "MINIGUN/ChargeVideoButton");
             Assert.Equal(1, EncryptedPlayerPrefs.GetInt("minigun_used", 0));
@@ -283,10 +290,17 @@ public class ShopJobsTests
     }
 
     [Fact]
-    public void ALockedHeroShowsTheMessageInsteadOfTheHeroPopup() {
+    public void ANewPlayersBobOpensAtRankOneWhileALockedHeroShowsTheMessage() {
         using (Play play = new Play(null)) {
             Scenes.Start(null);
             play.Do("wait 5");
+            Assert.Equal("1", Text("UI Root/HeroButtons/BOB/rankLabel"));
+            Click(play, "UI Root/HeroButtons/BOB");
+            play.Do("wait 1.5");
+            Assert.NotEqual(Vector3.zero, Commands.Find(HeroPopup).transform.localScale);
+            Assert.Equal("1", Text(HeroPopup + "rankLabel"));
+            Click(play, HeroPopup + "Close");
+            play.Do("wait 1.5");
             Click(play, "UI Root/HeroButtons/HUNTER");
             play.Do("wait 1.5");
             Assert.True(Commands.Find(Message).activeSelf);
@@ -312,8 +326,7 @@ public class ShopJobsTests
     [Fact]
     public void AStorePurchaseAddsThePackOnlyWhenTheStoreCompletesIt() {
         using (Play play = new Play(null)) {
-            Scenes.Start(null);
-            play.Do("wait 5");
+            Returning(play, 0, 0, MedkitReached);
             OpenStore(play);
             Click(play, Store + "ScrollView/CashPage/CASH_100");
             Assert.Equal("Cancelled Purchase!", Text(Message + "/message"));
@@ -331,8 +344,7 @@ public class ShopJobsTests
     [Fact]
     public void RestoringPurchasesGivesBackRemoveAdsAndTheStoreShowsItBought() {
         using (Play play = new Play(null)) {
-            Scenes.Start(null);
-            play.Do("wait 5");
+            Returning(play, 0, 0, MedkitReached);
             OpenStore(play);
             Click(play, Store + "GoldTab");
             Click(play, Store + "RestorePurchases");

@@ -15,9 +15,10 @@ public class UIButton : MonoBehaviour {
         set { mIsEnabled = value; }
     }
 
-    // A tap on the button: runs onClick when the button is enabled and shown.
+    // A tap on the button: runs onClick when the button is enabled and shown, and its collider, if any, is on.
     public void Click() {
-        if (!isEnabled || !gameObject.activeInHierarchy) {
+        Collider hit = GetComponent<Collider>();
+        if (!isEnabled || !gameObject.activeInHierarchy || (hit != null && !hit.enabled)) {
             return;
         }
         UIButton before = current;
