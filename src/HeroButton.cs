@@ -179,4 +179,30 @@ public class HeroButton : MonoBehaviour
 
 		initHeroButton = true;
 	}
+
+	// The entry this button was last given by SetData.
+	public object mData;
+
+	/// <summary>
+	/// Keeps the entry and shows the hero it names: avatar and name at once, rank and HP on the
+	/// next Update.
+	/// </summary>
+	public System.Collections.IEnumerator SetData(object entry) {
+		mData = entry;
+		heroName = (Hero.Name)Enum.Parse(typeof(Hero.Name), (string)entry);
+		avatar.spriteName = heroName.ToString().ToLower();
+		nameLabel.text = Localization.Get(heroName.ToString().ToLower());
+		initHeroButton = false;
+		yield break;
+	}
+
+	// Turns the button over: mirrors it.
+	public void Flip() {
+		transform.localScale = new Vector3(-Mathf.Abs(transform.localScale.x), transform.localScale.y, transform.localScale.z);
+	}
+
+	// Turns the button back.
+	public void Reset() {
+		transform.localScale = new Vector3(Mathf.Abs(transform.localScale.x), transform.localScale.y, transform.localScale.z);
+	}
 }

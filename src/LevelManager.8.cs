@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
+namespace MapHeroes {
 public class LevelManager : MonoBehaviour
 {
 	System.Collections.IEnumerator Start ()
@@ -102,4 +103,5 @@ public class LevelManager : MonoBehaviour
 			yield return null;
 		}
 	}
+}
 }
