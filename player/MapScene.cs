@@ -65,6 +65,7 @@ public static class MapScene
         BuildMissions(map, draggable);
 
         HeroButton[] heroButtons = BuildHeroButtons(root);
+        new GameObject("MapHeroes").AddComponent<MapHeroes.LevelManager>();
         GameObject popups = Scenes.Child(root, "Popups");
         PopupsContainer container = popups.AddComponent<PopupsContainer>();
         PlayerLoop.LeaveEmpty(container, "gameEndPopup", "pausePopup");

@@ -321,6 +321,25 @@ public class MapJobsTests
         }
     }
 
+    // ---- hero buttons ---------------------------------------------------------------------------
+
+    [Fact]
+    public void TheHeroButtonsHoldTheDataFilesEntriesAndStillOpenTheirHero() {
+        using (Play play = new Play(null)) {
+            Map(play);
+            Assert.NotNull(Commands.Find("MapHeroes").GetComponent<MapHeroes.LevelManager>());
+            Assert.Equal("BOB", Find("HeroButtons/BOB").GetComponent<HeroButton>().mData);
+            Assert.Equal("HUNTER", Find("HeroButtons/HUNTER").GetComponent<HeroButton>().mData);
+            Assert.Equal("CRASHGIRL", Find("HeroButtons/CRASHGIRL").GetComponent<HeroButton>().mData);
+            Assert.Equal("hunter", Text("HeroButtons/HUNTER/nameLabel"));
+
+            Click(play, "HeroButtons/BOB");
+            Assert.True(Shown("Popups/HeroPopup"));
+            Assert.Equal(Hero.Name.BOB, Find("Popups/HeroPopup").GetComponent<HeroPopup>().heroName);
+            play.NoExceptions();
+        }
+    }
+
     // ---- J15 ------------------------------------------------------------------------------------
 
     [Fact]
