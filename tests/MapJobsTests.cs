@@ -334,6 +334,23 @@ public class MapJobsTests
     }
 
     [Fact]
+    public void DraggingTheMapMovesItsCameraByTheDragAndSpringsBackWithinTheMap() {
+        using (Play play = new Play(null)) {
+            Map(play);
+            Transform cam = Object.FindObjectOfType<UIDraggableCamera>().transform;
+            Vector3 start = cam.localPosition;
+            play.Do("drag 700 400 600 250", "wait 1");
+            Assert.Equal(start.x + 100f, cam.localPosition.x, 3);
+            Assert.Equal(start.y + 150f, cam.localPosition.y, 3);
+            // Far past the first mission on the left: let go, the camera comes back to the map's edge.
+            play.Do("drag 100 400 1100 400", "wait 2");
+            Assert.InRange(cam.localPosition.x, -Find("Map/MapMissions/Mission1").GetComponent<UIWidget>().width / 2f, 0f);
+            Assert.Equal(start.y + 150f, cam.localPosition.y, 3);
+            play.NoExceptions();
+        }
+    }
+
+    [Fact]
     public void EscapeInAMissionPausesInsteadOfQuitting() {
         using (Play play = new Play(null)) {
             JourneyTests.EnterMissionOne(play);
