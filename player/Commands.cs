@@ -1,4 +1,4 @@
-// The typed input: one command a line (wait, call, touch, drag, key, screen, quit).
+// The typed input: one command a line (wait, call, touch, drag, pinch, key, screen, quit).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -32,6 +32,9 @@ public class Commands
                 return true;
             case "drag":
                 Drag(Number(words, 1), Number(words, 2), Number(words, 3), Number(words, 4));
+                return true;
+            case "pinch":
+                Pinch(Number(words, 1));
                 return true;
             case "key":
                 KeyCode key;
@@ -152,6 +155,23 @@ public class Commands
         if (map != null) map.Press(false);
         PlayerLoop.Frame();
     }
+
+    // Two fingers across the middle of the screen land and move apart by d pixels (together when
+    // negative) within one frame, then lift.
+    void Pinch(float d) {
+        Vector2 middle = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
+        Vector2 half = new Vector2(200f + d / 2f, 0f), move = new Vector2(d / 2f, 0f);
+        Input.SetTouches(Finger(0, middle - half, -move, TouchPhase.Began), Finger(1, middle + half, move, TouchPhase.Began));
+        PlayerLoop.Frame();
+        Input.SetTouches(Finger(0, middle - half, Vector2.zero, TouchPhase.Ended), Finger(1, middle + half, Vector2.zero, TouchPhase.Ended));
+        PlayerLoop.Frame();
+        Input.SetTouches();
+    }
+
+    static UnityEngine.Touch Finger(int id, Vector2 at, Vector2 moved, TouchPhase phase) {
+        return new UnityEngine.Touch { fingerId = id, position = at, deltaPosition = moved, phase = phase };
+    }
+
     /// <summary>The active objects as an indented tree, with each label's text and each sprite's name.</summary>
     public static string Screen() {
         StringBuilder b = new StringBuilder();

@@ -55,6 +55,11 @@ public static class MapScene
         uiCamera.AddComponent<UIViewport>();
         CameraZoom zoom = uiCamera.AddComponent<CameraZoom>();
         zoom.bg = Scenes.Child<UITexture>(uiCamera, "bg");
+        // Each pinch changes the view's size (1: the whole screen) by a step, from near to far.
+        const BindingFlags hidden = BindingFlags.Instance | BindingFlags.NonPublic;
+        typeof(CameraZoom).GetField("orthZoomStep", hidden).SetValue(zoom, 0.1f);
+        typeof(CameraZoom).GetField("orthZoomMinSize", hidden).SetValue(zoom, 0.5f);
+        typeof(CameraZoom).GetField("orthZoomMaxSize", hidden).SetValue(zoom, 1.5f);
 
         MapUIElements ui = BuildPurse(root);
         BuildLevelData(root);

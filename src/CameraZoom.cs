@@ -4,7 +4,7 @@ public class CameraZoom : MonoBehaviour {
     LevelManager LM;
     UIViewport viewPort;
     /// <summary>
-    /// These limits and steps are never assigned, so they all stay 0.
+    /// The scene sets the zoom's step and limits; the field-of-view ones stay 0.
     /// </summary>
     float orthZoomStep, orthZoomMinSize, orthZoomMaxSize, fieldOfViewStep, fieldOfViewMaxSize,fieldOfViewMinSize, bgTrim;
     public UITexture bg;

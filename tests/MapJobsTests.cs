@@ -351,6 +351,22 @@ public class MapJobsTests
     }
 
     [Fact]
+    public void PinchingApartZoomsTheMapInToItsLimitAndTogetherZoomsOut() {
+        using (Play play = new Play(null)) {
+            Map(play);
+            UIViewport view = Object.FindObjectOfType<UIViewport>();
+            play.Do("pinch 100");
+            Assert.Equal(0.9f, view.fullSize, 3);
+            for (int i = 0; i < 10; i++) play.Do("pinch 100");
+            float nearest = view.fullSize;
+            Assert.InRange(nearest, 0.35f, 0.5f);
+            play.Do("pinch -100");
+            Assert.Equal(nearest + 0.1f, view.fullSize, 3);
+            play.NoExceptions();
+        }
+    }
+
+    [Fact]
     public void EscapeInAMissionPausesInsteadOfQuitting() {
         using (Play play = new Play(null)) {
             JourneyTests.EnterMissionOne(play);

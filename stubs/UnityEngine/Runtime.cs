@@ -86,6 +86,8 @@ namespace UnityEngine
             button = pressed;
         }
         public static void PressKey(KeyCode key) { keysDown.Add(key); }
+        /// <summary>The fingers on the screen, in order; none lifts them all.</summary>
+        public static void SetTouches(params Touch[] fingers) { touchList.Clear(); touchList.AddRange(fingers); }
         internal static void EndFrame() { down = false; up = false; keysDown.Clear(); }
         internal static void Reset() { mouse = Vector3.zero; button = down = up = false; keysDown.Clear(); touchList.Clear(); }
     }
