@@ -369,6 +369,39 @@ public class MapJobsTests
     }
 
     [Fact]
+    public void DraggingTheMapMovesItsCameraByTheDragAndSpringsBackWithinTheMap() {
+        using (Play play = new Play(null)) {
+            Map(play);
+            Transform cam = Object.FindObjectOfType<UIDraggableCamera>().transform;
+            Vector3 start = cam.localPosition;
+            play.Do("drag 700 400 600 250", "wait 1");
+            Assert.Equal(start.x + 100f, cam.localPosition.x, 3);
+            Assert.Equal(start.y + 150f, cam.localPosition.y, 3);
+            // Far past the first mission on the left: let go, the camera comes back to the map's edge.
+            play.Do("drag 100 400 1100 400", "wait 2");
+            Assert.InRange(cam.localPosition.x, -Find("Map/MapMissions/Mission1").GetComponent<UIWidget>().width / 2f, 0f);
+            Assert.Equal(start.y + 150f, cam.localPosition.y, 3);
+            play.NoExceptions();
+        }
+    }
+
+    [Fact]
+    public void PinchingApartZoomsTheMapInToItsLimitAndTogetherZoomsOut() {
+        using (Play play = new Play(null)) {
+            Map(play);
+            UIViewport view = Object.FindObjectOfType<UIViewport>();
+            play.Do("pinch 100");
+            Assert.Equal(0.9f, view.fullSize, 3);
+            for (int i = 0; i < 10; i++) play.Do("pinch 100");
+            float nearest = view.fullSize;
+            Assert.InRange(nearest, 0.35f, 0.5f);
+            play.Do("pinch -100");
+            Assert.Equal(nearest + 0.1f, view.fullSize, 3);
+            play.NoExceptions();
+        }
+    }
+
+    [Fact]
     public void EscapeInAMissionPausesInsteadOfQuitting() {
         using (Play play = new Play(null)) {
             JourneyTests.EnterMissionOne(play);
