@@ -139,22 +139,16 @@ public class Commands
         PlayerLoop.Frame();
     }
 
-    // No widget here takes a press by the pointer (buttons answer `call`, the board reads the
-    // mouse), so NGUI hands it to the scene's drag camera: press, drag by each move, release.
     void Drag(float x1, float y1, float x2, float y2) {
         const int steps = 6;
-        UIDraggableCamera map = UnityEngine.Object.FindObjectOfType<UIDraggableCamera>();
         Input.SetMouse(new Vector3(x1, y1, 0), true);
-        if (map != null) map.Press(true);
         PlayerLoop.Frame();
         for (int i = 1; i <= steps; i++) {
             float t = (float)i / steps;
-            if (map != null) map.Drag(new Vector2(x2 - x1, y2 - y1) / steps);
             Input.SetMouse(new Vector3(x1 + (x2 - x1) * t, y1 + (y2 - y1) * t, 0), true);
             PlayerLoop.Frame();
         }
         Input.SetMouse(new Vector3(x2, y2, 0), false);
-        if (map != null) map.Press(false);
         PlayerLoop.Frame();
     }
 

@@ -4,6 +4,21 @@ using UnityEngine;
 public class UIDraggableCamera : MonoBehaviour {
     public Transform rootForBounds;
     public Vector2 scale = Vector2.one;
+    Vector3 lastMouse;
+
+    // NGUI's event camera hands a press that no widget takes to the drag camera: press, drag by
+    // each move of the pointer, release.
+    void Update() {
+        if (Input.GetMouseButtonDown(0)) {
+            lastMouse = Input.mousePosition;
+            Press(true);
+        } else if (Input.GetMouseButton(0)) {
+            Drag(Input.mousePosition - lastMouse);
+            lastMouse = Input.mousePosition;
+        } else if (Input.GetMouseButtonUp(0)) {
+            Press(false);
+        }
+    }
 
     // A finger down stops the camera's spring; lifting it brings the view back within bounds.
     public void Press(bool isPressed) {
