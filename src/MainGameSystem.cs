@@ -177,6 +177,8 @@ public class MainGameSystem : MonoBehaviour {
 
     List<Hero> team = new List<Hero>();
     Wall _wall;
+    // The copies of the wall bought for this mission on the preparation slider.
+    int _wallCopies;
     Vector3 _busHomePos;
 
     // Waiting for the hero and the monster to be ready before the next move.
@@ -687,6 +689,7 @@ public class MainGameSystem : MonoBehaviour {
         if (_wall != null) {
             _wall.startInit = true;
         }
+        _wallCopies = EncryptedPlayerPrefs.GetInt("WALL_COUNT", 0);
     }
 
     /// <summary>
@@ -1297,7 +1300,12 @@ public class MainGameSystem : MonoBehaviour {
             float hit = Mathf.Max(0f, damage - _wall._hitPoint);
             _wall._hp = Mathf.Max(0f, _wall._hp - hit);
             _wall.hpLabel.text = _wall._hp.ToString("F0");
-            if (_wall._hp <= 0f) {
+            if (_wall._hp <= 0f && _wallCopies > 0) {
+                // A copy bought for the mission stands in its place at full health.
+                _wallCopies--;
+                _wall._hp = _wall._maxHp;
+                _wall.hpLabel.text = _wall._hp.ToString("F0");
+            } else if (_wall._hp <= 0f) {
                 _wall.currentSprite.enabled = false;
                 PlaySfx(LM.levelData.destroyWall);
             }
@@ -1931,6 +1939,8 @@ public class MainGameSystem : MonoBehaviour {
     /// </summary>
     public void SaveParamsBeforeExit() {
         SaveHeroHealth();
+        // The wall copies served this mission only; the next one's page sells them again.
+        EncryptedPlayerPrefs.SetInt("WALL_COUNT", 0);
         if (!_gameEnd) {
             SaveHeroExperience();
         }
