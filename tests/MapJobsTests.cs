@@ -112,6 +112,23 @@ public class MapJobsTests
         }
     }
 
+    [Fact]
+    public void TheMapsNoticesAndLabelsCarryTheirNumbersAndNames() {
+        using (Play play = new Play(null)) {
+            Map(play, EPPrefs.SEASON_LEVEL, 24, EPPrefs.ACHIEVED_LEVEL, 24, EPPrefs.SURVIVAL_RECORD, 7, "bobUnlocked", 1);
+            Assert.Contains("flamethrower", Message().message.text);
+            Assert.Contains("7", Text("Map/Survival/waveRecord"));
+            Click(play, "Popups/MessagePopup/Close");
+            Click(play, "Map/Survival");
+            Assert.Contains("110", Message().message.text);
+            Click(play, "Popups/MessagePopup/Close");
+            Click(play, "HeroButtons/BOB");
+            play.Do("wait 1.5");
+            Assert.Contains("1", Text("Popups/HeroPopup/ScrollView/WeaponUpgrade1/rankLabelBox/rankLabel"));
+            play.NoExceptions();
+        }
+    }
+
     // ---- J4 -------------------------------------------------------------------------------------
 
     [Fact]

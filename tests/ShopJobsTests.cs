@@ -290,7 +290,7 @@ public class ShopJobsTests
             Click(play, "UI Root/HeroButtons/HUNTER");
             play.Do("wait 1.5");
             Assert.True(Commands.Find(Message).activeSelf);
-            Assert.Equal("account_lvl_required", Text(Message + "/message"));
+            Assert.StartsWith("hunter ", Text(Message + "/message"));
             Assert.Equal(Vector3.zero, Commands.Find(HeroPopup).transform.localScale);
             play.NoExceptions();
         }
