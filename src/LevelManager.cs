@@ -283,6 +283,11 @@ public partial class LevelManager : MonoBehaviour {
     }
     
     private void UnbusyMap(){
+        // A new player first reads the tutorial; closing it writes tutorial_Done and comes back here.
+        if(EncryptedPlayerPrefs.GetInt("tutorial" + "_Done", 0) == 0){
+            popupContainer.tutorialPopup.show = true;
+            return;
+        }
         // The connect prompt appears at most once, since the flag is set to 1 right after showing
         // it.
         if(EncryptedPlayerPrefs.GetInt(GameManager.playerPrefsData[PlayerPrefsItem.KEY_MAP_PROMO_ACTIVE], 0) == 0){

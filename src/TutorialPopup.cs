@@ -45,6 +45,12 @@ public class TutorialPopup : MonoBehaviour
 				gameObject.SetActive(false);
 				this.transform.localScale = new Vector3(0,0,0);
 				LM.popupContainer.current = PopupsContainer.PopupType.NONE;				
+				// The first close ends the new player's tutorial; the map then goes on to its promo.
+				if(EncryptedPlayerPrefs.GetInt("tutorial" + "_Done", 0) == 0)
+				{
+					EncryptedPlayerPrefs.SetInt("tutorial" + "_Done", 1);
+					LM.Invoke("UnbusyMap", 0f);
+				}
 			}
 		}
 	}
@@ -64,7 +70,7 @@ public class TutorialPopup : MonoBehaviour
 	{
 		// The map screen shows no close button, so there the popup only closes by paging past
 		// either end.
-		if(Application.loadedLevelName == "mapLevel")
+		if(Application.loadedLevelName == GameManager.sceneData[SceneItem.WORLD_MAP])
 			closeButton.SetActive(false);
 		else
 			closeButton.SetActive(true);

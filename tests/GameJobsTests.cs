@@ -15,6 +15,7 @@ public class GameJobsTests
     static MainGameSystem EnterMissionOne(Play play, Action seed) {
         Scenes.Start(null);
         play.Do("wait 5");
+        play.ReadTutorial();
         EncryptedPlayerPrefs.SetInt(EPPrefs.LEVEL_HINT + 1, 1);
         seed();
         play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission1\"", "wait 1");
@@ -150,6 +151,7 @@ public class GameJobsTests
         using (Play play = new Play(null)) {
             Scenes.Start(null);
             play.Do("wait 5");
+            play.ReadTutorial();
             EncryptedPlayerPrefs.SetInt(EPPrefs.SEASON_LEVEL, 109);
             EncryptedPlayerPrefs.SetInt(EPPrefs.ACHIEVED_LEVEL, 110);
             EncryptedPlayerPrefs.SetInt(EPPrefs.LEVEL_HINT + 0, 1);

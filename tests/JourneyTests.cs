@@ -27,6 +27,7 @@ public class JourneyTests
     internal static MainGameSystem EnterMissionOne(Play play) {
         Scenes.Start(null);
         play.Do("wait 5");
+        play.ReadTutorial();
         EncryptedPlayerPrefs.SetInt(EPPrefs.LEVEL_HINT + 1, 1);
         play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission1\"", "wait 1");
         for (int i = 0; i < 5; i++) play.Do("call SliderPopup OnSliderButtonClick from \"UI Root/Popups/SliderPopup/Next\"", "wait 0.5");
@@ -40,6 +41,7 @@ public class JourneyTests
         using (Play play = new Play(null)) {
             Scenes.Start(null);
             play.Do("wait 5");
+            play.ReadTutorial();
             EncryptedPlayerPrefs.SetInt(EPPrefs.LEVEL_HINT + 1, 1);
             play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission1\"", "wait 1",
                 "call SliderPopup OnSliderButtonClick from \"UI Root/Popups/SliderPopup/Next\"", "wait 1");

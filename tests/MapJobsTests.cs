@@ -9,6 +9,7 @@ public class MapJobsTests
     static void Map(Play play, params object[] saved) {
         Scenes.Start(null);
         play.Do("wait 5");
+        play.ReadTutorial();
         for (int i = 0; i < saved.Length; i += 2) {
             if (saved[i + 1] is string) EncryptedPlayerPrefs.SetString((string)saved[i], (string)saved[i + 1]);
             else EncryptedPlayerPrefs.SetInt((string)saved[i], (int)saved[i + 1]);
@@ -312,12 +313,14 @@ public class MapJobsTests
     // ---- J14 ------------------------------------------------------------------------------------
 
     [Fact]
-    public void TutorialPagesTurnBothWaysAndStartOrBackFromTheFirstCloses() {
+    public void ANewPlayersMapOpensTheTutorialOnceAndItsStartLeadsToThePromo() {
         using (Play play = new Play(null)) {
-            Map(play);
+            Scenes.Start(null);
+            play.Do("wait 5");
             const string tut = "Popups/TutorialPopup/";
-            // Nothing in the game opens the tutorial; its show flag is the only way in.
-            LevelManager.Instance.popupContainer.tutorialPopup.show = true;
+            Assert.True(Shown(tut));
+            Assert.False(Shown(tut + "Close"));
+            Assert.False(Shown("Popups/FacebookConnectPopup"));
             Transform view = Find(tut + "ScrollView").transform;
             Click(play, tut + "Next");
             Click(play, tut + "Next");
@@ -328,12 +331,14 @@ public class MapJobsTests
             Assert.Equal("START", Text(tut + "Next/Label"));
             Click(play, tut + "Next");
             Assert.False(Shown(tut));
-            Assert.Equal(PopupsContainer.PopupType.NONE, LevelManager.Instance.popupContainer.current);
+            Assert.True(Shown("Popups/FacebookConnectPopup"));
+            Assert.False(LevelManager.Instance.isMapBusy);
 
-            LevelManager.Instance.popupContainer.tutorialPopup.show = true;
-            Assert.Equal("NEXT", Text(tut + "Next/Label"));
-            Click(play, tut + "Prev");
+            PlayerPrefs.Save();
+            Scenes.Start(null);
+            play.Do("wait 5");
             Assert.False(Shown(tut));
+            Assert.False(LevelManager.Instance.isMapBusy);
             play.NoExceptions();
         }
     }

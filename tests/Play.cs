@@ -28,6 +28,12 @@ public class Play : IDisposable
         return this;
     }
 
+    /// <summary>A new player's first map opens the tutorial: paged through to START, as the player does.</summary>
+    public Play ReadTutorial() {
+        for (int i = 0; i < 5; i++) Do("call TutorialPopup OnSliderButtonClick from \"UI Root/Popups/TutorialPopup/Next\"");
+        return Do("wait 0.5");
+    }
+
     public void NoExceptions() {
         Assert.True(PlayerLoop.Exceptions.Count == 0, string.Join("\n", PlayerLoop.Exceptions));
     }

@@ -21,6 +21,7 @@ public class ShopJobsTests
     static void Returning(Play play, int gold, int cash, Action progress) {
         Scenes.Start(null);
         play.Do("wait 5");
+        play.ReadTutorial();
         EncryptedPlayerPrefs.SetInt("gold", gold);
         EncryptedPlayerPrefs.SetInt("cash", cash);
         if (progress != null) progress();
@@ -287,6 +288,7 @@ public class ShopJobsTests
         using (Play play = new Play(null)) {
             Scenes.Start(null);
             play.Do("wait 5");
+            play.ReadTutorial();
             Click(play, "UI Root/HeroButtons/HUNTER");
             play.Do("wait 1.5");
             Assert.True(Commands.Find(Message).activeSelf);
@@ -314,6 +316,7 @@ public class ShopJobsTests
         using (Play play = new Play(null)) {
             Scenes.Start(null);
             play.Do("wait 5");
+            play.ReadTutorial();
             OpenStore(play);
             Click(play, Store + "ScrollView/CashPage/CASH_100");
             Assert.Equal("Cancelled Purchase!", Text(Message + "/message"));
@@ -333,6 +336,7 @@ public class ShopJobsTests
         using (Play play = new Play(null)) {
             Scenes.Start(null);
             play.Do("wait 5");
+            play.ReadTutorial();
             OpenStore(play);
             Click(play, Store + "GoldTab");
             Click(play, Store + "RestorePurchases");
