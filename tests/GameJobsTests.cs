@@ -15,6 +15,7 @@ public class GameJobsTests
     static MainGameSystem EnterMissionOne(Play play, Action seed) {
         Scenes.Start(null);
         play.Do("wait 5");
+        play.ReadTutorial();
         seed();
         play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission1\"", "wait 1");
         for (int i = 0; i < 5; i++) play.Do("call SliderPopup OnSliderButtonClick from \"UI Root/Popups/SliderPopup/Next\"", "wait 0.5");
@@ -149,6 +150,7 @@ public class GameJobsTests
         using (Play play = new Play(null)) {
             Scenes.Start(null);
             play.Do("wait 5");
+            play.ReadTutorial();
             EncryptedPlayerPrefs.SetInt(EPPrefs.SEASON_LEVEL, 109);
             EncryptedPlayerPrefs.SetInt(EPPrefs.ACHIEVED_LEVEL, 110);
             PlayerPrefs.Save();

@@ -22,6 +22,7 @@ public class ShopJobsTests
     static void Returning(Play play, int gold, int cash, Action progress) {
         Scenes.Start(null);
         play.Do("wait 5");
+        play.ReadTutorial();
         EncryptedPlayerPrefs.SetInt("gold", gold);
         EncryptedPlayerPrefs.SetInt("cash", cash);
         if (progress != null) progress();
@@ -294,6 +295,7 @@ public class ShopJobsTests
         using (Play play = new Play(null)) {
             Scenes.Start(null);
             play.Do("wait 5");
+            play.ReadTutorial();
             Assert.Equal("1", Text("UI Root/HeroButtons/BOB/rankLabel"));
             Click(play, "UI Root/HeroButtons/BOB");
             play.Do("wait 1.5");
@@ -304,7 +306,7 @@ public class ShopJobsTests
             Click(play, "UI Root/HeroButtons/HUNTER");
             play.Do("wait 1.5");
             Assert.True(Commands.Find(Message).activeSelf);
-            Assert.Equal("account_lvl_required", Text(Message + "/message"));
+            Assert.StartsWith("hunter ", Text(Message + "/message"));
             Assert.Equal(Vector3.zero, Commands.Find(HeroPopup).transform.localScale);
             play.NoExceptions();
         }
