@@ -198,10 +198,12 @@ public partial class LevelManager : MonoBehaviour {
         
         yield return new WaitForSeconds(delay);
         switch(missionPlayMode){
-            // Story and survival load the same game scene; any other play mode, including NA,
-            // waits the delay and then loads nothing.
+            // Every play mode loads the same game scene; NA waits the delay and then loads nothing.
             case MainGameSystem.PlayMode.STORY: Application.LoadLevel(GameManager.sceneData[SceneItem.GAME]); break;
             case MainGameSystem.PlayMode.SURVIVAL: Application.LoadLevel(GameManager.sceneData[SceneItem.GAME]); break;
+            case MainGameSystem.PlayMode.NORMAL: Application.LoadLevel(GameManager.sceneData[SceneItem.GAME]); break;
+            case MainGameSystem.PlayMode.TIME_LIMIT: Application.LoadLevel(GameManager.sceneData[SceneItem.GAME]); break;
+            case MainGameSystem.PlayMode.MOVE_LIMIT: Application.LoadLevel(GameManager.sceneData[SceneItem.GAME]); break;
             }
     }
     
