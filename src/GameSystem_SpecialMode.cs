@@ -42,6 +42,9 @@ public class GameSystem_SpecialMode : MainGameSystem
 		MonsterQueue monsterQueue = monstersQueue.Find((MonsterQueue queue) => queue.order == 1);
 		monsterQueue.monster.spriteName = levelContainer.enemies[0].Name.ToString().ToLower();
 		monsterQueue.state = MonsterQueue.State.NORMAL;
+		// A limit starts full: 90 seconds or 22 moves, the caps of RestoreLimitPoints.
+		timeLimit = 90f;
+		moveLimit = 22;
 		base.Invoke("ShowupTablet", 3f);
 	}
 
