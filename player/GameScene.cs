@@ -295,6 +295,7 @@ public static partial class Scenes
         messagePopup.sprite = Sprite(message, "Sprite", "");
         messagePopup.sprite.gameObject.SetActive(false);
         messagePopup.spriteLabel = Label(message, "SpriteLabel", "");
+        Child(message, "Close").AddComponent<UIButton>().onClick.Add(new EventDelegate(messagePopup.OnButtonCloseClick));
         message.SetActive(false);
         popups.messagePopup = messagePopup;
 

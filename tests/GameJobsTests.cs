@@ -24,6 +24,27 @@ public class GameJobsTests
         return Object.FindObjectOfType<MainGameSystem>();
     }
 
+    /// <summary>A mission that the saved progress has reached, entered from the map after a restart.</summary>
+    static MainGameSystem EnterMission(Play play, int mission, Action seed = null) {
+        Scenes.Start(null);
+        play.Do("wait 5");
+        EncryptedPlayerPrefs.SetInt(EPPrefs.SEASON_LEVEL, mission - 1);
+        EncryptedPlayerPrefs.SetInt(EPPrefs.ACHIEVED_LEVEL, mission);
+        if (seed != null) seed();
+        PlayerPrefs.Save();
+        Scenes.Start(null);
+        play.Do("wait 5");
+        return FromMap(play, mission);
+    }
+
+    static MainGameSystem FromMap(Play play, int mission) {
+        play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission" + mission + "\"", "wait 1");
+        for (int i = 0; i < 5; i++) play.Do("call SliderPopup OnSliderButtonClick from \"UI Root/Popups/SliderPopup/Next\"", "wait 0.5");
+        play.Do("wait 6");
+        Assert.Equal(GameManager.sceneData[SceneItem.GAME], PlayerLoop.ActiveScene);
+        return Object.FindObjectOfType<MainGameSystem>();
+    }
+
     static Colour[,] Colours(Block[,] tiles) {
         Colour[,] c = new Colour[tiles.GetLength(0), tiles.GetLength(1)];
         for (int x = 0; x < c.GetLength(0); x++) for (int y = 0; y < c.GetLength(1); y++) c[x, y] = tiles[x, y] == null ? Colour.NONE : tiles[x, y]._type;
@@ -120,6 +141,9 @@ public class GameJobsTests
     }
 
     const string EndPopup = "UI Root/Popups/GameEndPopup/";
+    const string Message = "UI Root/Popups/MessagePopup/";
+
+    static Color Tint(UILabel label) { Color c = label.color; c.a = 1f; return c; }
 
     // ---- J17 -----------------------------------------------------------------------------------
 
@@ -139,6 +163,77 @@ public class GameJobsTests
             Assert.Equal(minigun.currentPower / minigun.maxPower, minigun.bar.fillAmount);
             Swap(play, game, PaintRunOfFour(game, Colour.GREEN));
             Assert.Equal(0f, medkit.currentPower);
+            play.NoExceptions();
+        }
+    }
+
+    [Fact]
+    public void MissionSixIsANormalMissionWonAsAStoryMissionIs() {
+        using (Play play = new Play(null)) {
+            MainGameSystem game = EnterMission(play, 6);
+            Assert.Equal(MainGameSystem.PlayMode.NORMAL, game.playMode);
+            PlayUntil(play, game, true, () => game._gameEnd);
+            play.Do("wait 3");
+            Assert.True(Commands.Find(EndPopup + "Won").activeSelf);
+            Assert.Equal(6, EncryptedPlayerPrefs.GetInt(EPPrefs.SEASON_LEVEL, 0));
+            play.NoExceptions();
+        }
+    }
+
+    // ---- J18 -----------------------------------------------------------------------------------
+
+    [Fact]
+    public void TheClockWaitsForItsFirstMessageTurnsYellowAndRedTakesTheMedkitsTimeAndAtZeroTheMissionIsLost() {
+        using (Play play = new Play(null)) {
+            MainGameSystem game = EnterMission(play, 259, () => {
+                EncryptedPlayerPrefs.SetString(EPPrefs.ROBOT, LTypes.ROBOT_LEVEL_MAX);
+                EncryptedPlayerPrefs.SetInt(Config.PS_MEDKIT_AUTO, 1);
+            });
+            UILabel tablet = LevelManager.Instance.uiElms._tabletLabel;
+            Assert.Equal(MainGameSystem.PlayMode.TIME_LIMIT, game.playMode);
+            play.Do("wait 2");
+            Assert.True(Commands.Find(Message).activeSelf);
+            Assert.Equal("1:30:0", tablet.text);
+            Click(play, Message + "Close");
+            Assert.Equal("1:29:5", tablet.text);
+            play.Do("wait 80");
+            Assert.Equal("0:9:5", tablet.text);
+            Assert.Equal(Color.yellow, Tint(tablet));
+            Tap(Strike(PowerStrike.MEDKIT_STRIKE));
+            play.Do("wait 2");
+            Assert.Equal("0:22:4", tablet.text);
+            Assert.Equal(Color.white, Tint(tablet));
+            play.Do("wait 18");
+            Assert.Equal("0:4:4", tablet.text);
+            Assert.Equal(Color.red, Tint(tablet));
+            play.Do("wait 10");
+            Assert.True(Commands.Find(EndPopup + "Lost").activeSelf);
+
+            Click(play, EndPopup + "ContinueButton");
+            play.Do("wait 8");
+            FromMap(play, 259);
+            Assert.False(Commands.Find(Message).activeSelf);
+            play.NoExceptions();
+        }
+    }
+
+    [Fact]
+    public void EachMoveTakesOneOfTwentyTwoButADragUnderTheFirstMessageNoneAndAtZeroTheMissionIsLost() {
+        using (Play play = new Play(null)) {
+            MainGameSystem game = EnterMission(play, 260);
+            UILabel tablet = LevelManager.Instance.uiElms._tabletLabel;
+            Assert.Equal(MainGameSystem.PlayMode.MOVE_LIMIT, game.playMode);
+            Swap(play, game, FindSwap(game, false));
+            play.Do("wait 1");
+            Assert.Equal("22", tablet.text);
+            Click(play, Message + "Close");
+            Swap(play, game, FindSwap(game, false));
+            play.Do("wait 0.1");
+            Assert.Equal("21", tablet.text);
+            PlayUntil(play, game, false, () => game._gameEnd);
+            play.Do("wait 3");
+            Assert.Equal("0", tablet.text);
+            Assert.True(Commands.Find(EndPopup + "Lost").activeSelf);
             play.NoExceptions();
         }
     }
