@@ -28,6 +28,7 @@ public class GameJobsTests
     static MainGameSystem EnterMission(Play play, int mission, Action seed = null) {
         Scenes.Start(null);
         play.Do("wait 5");
+        play.ReadTutorial();
         EncryptedPlayerPrefs.SetInt(EPPrefs.SEASON_LEVEL, mission - 1);
         EncryptedPlayerPrefs.SetInt(EPPrefs.ACHIEVED_LEVEL, mission);
         if (seed != null) seed();
@@ -350,6 +351,42 @@ public class GameJobsTests
             play.Do("wait 5");
             Assert.True(game._monster.isFrozen);
             Assert.Equal(turn + 1, game._monster._turn);
+            play.NoExceptions();
+        }
+    }
+
+    [Fact]
+    public void TwoWallCopiesBoughtForAMissionStandAgainAtFullHealthThenTheWallFallsAndTheNextPageSellsAgain() {
+        using (Play play = new Play(null)) {
+            Scenes.Start(null);
+            play.Do("wait 5");
+            play.ReadTutorial();
+            EncryptedPlayerPrefs.SetInt("current_wall", 1);
+            EncryptedPlayerPrefs.SetInt("gold", 300);
+            const string slider = "UI Root/Popups/SliderPopup/";
+            play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission1\"", "wait 1");
+            for (int i = 0; i < 3; i++) Click(play, slider + "Next");
+            Click(play, slider + "ScrollView/WallPage/WallSlide/GoldButton");
+            Click(play, slider + "ScrollView/WallPage/WallSlide/GoldButton");
+            for (int i = 0; i < 2; i++) Click(play, slider + "Next");
+            play.Do("wait 6");
+            MainGameSystem game = Object.FindObjectOfType<MainGameSystem>();
+            Wall wall = Object.FindObjectOfType<Wall>();
+            // A wall of two hits (20 each) keeps the test short.
+            wall._hp = wall._maxHp = 40f;
+            wall.hpLabel.text = "40";
+            System.Collections.Generic.List<string> seen = new System.Collections.Generic.List<string> { "40" };
+            for (int n = 0; n < 40 && wall.currentSprite.enabled; n++) {
+                Swap(play, game, FindSwap(game, false));
+                if (seen[seen.Count - 1] != wall.hpLabel.text) seen.Add(wall.hpLabel.text);
+            }
+            Assert.Equal(new[] { "40", "20", "40", "20", "40", "20", "0" }, seen);
+
+            play.Do("key Escape", "wait 0.5", "call PausePopup OnExitButtonClick", "wait 0.5", "call ConfirmPopup OnButtonYesClick", "wait 5");
+            play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission1\"", "wait 1");
+            for (int i = 0; i < 3; i++) Click(play, slider + "Next");
+            Assert.Equal("0 / 3", Text(slider + "ScrollView/WallPage/WallSlide/wallCountBox/wallCount"));
+            Assert.True(Commands.Find(slider + "ScrollView/WallPage/WallSlide/GoldButton").activeSelf);
             play.NoExceptions();
         }
     }
