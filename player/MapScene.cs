@@ -628,8 +628,9 @@ public static class MapScene
         return tab;
     }
 
-    // One row per achievement, in the order of GPGSIds.Achievement. The one-time unlocks (first
-    // goal 1) show as simple achievements, the counters with all three tiers.
+    // One row per achievement, in the order of GPGSIds.Achievement. The one-time unlocks (goals
+    // 1, 2, 3, of which only the first can be reached) show as simple achievements with their texts
+    // set here and no count; the counters show all three tiers.
     static void BuildAchievementsPopup(GameObject popups, GPGSAuthenticate gpgs) {
         GameObject go = Popup(popups, "AchievementsPopup");
         AchievementsPopup popup = go.AddComponent<AchievementsPopup>();
@@ -645,7 +646,7 @@ public static class MapScene
             row.transform.localPosition = new Vector3(0f, -160f * i, 0f);
             Achievement achievement = row.AddComponent<Achievement>();
             achievement.name = name;
-            achievement.type = GPGSIds.goals[name][0] == 1 ? GPGSIds.AchievementType.SIMPLE : GPGSIds.AchievementType.MULTI_INCREMENT;
+            achievement.type = GPGSIds.goals[name][2] == 3 ? GPGSIds.AchievementType.SIMPLE : GPGSIds.AchievementType.MULTI_INCREMENT;
             achievement.stars = new UISprite[4];
             GameObject stars = Scenes.Child(row, "Stars");
             for (int s = 0; s < achievement.stars.Length; s++) {
@@ -654,6 +655,12 @@ public static class MapScene
             GameObject claim = Button(row, "ClaimButton", popup, "OnClaimRewardClick");
             achievement.reward = Label(claim, "reward");
             Fill(achievement);
+            if (achievement.type == GPGSIds.AchievementType.SIMPLE) {
+                string key = name.ToString().ToLower();
+                achievement.title.text = string.Format(Localization.Get(key + "_title"), string.Empty);
+                achievement.description.text = string.Format(Localization.Get(key + "_description"), GPGSIds.goals[name][0]);
+                achievement.goal.gameObject.SetActive(false);
+            }
             // The reward and claimed marks show only once the row's script finds them earned.
             foreach (UISprite mark in new UISprite[] { achievement.rewardBg, achievement.rewardAvailable, achievement.checkIcon }) {
                 mark.gameObject.SetActive(false);

@@ -260,12 +260,14 @@ public class MapJobsTests
     // ---- J11 ------------------------------------------------------------------------------------
 
     [Fact]
-    public void AClaimedAchievementRewardAddsItsCashOnceAndShowsAsClaimed() {
+    public void EveryAchievementRowIsTitledAndAClaimedRewardAddsItsCashOnce() {
         using (Play play = new Play(null)) {
             // The first flamethrower upgrade earns the fireman achievement (5 cash).
             Map(play, "cash", 10, GPGSIds.Achievement.ACHIEVEMENT_FIREMAN.ToString(), 1);
             Click(play, "AchievementsButton");
             play.Do("wait 1");
+            Assert.All(LevelManager.Instance.popupContainer.achievementsPopup.achievements, a => Assert.NotEqual("", a.title.text));
+            Assert.Equal("0/1", Text("Popups/AchievementsPopup/ScrollView/BUILDER/goal"));
             const string row = "Popups/AchievementsPopup/ScrollView/FIREMAN/";
             Assert.True(Shown(row + "rewardAvailable"));
             Assert.True(Find(row + "ClaimButton").GetComponent<Collider>().enabled);
