@@ -11,14 +11,14 @@ public partial class LevelManager : MonoBehaviour
     /// Each local key is the achievement's enum name with one of these suffixes appended, so
     /// changing a suffix orphans the values already stored under the old key.
     /// </summary>
-    private const string TierOneFlagSuffix = "FLAG_SUFFIX_1";
-    private const string TierOneScoreSuffix = "SCORE_SUFFIX_1";
-    private const string TierTwoFlagSuffix = "FLAG_SUFFIX_2";
-    private const string TierTwoScoreSuffix = "SCORE_SUFFIX_2";
-    private const string TierThreeFlagSuffix = "FLAG_SUFFIX_3";
-    private const string TierThreeScoreSuffix = "SCORE_SUFFIX_3";
-    private const string FlagSuffix = "FLAG_SUFFIX";
-    private const string ScoreSuffix = "SCORE_SUFFIX";
+    private const string TierOneFlagSuffix = "_step1";
+    private const string TierOneScoreSuffix = "_progress1";
+    private const string TierTwoFlagSuffix = "_step2";
+    private const string TierTwoScoreSuffix = "_progress2";
+    private const string TierThreeFlagSuffix = "_step3";
+    private const string TierThreeScoreSuffix = "_progress3";
+    private const string FlagSuffix = "_doing";
+    private const string ScoreSuffix = "_progress";
 
     /// <summary>
     /// NoInlining keeps this method as a separate frame in stack traces and leaves it out of JIT
