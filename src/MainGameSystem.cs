@@ -1844,6 +1844,7 @@ public class MainGameSystem : MonoBehaviour {
 
         if (won && playMode != PlayMode.SURVIVAL && LM.currentLevel > EncryptedPlayerPrefs.GetInt(EPPrefs.SEASON_LEVEL, 0)) {
             EncryptedPlayerPrefs.SetInt(EPPrefs.SEASON_LEVEL, LM.currentLevel);
+            EncryptedPlayerPrefs.SetInt("achievements_recheck", 1);
         }
         // A mission's best score counts when it is won; survival always ends in defeat and keeps
         // its best score as well.

@@ -356,6 +356,32 @@ public class GameJobsTests
     }
 
     [Fact]
+    public void AWonMissionRaisesTheSurvivorCountOnTheMapAndReportsItToGooglePlay() {
+        using (Play play = new Play(null)) {
+            MainGameSystem game = JourneyTests.EnterMissionOne(play);
+            PlayUntil(play, game, true, () => game._gameEnd);
+            play.Do("wait 3");
+            Click(play, EndPopup + "ContinueButton");
+            play.Do("wait 8");
+            // The achievements are counted when the game starts.
+            System.IO.StringWriter log = new System.IO.StringWriter();
+            System.IO.TextWriter console = Console.Out;
+            Console.SetOut(log);
+            try {
+                Scenes.Start(null);
+                play.Do("wait 5");
+            } finally {
+                Console.SetOut(console);
+            }
+            Assert.Contains("Google Play Games: achievement ACHIEVEMENT_ID_10 at 1 steps", log.ToString());
+            Click(play, "UI Root/AchievementsButton");
+            play.Do("wait 1");
+            Assert.Equal("1/10", Text("UI Root/Popups/AchievementsPopup/ScrollView/SURVIVOR/goal"));
+            play.NoExceptions();
+        }
+    }
+
+    [Fact]
     public void ALostMissionGivesATenthOfTheExperienceAndOpensNothing() {
         using (Play play = new Play(null)) {
             MainGameSystem game = EnterMissionOne(play, () => {
