@@ -6,6 +6,8 @@ public class RecordsGrid : UIGrid
 	override protected void Sort (List<Transform> list)
 	{
 		list.Sort(SortByScore);
+		for (int i = 0; i < list.Count; i++)
+			list[i].GetComponent<PlayerItem>().place = i + 1;
 	}
 
 	public int SortByScore (Transform a, Transform b)

@@ -310,6 +310,25 @@ public class MapJobsTests
         }
     }
 
+    [Fact]
+    public void FriendsRecordsReadPlacesOneTwoThreeByScore() {
+        using (Play play = new Play(null)) {
+            Map(play);
+            // Friends' records kept from an earlier connection.
+            foreach (string[] f in new[] { new[] { "1", "Ann", "5" }, new[] { "2", "Ben", "12" }, new[] { "3", "Cid", "8" } }) {
+                LevelManager.Instance.fbUsersData[f[0]] = new FbUser { fbId = f[0], fbName = f[1], lastLevelPointer = int.Parse(f[2]) };
+            }
+            Click(play, "RecordsButton");
+            Transform rows = Find("Popups/RecordsPopup/MissionRecords/Grid").transform;
+            for (int i = 0; i < 3; i++) {
+                PlayerItem row = rows.GetChild(i).GetComponent<PlayerItem>();
+                Assert.Equal(new[] { "Ben", "Cid", "Ann" }[i], row.nameLabel.text);
+                Assert.Equal((i + 1).ToString(), row.placeLabel.text);
+            }
+            play.NoExceptions();
+        }
+    }
+
     // ---- J14 ------------------------------------------------------------------------------------
 
     [Fact]
