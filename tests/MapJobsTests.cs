@@ -278,12 +278,14 @@ public class MapJobsTests
     // ---- J11 ------------------------------------------------------------------------------------
 
     [Fact]
-    public void AClaimedAchievementRewardAddsItsCashOnceAndShowsAsClaimed() {
+    public void EveryAchievementRowIsTitledAndAClaimedRewardAddsItsCashOnce() {
         using (Play play = new Play(null)) {
             // The first flamethrower upgrade earns the fireman achievement (5 cash).
             Map(play, "cash", 10, GPGSIds.Achievement.ACHIEVEMENT_FIREMAN.ToString(), 1);
             Click(play, "AchievementsButton");
             play.Do("wait 1");
+            Assert.All(LevelManager.Instance.popupContainer.achievementsPopup.achievements, a => Assert.NotEqual("", a.title.text));
+            Assert.Equal("0/1", Text("Popups/AchievementsPopup/ScrollView/BUILDER/goal"));
             const string row = "Popups/AchievementsPopup/ScrollView/FIREMAN/";
             Assert.True(Shown(row + "rewardAvailable"));
             Assert.True(Find(row + "ClaimButton").GetComponent<Collider>().enabled);
@@ -322,6 +324,25 @@ public class MapJobsTests
             Transform chain = Find("Popups/RecordsPopup/ChainRecords/Grid").transform;
             Assert.Equal(1, chain.childCount);
             Assert.Equal("17", chain.GetChild(0).GetComponent<PlayerItem>().scoreLabel.text);
+            play.NoExceptions();
+        }
+    }
+
+    [Fact]
+    public void FriendsRecordsReadPlacesOneTwoThreeByScore() {
+        using (Play play = new Play(null)) {
+            Map(play);
+            // Friends' records kept from an earlier connection.
+            foreach (string[] f in new[] { new[] { "1", "Ann", "5" }, new[] { "2", "Ben", "12" }, new[] { "3", "Cid", "8" } }) {
+                LevelManager.Instance.fbUsersData[f[0]] = new FbUser { fbId = f[0], fbName = f[1], lastLevelPointer = int.Parse(f[2]) };
+            }
+            Click(play, "RecordsButton");
+            Transform rows = Find("Popups/RecordsPopup/MissionRecords/Grid").transform;
+            for (int i = 0; i < 3; i++) {
+                PlayerItem row = rows.GetChild(i).GetComponent<PlayerItem>();
+                Assert.Equal(new[] { "Ben", "Cid", "Ann" }[i], row.nameLabel.text);
+                Assert.Equal((i + 1).ToString(), row.placeLabel.text);
+            }
             play.NoExceptions();
         }
     }
