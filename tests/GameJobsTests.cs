@@ -490,9 +490,9 @@ public class GameJobsTests
     }
 
     [Fact]
-    public void AWonMissionRaisesTheSurvivorCountOnTheMapAndReportsItToGooglePlay() {
+    public void AWonTenthMissionRaisesTheSurvivorCountToItsGoalReportsItToGooglePlayAndItsRewardIsClaimed() {
         using (Play play = new Play(null)) {
-            MainGameSystem game = JourneyTests.EnterMissionOne(play);
+            MainGameSystem game = EnterMission(play, 10);
             PlayUntil(play, game, true, () => game._gameEnd);
             play.Do("wait 3");
             Click(play, EndPopup + "ContinueButton");
@@ -507,10 +507,14 @@ public class GameJobsTests
             } finally {
                 Console.SetOut(console);
             }
-            Assert.Contains("Google Play Games: achievement ACHIEVEMENT_ID_10 at 1 steps", log.ToString());
+            Assert.Contains("Google Play Games: achievement ACHIEVEMENT_ID_10 at 10 steps", log.ToString());
+            const string row = "UI Root/Popups/AchievementsPopup/ScrollView/SURVIVOR/";
             Click(play, "UI Root/AchievementsButton");
             play.Do("wait 1");
-            Assert.Equal("1/10", Text("UI Root/Popups/AchievementsPopup/ScrollView/SURVIVOR/goal"));
+            Assert.Equal("10/100", Text(row + "goal"));
+            int cash = EncryptedPlayerPrefs.GetInt("cash", 0);
+            Click(play, row + "ClaimButton");
+            Assert.Equal(cash + 5, EncryptedPlayerPrefs.GetInt("cash", 0));
             play.NoExceptions();
         }
     }
