@@ -306,7 +306,7 @@ public class ShopJobsTests
             Click(play, "UI Root/HeroButtons/HUNTER");
             play.Do("wait 1.5");
             Assert.True(Commands.Find(Message).activeSelf);
-            Assert.StartsWith("hunter ", Text(Message + "/message"));
+            Assert.Equal("hunter joins at mission 70", Text(Message + "/message"));
             Assert.Equal(Vector3.zero, Commands.Find(HeroPopup).transform.localScale);
             play.NoExceptions();
         }
