@@ -29,10 +29,6 @@ public class TweenAlpha : UITweener {
         TweenAlpha comp = Begin<TweenAlpha>(go, duration);
         comp.from = comp.value;
         comp.to = alpha;
-        if (duration <= 0f) {
-            comp.Sample(1f, true);
-            comp.enabled = false;
-        }
         return comp;
     }
 }
