@@ -456,33 +456,19 @@ public class MainGameSystem : MonoBehaviour {
     /// Whether the colour at (x, y) would complete a run of three with the colours known so far.
     /// </summary>
     static bool MakesRun(CommonBlock[,] colours, int x, int y, CommonBlock colour) {
-        int nx = colours.GetLength(0);
-        int ny = colours.GetLength(1);
-        for (int start = -2; start <= 0; start++) {
-            int run = 0;
-            for (int k = 0; k < 3; k++) {
-                int cx = x + start + k;
-                if (cx < 0 || cx >= nx || (cx != x && colours[cx, y] != colour)) {
-                    break;
-                }
-                run++;
-            }
-            if (run == 3) {
-                return true;
-            }
-            run = 0;
-            for (int k = 0; k < 3; k++) {
-                int cy = y + start + k;
-                if (cy < 0 || cy >= ny || (cy != y && colours[x, cy] != colour)) {
-                    break;
-                }
-                run++;
-            }
-            if (run == 3) {
-                return true;
-            }
+        return Alike(colours, x, y, 1, 0, colour) + Alike(colours, x, y, -1, 0, colour) >= 2
+            || Alike(colours, x, y, 0, 1, colour) + Alike(colours, x, y, 0, -1, colour) >= 2;
+    }
+
+    /// <summary>
+    /// How many cells of the colour follow (x, y) in the direction (dx, dy).
+    /// </summary>
+    static int Alike(CommonBlock[,] colours, int x, int y, int dx, int dy, CommonBlock colour) {
+        int count = 0;
+        for (x += dx, y += dy; x >= 0 && y >= 0 && x < colours.GetLength(0) && y < colours.GetLength(1) && colours[x, y] == colour; x += dx, y += dy) {
+            count++;
         }
-        return false;
+        return count;
     }
 
     Block NewSpecialBlock(SpecialBlock special, CommonBlock colour, int x, int y) {
