@@ -10,20 +10,6 @@ public class GameJobsTests
 {
     // ---- helpers -------------------------------------------------------------------------------
 
-    /// <summary>Mission 1 as JourneyTests enters it, with saved progress given on the map first
-    /// (after the map has looked at the heroes' health).</summary>
-    static MainGameSystem EnterMissionOne(Play play, Action seed) {
-        Scenes.Start(null);
-        play.Do("wait 5");
-        play.ReadTutorial();
-        seed();
-        play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission1\"", "wait 1");
-        for (int i = 0; i < 5; i++) play.Do("call SliderPopup OnSliderButtonClick from \"UI Root/Popups/SliderPopup/Next\"", "wait 0.5");
-        play.Do("wait 6");
-        Assert.Equal(GameManager.sceneData[SceneItem.GAME], PlayerLoop.ActiveScene);
-        return Object.FindObjectOfType<MainGameSystem>();
-    }
-
     /// <summary>A mission that the saved progress has reached, entered from the map after a restart.</summary>
     static MainGameSystem EnterMission(Play play, int mission, Action seed = null) {
         Scenes.Start(null);
@@ -35,15 +21,7 @@ public class GameJobsTests
         PlayerPrefs.Save();
         Scenes.Start(null);
         play.Do("wait 5");
-        return FromMap(play, mission);
-    }
-
-    static MainGameSystem FromMap(Play play, int mission) {
-        play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission" + mission + "\"", "wait 1");
-        for (int i = 0; i < 5; i++) play.Do("call SliderPopup OnSliderButtonClick from \"UI Root/Popups/SliderPopup/Next\"", "wait 0.5");
-        play.Do("wait 6");
-        Assert.Equal(GameManager.sceneData[SceneItem.GAME], PlayerLoop.ActiveScene);
-        return Object.FindObjectOfType<MainGameSystem>();
+        return JourneyTests.FromMap(play, mission);
     }
 
     static Colour[,] Colours(Block[,] tiles) {
@@ -212,7 +190,7 @@ public class GameJobsTests
 
             Click(play, EndPopup + "ContinueButton");
             play.Do("wait 8");
-            FromMap(play, 259);
+            JourneyTests.FromMap(play, 259);
             Assert.False(Commands.Find(Message).activeSelf);
             play.NoExceptions();
         }
@@ -273,7 +251,7 @@ public class GameJobsTests
     [Fact]
     public void AChargedMinigunSendsTheBusInToShootTheMonsterOnceAndBackHome() {
         using (Play play = new Play(null)) {
-            MainGameSystem game = EnterMissionOne(play, () => EncryptedPlayerPrefs.SetInt(Config.PS_MINIGUN_AUTO, 1));
+            MainGameSystem game = JourneyTests.EnterMissionOne(play, () => EncryptedPlayerPrefs.SetInt(Config.PS_MINIGUN_AUTO, 1));
             PowerStrike minigun = Strike(PowerStrike.MINIGUN_STRIKE);
             Assert.Equal(minigun.maxPower, minigun.currentPower);
             Assert.Equal(0, EncryptedPlayerPrefs.GetInt(Config.PS_MINIGUN_AUTO, -1));
@@ -297,7 +275,7 @@ public class GameJobsTests
     [Fact]
     public void TheLastOpenedStrikeOpensThoseBeforeItAndTheMedkitHealsTheHero() {
         using (Play play = new Play(null)) {
-            MainGameSystem game = EnterMissionOne(play, () => {
+            MainGameSystem game = JourneyTests.EnterMissionOne(play, () => {
                 EncryptedPlayerPrefs.SetString(EPPrefs.ROBOT, "icethrower");
                 EncryptedPlayerPrefs.SetInt(Config.PS_MEDKIT_AUTO, 1);
                 EncryptedPlayerPrefs.SetInt("bob_hp", 100);
@@ -322,7 +300,7 @@ public class GameJobsTests
     [Fact]
     public void TheFireIceAndLauncherButtonsEachFireTheirOwnStrike() {
         using (Play play = new Play(null)) {
-            MainGameSystem game = EnterMissionOne(play, () => {
+            MainGameSystem game = JourneyTests.EnterMissionOne(play, () => {
                 EncryptedPlayerPrefs.SetString(EPPrefs.ROBOT, "launcher");
                 EncryptedPlayerPrefs.SetInt(Config.PS_FLAMETHROWER_AUTO, 1);
                 EncryptedPlayerPrefs.SetInt(Config.PS_ICETHROWER_AUTO, 1);
@@ -341,7 +319,7 @@ public class GameJobsTests
     [Fact]
     public void ARankOneIcethrowerPutsTheMonstersNextHitOffByOneMove() {
         using (Play play = new Play(null)) {
-            MainGameSystem game = EnterMissionOne(play, () => {
+            MainGameSystem game = JourneyTests.EnterMissionOne(play, () => {
                 EncryptedPlayerPrefs.SetString(EPPrefs.ROBOT, "icethrower");
                 EncryptedPlayerPrefs.SetInt("icethrower_activated", 1);
                 EncryptedPlayerPrefs.SetInt(Config.PS_ICETHROWER_AUTO, 1);
@@ -364,8 +342,7 @@ public class GameJobsTests
             EncryptedPlayerPrefs.SetInt("current_wall", 1);
             EncryptedPlayerPrefs.SetInt("gold", 300);
             const string slider = "UI Root/Popups/SliderPopup/";
-            play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission1\"", "wait 1");
-            for (int i = 0; i < 3; i++) Click(play, slider + "Next");
+            ShopJobsTests.OpenSlider(play, 3);
             Click(play, slider + "ScrollView/WallPage/WallSlide/GoldButton");
             Click(play, slider + "ScrollView/WallPage/WallSlide/GoldButton");
             for (int i = 0; i < 2; i++) Click(play, slider + "Next");
@@ -383,8 +360,7 @@ public class GameJobsTests
             Assert.Equal(new[] { "40", "20", "40", "20", "40", "20", "0" }, seen);
 
             play.Do("key Escape", "wait 0.5", "call PausePopup OnExitButtonClick", "wait 0.5", "call ConfirmPopup OnButtonYesClick", "wait 5");
-            play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission1\"", "wait 1");
-            for (int i = 0; i < 3; i++) Click(play, slider + "Next");
+            ShopJobsTests.OpenSlider(play, 3);
             Assert.Equal("0 / 3", Text(slider + "ScrollView/WallPage/WallSlide/wallCountBox/wallCount"));
             Assert.True(Commands.Find(slider + "ScrollView/WallPage/WallSlide/GoldButton").activeSelf);
             play.NoExceptions();
@@ -446,7 +422,7 @@ public class GameJobsTests
     [Fact]
     public void AHeroHurtInAMissionComesBackToTheMapHurtAndHealsOverTime() {
         using (Play play = new Play(null)) {
-            MainGameSystem game = EnterMissionOne(play, () => EncryptedPlayerPrefs.SetInt("bob_hp", 100));
+            MainGameSystem game = JourneyTests.EnterMissionOne(play, () => EncryptedPlayerPrefs.SetInt("bob_hp", 100));
             play.Do("key Escape", "wait 0.5", "call PausePopup OnExitButtonClick", "wait 0.5", "call ConfirmPopup OnButtonYesClick", "wait 5");
             Assert.Equal(GameManager.sceneData[SceneItem.WORLD_MAP], PlayerLoop.ActiveScene);
             Assert.InRange(EncryptedPlayerPrefs.GetInt("bob_hp", 0), 100, 200);
@@ -522,7 +498,7 @@ public class GameJobsTests
     [Fact]
     public void ALostMissionGivesATenthOfTheExperienceAndOpensNothing() {
         using (Play play = new Play(null)) {
-            MainGameSystem game = EnterMissionOne(play, () => {
+            MainGameSystem game = JourneyTests.EnterMissionOne(play, () => {
                 EncryptedPlayerPrefs.SetInt("bob_hp", 10);
                 EncryptedPlayerPrefs.SetInt("hunter_hp", 0);
                 EncryptedPlayerPrefs.SetInt("crashgirl_hp", 0);

@@ -1,6 +1,8 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class JourneyTests
 {
@@ -23,12 +25,19 @@ public class JourneyTests
         }
     }
 
-    /// <summary>Mission 1 from the map, the way its buttons are wired, up to the game scene.</summary>
-    internal static MainGameSystem EnterMissionOne(Play play) {
+    /// <summary>Mission 1 from the map, the way its buttons are wired, up to the game scene, with
+    /// saved progress given on the map first (after the map has looked at the heroes' health).</summary>
+    internal static MainGameSystem EnterMissionOne(Play play, Action seed = null) {
         Scenes.Start(null);
         play.Do("wait 5");
         play.ReadTutorial();
-        play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission1\"", "wait 1");
+        if (seed != null) seed();
+        return FromMap(play, 1);
+    }
+
+    /// <summary>A mission the map has open, through its preparation slider, up to the game scene.</summary>
+    internal static MainGameSystem FromMap(Play play, int mission) {
+        play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission" + mission + "\"", "wait 1");
         for (int i = 0; i < 5; i++) play.Do("call SliderPopup OnSliderButtonClick from \"UI Root/Popups/SliderPopup/Next\"", "wait 0.5");
         play.Do("wait 6");
         Assert.Equal(GameManager.sceneData[SceneItem.GAME], PlayerLoop.ActiveScene);

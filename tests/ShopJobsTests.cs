@@ -32,7 +32,7 @@ public class ShopJobsTests
     }
 
     /// <summary>Mission 1's preparation slider, paged forward to the given page (1 heroes ... 4 top gun).</summary>
-    static void OpenSlider(Play play, int page) {
+    internal static void OpenSlider(Play play, int page) {
         play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission1\"", "wait 1");
         for (int i = 0; i < page; i++) Click(play, Slider + "Next");
     }
