@@ -1102,7 +1102,7 @@ public class MainGameSystem : MonoBehaviour {
         // Matching and touches wait while the hero attacks.
         _gameState = GameState.GAME_WORK;
         _hero.arrowsFired = 0;
-        bool melee = !string.IsNullOrEmpty(_hero._currentMeleeAttack) && _monster != null && _monster._currentStep >= _monster._totalSteps;
+        bool melee = StrikesInMelee(_monster);
         _heroAttackPending = true;
         _heroAttackDone = false;
         _heroAttackDeadline = Time.time + ANIMATION_WAIT;
@@ -1113,6 +1113,13 @@ public class MainGameSystem : MonoBehaviour {
             _hero.rangeAttackPlay();
             PlayHeroSound(_hero.rangeAttackAudio);
         }
+    }
+
+    /// <summary>
+    /// Whether the hero strikes the monster in melee: with a melee weapon, once it has come all the way.
+    /// </summary>
+    bool StrikesInMelee(Monster monster) {
+        return !string.IsNullOrEmpty(_hero._currentMeleeAttack) && monster != null && monster._currentStep >= monster._totalSteps;
     }
 
     /// <summary>
@@ -1390,9 +1397,8 @@ public class MainGameSystem : MonoBehaviour {
             _hero.currentExp += Mathf.RoundToInt(dead._maxhp / 2f);
             string killsKey = HeroKey(_hero, "_kills");
             EncryptedPlayerPrefs.SetInt(killsKey, EncryptedPlayerPrefs.GetInt(killsKey, 0) + 1);
-            // The weapon that struck last gets the kill too: the melee one once the monster had come all the way.
-            bool melee = !string.IsNullOrEmpty(_hero._currentMeleeAttack) && dead._currentStep >= dead._totalSteps;
-            string weaponKills = (melee ? _hero.weaponMelee : _hero.weaponRange) + generalManager.kills;
+            // The weapon that struck last gets the kill too.
+            string weaponKills = (StrikesInMelee(dead) ? _hero.weaponMelee : _hero.weaponRange) + generalManager.kills;
             EncryptedPlayerPrefs.SetInt(weaponKills, EncryptedPlayerPrefs.GetInt(weaponKills, 0) + 1);
         }
         missionRecord += 100 * Mathf.Max(1, dead._rank);
