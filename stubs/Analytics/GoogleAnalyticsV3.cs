@@ -8,11 +8,4 @@ public class GoogleAnalyticsV3 : MonoBehaviour
         Debug.Log("Google Analytics: session started");
     }
 
-    public void LogScreen(string title) {
-        Debug.Log("Google Analytics: screen " + title);
-    }
-
-    public void LogEvent(string eventCategory, string eventAction, string eventLabel, long value) {
-        Debug.Log("Google Analytics: event " + eventCategory + "/" + eventAction + "/" + eventLabel + " " + value);
-    }
 }

@@ -75,13 +75,6 @@ namespace Facebook.Unity
             });
         }
 
-        public static void LogOut() {
-            if (AccessToken.CurrentAccessToken != null) {
-                sessions.Remove(AccessToken.CurrentAccessToken.TokenString);
-                AccessToken.CurrentAccessToken = null;
-            }
-        }
-
         /// <summary>
         /// The SDK's state lives as long as the player: when the player is started afresh
         /// (PlayerLoop.Reset), nobody is signed in and the SDK is not initialized any more.

@@ -48,11 +48,6 @@ public class LTDescr {
         return this;
     }
 
-    public LTDescr setDelay(float seconds) {
-        delay = seconds;
-        return this;
-    }
-
     public LTDescr setOnComplete(Action onComplete) {
         this.onComplete = onComplete;
         return this;

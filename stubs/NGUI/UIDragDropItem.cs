@@ -8,10 +8,6 @@ public class UIDragDropItem : MonoBehaviour {
     protected UIGrid mGrid;
     protected bool mDragging = false;
 
-    public bool isDragging {
-        get { return mDragging; }
-    }
-
     // The whole gesture: picks the item up, moves it to the given local position and lets go.
     public void Drag(Vector3 toLocalPosition) {
         if (!interactable || mDragging || !gameObject.activeInHierarchy) {

@@ -79,27 +79,6 @@ namespace Spine
             }
         }
 
-        public void ClearTracks() {
-            for (int i = 0; i < tracks.Count; i++) {
-                ClearTrack(i);
-            }
-        }
-
-        /// <summary>
-        /// Fires the Event handlers with an event of that name on the first track that is
-        /// playing, as a keyed event in the animation would. Nothing happens on an idle skeleton.
-        /// </summary>
-        public void FireEvent(string name) {
-            for (int i = 0; i < tracks.Count; i++) {
-                if (tracks[i] != null) {
-                    if (Event != null) {
-                        Event(this, i, new Spine.Event(name, tracks[i].Time));
-                    }
-                    return;
-                }
-            }
-        }
-
         /// <summary>
         /// Advances every track by delta seconds: Complete at the end of each pass, then the
         /// queued entry takes over, or a finished one-shot clears its track.

@@ -47,7 +47,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
 
         public static void print(object message) { Debug.Log(message); }
 
@@ -67,7 +66,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) { PlayerLoop.StopCoroutines(this, r => r.Runs(routine)); }
         public void StopCoroutine(Coroutine routine) { PlayerLoop.StopCoroutines(this, r => r == routine); }
         public void StopCoroutine(string methodName) { PlayerLoop.StopCoroutines(this, r => r.method == methodName); }
-        public void StopAllCoroutines() { PlayerLoop.StopCoroutines(this, r => true); }
     }
 
     public class YieldInstruction { }
@@ -106,6 +104,5 @@ namespace UnityEngine
     {
         public bool isDone { get { return true; } }
         public float progress { get { return 1f; } }
-        public bool allowSceneActivation = true;
     }
 }

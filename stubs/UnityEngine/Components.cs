@@ -23,10 +23,8 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public FilterMode filterMode { get; set; }
         public TextureWrapMode wrapMode { get; set; }
     }
-    public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
@@ -35,10 +33,7 @@ namespace UnityEngine
         public Texture2D() : this(2, 2) { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
-        public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
         public void Apply() { }
-        public void SetPixel(int x, int y, Color c) { }
-        public Color GetPixel(int x, int y) { return Color.clear; }
     }
 
     public class Sprite : Object
@@ -58,20 +53,15 @@ namespace UnityEngine
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get; set; }
         public Vector2 mainTextureOffset { get; set; }
-        public Vector2 mainTextureScale { get; set; }
         public int renderQueue { get; set; }
         public Color GetColor(string name) { Color c; return colors.TryGetValue(name, out c) ? c : Color.white; }
         public void SetColor(string name, Color value) { colors[name] = value; }
-        public bool HasProperty(string name) { return true; }
         public void SetFloat(string name, float value) { }
-        public void SetTexture(string name, Texture t) { }
     }
 
     public class AudioClip : Object
     {
         public float length { get { return 1f; } }
-        public int samples { get { return 44100; } }
-        public int frequency { get { return 44100; } }
     }
 
     public enum AudioRolloffMode { Logarithmic, Linear, Custom }
@@ -79,7 +69,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
     }
     public class BoxCollider : Collider
     {
@@ -92,12 +81,9 @@ namespace UnityEngine
     {
         Material mat;
         public bool enabled = true;
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
         public Material material { get { if (mat == null) mat = new Material { name = name }; return mat; } set { mat = value; } }
         public Material sharedMaterial { get { return material; } set { mat = value; } }
         public Material[] materials { get { return new Material[] { material }; } set { if (value != null && value.Length > 0) mat = value[0]; } }
-        public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
     }
     public class MeshRenderer : Renderer { }
     public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; public bool flipX, flipY; }
@@ -112,16 +98,11 @@ namespace UnityEngine
         bool playing;
         float playedAt;
         public float startSize = 1f;
-        public Color startColor = Color.white;
         public float startLifetime = 1f;
-        public float startSpeed = 1f;
         public float duration = 1f;
         public bool loop;
-        public float playbackSpeed = 1f;
         public bool playOnAwake;
         public bool isPlaying { get { return playing && (loop || Time.time - playedAt < duration + startLifetime); } }
-        public bool isStopped { get { return !isPlaying; } }
-        public int particleCount { get { return isPlaying ? 1 : 0; } }
         public void Play() { Play(true); }
         public void Play(bool withChildren) {
             playing = true; playedAt = Time.time;
@@ -142,12 +123,8 @@ namespace UnityEngine
         float startedAt;
         public AudioClip clip;
         public float volume = 1f;
-        public float pitch = 1f;
         public bool loop;
         public bool playOnAwake = true;
-        public bool mute;
-        public float spatialBlend;
-        public float minDistance = 1f, maxDistance = 500f;
         public AudioRolloffMode rolloffMode;
         public float time { get { return clip == null || !playing ? 0f : loop ? (Time.time - startedAt) % clip.length : Math.Min(clip.length, Time.time - startedAt); } set { startedAt = Time.time - value; } }
         public bool isPlaying { get { return playing && clip != null && (loop || Time.time - startedAt < clip.length); } }
@@ -161,36 +138,20 @@ namespace UnityEngine
 
     public class AudioListener : Behaviour { public static float volume = 1f; public static bool pause; }
 
-    public struct AnimatorStateInfo
-    {
-        internal string state;
-        internal float startedAt;
-        public bool IsName(string name) { return state == name; }
-        public float normalizedTime { get { return Time.time - startedAt; } }
-        public float length { get { return 1f; } }
-        public int fullPathHash { get { return Animator.StringToHash(state ?? ""); } }
-        public int shortNameHash { get { return fullPathHash; } }
-    }
-
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-        readonly Dictionary<int, AnimatorStateInfo> states = new Dictionary<int, AnimatorStateInfo>();
+        readonly Dictionary<int, string> states = new Dictionary<int, string>();
         public float speed = 1f;
-        public bool applyRootMotion;
         public void Play(string state) { Play(state, 0); }
-        public void Play(string state, int layer) { states[layer] = new AnimatorStateInfo { state = state, startedAt = Time.time }; }
+        public void Play(string state, int layer) { states[layer] = state; }
         public void Play(string state, int layer, float normalizedTime) { Play(state, layer); }
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
         public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) && v is int ? (int)v : 0; }
         public void SetFloat(string name, float value) { parameters[name] = value; }
         public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
         public void SetTrigger(string name) { parameters[name] = true; }
-        public void ResetTrigger(string name) { parameters.Remove(name); }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { AnimatorStateInfo s; states.TryGetValue(layer, out s); return s; }
-        public static int StringToHash(string name) { unchecked { int h = 17; foreach (char c in name) h = h * 31 + c; return h; } }
     }
 
     public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
@@ -203,31 +164,20 @@ namespace UnityEngine
         float startedAt;
         public AnimationClip clip;
         public WrapMode wrapMode;
-        public bool playAutomatically = true;
         public bool Play() { return Play(clip != null ? clip.name : "default"); }
         public bool Play(string name) { current = name; startedAt = Time.time; return true; }
         public void Stop() { current = null; }
         public bool isPlaying { get { return current != null && (wrapMode == WrapMode.Loop || Time.time - startedAt < 1f); } }
-        public bool IsPlaying(string name) { return current == name && isPlaying; }
     }
-
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     /// <summary>Maps screen points to world points in a fixed way: the screen's height spans twice orthographicSize.</summary>
     public class Camera : Behaviour
     {
         public float orthographicSize = 1f;
-        public bool orthographic = true;
-        public float fieldOfView = 60f;
         public float depth;
-        public int cullingMask = -1;
-        public Color backgroundColor = Color.black;
-        public CameraClearFlags clearFlags;
         public Rect rect = new Rect(0, 0, 1, 1);
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
         public static Camera main { get { foreach (Camera c in FindObjectsOfType<Camera>()) if (c.tag == "MainCamera") return c; return FindObjectOfType<Camera>(); } }
         public static Camera current { get { return main; } }
-        public static Camera[] allCameras { get { return FindObjectsOfType<Camera>(); } }
         float UnitsPerPixel { get { return 2f * orthographicSize / Screen.height; } }
         public Vector3 ScreenToWorldPoint(Vector3 p) {
             Vector3 local = new Vector3((p.x - Screen.width / 2f) * UnitsPerPixel, (p.y - Screen.height / 2f) * UnitsPerPixel, p.z);

@@ -31,7 +31,6 @@ namespace UnityEngine
         public bool activeInHierarchy {
             get { Transform p = transform.parent; return activeSelfFlag && (p == null || p.gameObject.activeInHierarchy); }
         }
-        public bool isStatic { get; set; }
 
         public void SetActive(bool value) {
             if (activeSelfFlag == value) return;
@@ -110,10 +109,6 @@ namespace UnityEngine
                 return null;
             }
             foreach (Transform t in PlayerLoop.InTree<Transform>(null, false)) if (t.gameObject.name == name) return t.gameObject;
-            return null;
-        }
-        public static GameObject FindGameObjectWithTag(string tag) {
-            foreach (Transform t in PlayerLoop.InTree<Transform>(null, false)) if (t.gameObject.tag == tag) return t.gameObject;
             return null;
         }
         public static GameObject[] FindGameObjectsWithTag(string tag) {

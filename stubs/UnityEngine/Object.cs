@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public virtual string name { get { return objName; } set { objName = value ?? ""; } }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() { return id; }
 
         internal static bool Alive(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
         public static implicit operator bool(Object o) { return Alive(o); }
@@ -31,7 +30,6 @@ namespace UnityEngine
 
         public static void Destroy(Object o) { Destroy(o, 0f); }
         public static void Destroy(Object o, float t) { if (Alive(o)) PlayerLoop.ScheduleDestroy(o, t); }
-        public static void DestroyImmediate(Object o) { if (Alive(o)) PlayerLoop.DestroyNow(o); }
         public static void DontDestroyOnLoad(Object o) {
             GameObject go = o as GameObject ?? (o is Component ? ((Component)o).gameObject : null);
             if (go != null) go.transform.root.gameObject.persistent = true;

@@ -96,7 +96,6 @@ namespace UnityEngine
             pendingScene = null;
             foreach (GameObject r in roots.ToArray()) if (!r.persistent) DestroyNow(r);
             activeScene = name;
-            Time.LevelLoaded();
             loading = new List<Component>();
             try { scenes[name](); }
             catch (Exception e) { LogException(e); }

@@ -65,9 +65,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { Values[key] = value; dirty = true; }
         public static void SetFloat(string key, float value) { Values[key] = value; dirty = true; }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; dirty = true; }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Values.Remove(key)) dirty = true; }
-        public static void DeleteAll() { Values.Clear(); dirty = true; }
         public static void Save() { dirty = true; Flush(); }
 
         internal static void Flush() {

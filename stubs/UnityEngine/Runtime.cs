@@ -11,13 +11,9 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float unscaledDeltaTime { get { return PlayerLoop.FrameTime; } }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
-        public static float fixedDeltaTime = 0.02f;
         public static float timeScale = 1f;
         public static int frameCount { get; private set; }
-        static float levelLoadTime;
 
         internal static void Advance() {
             frameCount++;
@@ -25,24 +21,20 @@ namespace UnityEngine
             time += deltaTime;
             unscaledTime += PlayerLoop.FrameTime;
         }
-        internal static void LevelLoaded() { levelLoadTime = time; }
-        internal static void Reset() { time = 0; deltaTime = 0; unscaledTime = 0; frameCount = 0; timeScale = 1f; levelLoadTime = 0; }
+        internal static void Reset() { time = 0; deltaTime = 0; unscaledTime = 0; frameCount = 0; timeScale = 1f; }
     }
 
     public static class Debug
     {
         public static void Log(object message) { Console.Out.WriteLine(message); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Console.Out.WriteLine("Warning: " + message); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception e) { Console.Error.WriteLine(e.ToString()); }
         public static void DrawLine(Vector3 a, Vector3 b) { }
         public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-        public static bool isDebugBuild { get { return false; } }
     }
 
     public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Menu = 319 }
@@ -54,7 +46,6 @@ namespace UnityEngine
         public Vector2 position;
         public Vector2 deltaPosition;
         public float deltaTime;
-        public int tapCount;
         public TouchPhase phase;
     }
 
@@ -70,13 +61,9 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int b) { return b == 0 && down; }
         public static bool GetMouseButtonUp(int b) { return b == 0 && up; }
         public static bool GetKeyDown(KeyCode k) { return keysDown.Contains(k); }
-        public static bool GetKey(KeyCode k) { return keysDown.Contains(k); }
-        public static bool GetKeyUp(KeyCode k) { return false; }
         public static int touchCount { get { return touchList.Count; } }
         public static Touch GetTouch(int i) { return touchList[i]; }
         public static Touch[] touches { get { return touchList.ToArray(); } }
-        public static bool multiTouchEnabled { get; set; }
-        public static bool touchSupported { get { return false; } }
 
         /// <summary>Moves the pointer; pressed says whether the left button is held.</summary>
         public static void SetMouse(Vector3 position, bool pressed) {
@@ -106,7 +93,6 @@ namespace UnityEngine
         public static void LoadLevel(string name) { SceneManager.LoadScene(name); }
         public static void LoadLevel(int index) { SceneManager.LoadScene(index); }
         public static string loadedLevelName { get { return PlayerLoop.ActiveScene; } }
-        public static int loadedLevel { get { return PlayerLoop.SceneIndex(PlayerLoop.ActiveScene); } }
         public static void Quit() { Debug.Log("Application.Quit"); PlayerLoop.QuitRequested = true; }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static SystemLanguage systemLanguage {
@@ -117,15 +103,9 @@ namespace UnityEngine
             }
         }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static string version { get { return "1.0"; } }
-        public static string bundleIdentifier { get { return "zombie-defence"; } }
-        public static int targetFrameRate { get; set; }
-        public static bool runInBackground { get; set; }
         public static string persistentDataPath { get { return Path.GetDirectoryName(Path.GetFullPath(PlayerPrefs.FilePath)); } }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
         public static void OpenURL(string url) { Debug.Log("Open URL: " + url); }
     }
 
@@ -135,13 +115,8 @@ namespace UnityEngine
     {
         public static int width { get { return 1280; } }
         public static int height { get { return 720; } }
-        public static float dpi { get { return 160f; } }
         public static ScreenOrientation orientation { get; set; }
-        public static int sleepTimeout { get; set; }
-        public static bool fullScreen { get; set; }
     }
-
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     public static class Resources
     {
@@ -174,7 +149,6 @@ namespace UnityEngine
             return asset;
         }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
-        public static void UnloadAsset(Object o) { }
     }
 }
 
@@ -184,7 +158,6 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool isLoaded { get { return true; } }
     }
 
     public enum LoadSceneMode { Single, Additive }

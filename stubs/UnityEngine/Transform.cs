@@ -53,7 +53,6 @@ namespace UnityEngine
             parentT.children.Remove(this);
             parentT.children.Insert(Math.Max(0, Math.Min(i, parentT.children.Count)), this);
         }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
         public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 
         public Transform Find(string path) {
