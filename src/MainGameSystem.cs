@@ -663,8 +663,8 @@ public class MainGameSystem : MonoBehaviour {
         _bus.Finish = OnFinishedBusAnim;
         _bus.Started = OnStartedBusAnim;
         _bus.EventDone = OnEventBusAnim;
-        // The map saves the last power strike it opened in lower case ("medkit"); the buttons
-        // compare the animation names ("Medkit").
+        // The map saves the last power strike it opened in lower case ("minigun"); the buttons
+        // compare the animation names ("Minigun").
         string robot = EncryptedPlayerPrefs.GetString(EPPrefs.ROBOT, LTypes.NONE);
         _bus.lastPowerStrike = string.IsNullOrEmpty(robot) ? string.Empty : robot.Substring(0, 1).ToUpper() + robot.Substring(1).ToLower();
         _bus.startInit = true;

@@ -194,10 +194,10 @@ public class PowerStrike : MonoBehaviour
                 rankKey = Config.PS_MEDKIT_RANK;
                 autoKey = Config.PS_MEDKIT_AUTO;
                 lastPowerStrike = mgs._bus.lastPowerStrike;
-                // Unlocks follow a fixed chain: Minigun, Medkit, Flamethrower, Icethrower,
+                // Unlocks follow a fixed chain: Minigun with Medkit, Flamethrower, Icethrower,
                 // Launcher. A strike unlocks when the last unlocked one is itself or any later
                 // one. For example, "Icethrower" unlocks Medkit, Fire and Ice, but not Launcher.
-                unlocked = lastPowerStrike == "Medkit" || lastPowerStrike == "Flamethrower"
+                unlocked = lastPowerStrike == "Minigun" || lastPowerStrike == "Flamethrower"
                     || lastPowerStrike == "Icethrower" || lastPowerStrike == "Launcher";
                 break;
             case FIRE_STRIKE:

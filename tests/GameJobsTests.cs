@@ -130,18 +130,18 @@ public class GameJobsTests
     public void ARunOfFourLeavesALineBlockAndItsColourFillsOnlyItsOpenStrikeGauge() {
         using (Play play = new Play(null)) {
             MainGameSystem game = JourneyTests.EnterMissionOne(play);
-            PowerStrike minigun = Strike(PowerStrike.MINIGUN_STRIKE), medkit = Strike(PowerStrike.MEDKIT_STRIKE);
+            PowerStrike minigun = Strike(PowerStrike.MINIGUN_STRIKE), fire = Strike(PowerStrike.FIRE_STRIKE);
             Swap(play, game, PaintRunOfFour(game, Colour.ORANGE));
 
             Block line = game._tiles.Cast<Block>().Single(b => !Plain(b));
             Assert.Equal(MainGameSystem.SpecialBlock.MATCHED_4_VER, line._specialType);
             Assert.Equal(Colour.ORANGE, line._type);
             Assert.Equal("Blockorange_light_ver", line.GetComponent<UISprite>().spriteName);
-            // Orange feeds the minigun; green would feed the medkit, which is still locked.
+            // Orange feeds the minigun; red would feed the flamethrower, which is still locked.
             Assert.InRange(minigun.currentPower, 4f, minigun.maxPower);
             Assert.Equal(minigun.currentPower / minigun.maxPower, minigun.bar.fillAmount);
-            Swap(play, game, PaintRunOfFour(game, Colour.GREEN));
-            Assert.Equal(0f, medkit.currentPower);
+            Swap(play, game, PaintRunOfFour(game, Colour.RED));
+            Assert.Equal(0f, fire.currentPower);
             play.NoExceptions();
         }
     }
@@ -268,6 +268,32 @@ public class GameJobsTests
             Assert.Equal(home, game._bus.transform.localPosition);
             Assert.Equal(0f, minigun.currentPower);
             Assert.Equal(MainGameSystem.GameState.GAME_PLAYING, game._gameState);
+            play.NoExceptions();
+        }
+    }
+
+    [Fact]
+    public void ANewPlayersMedkitChargedByVideoOnTheSliderStandsFullInMissionOneAndHealsTheHeroOnce() {
+        using (Play play = new Play(null)) {
+            Scenes.Start(null);
+            play.Do("wait 5");
+            play.ReadTutorial();
+            ShopJobsTests.OpenSlider(play, 2);
+            Click(play, "UI Root/Popups/SliderPopup/ScrollView/BusPage/MEDKIT/ChargeVideoButton");
+            for (int i = 0; i < 3; i++) Click(play, "UI Root/Popups/SliderPopup/Next");
+            play.Do("wait 6");
+            MainGameSystem game = Object.FindObjectOfType<MainGameSystem>();
+            PowerStrike medkit = Strike(PowerStrike.MEDKIT_STRIKE);
+            Assert.Equal(medkit.maxPower, medkit.currentPower);
+            Assert.Equal(0, EncryptedPlayerPrefs.GetInt(Config.PS_MEDKIT_AUTO, -1));
+            Assert.False(Strike(PowerStrike.FIRE_STRIKE).available || Strike(PowerStrike.LAUNCHER_STRIKE).available);
+
+            PlayUntil(play, game, false, () => game._hero._hp < game._hero._maxhp);
+            float hp = game._hero._hp;
+            Tap(medkit);
+            play.Do("wait 4");
+            Assert.Equal(Mathf.Min(game._hero._maxhp, hp + game._bus._medkitHealPoint), game._hero._hp);
+            Assert.Equal(0f, medkit.currentPower);
             play.NoExceptions();
         }
     }
