@@ -108,7 +108,7 @@ public class HeroSlide : MonoBehaviour
 
         // Pref keys follow hero-name lowercase, separator, "_" and the field, separator; keep
         // them identical to where they are written.
-        rank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "_rank" + LevelManager.STORY_SEPARATOR + "", 0);
+        rank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "_rank" + LevelManager.STORY_SEPARATOR + "", 1);
         exp = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "_exp" + LevelManager.STORY_SEPARATOR + "", 0);
         hp = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "_hp" + LevelManager.STORY_SEPARATOR + "", 0);
         hpRank = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + LevelManager.STORY_SEPARATOR + "_hp_rank" + LevelManager.STORY_SEPARATOR + "", 1);

@@ -105,12 +105,15 @@ public class SliderPage : MonoBehaviour {
     }
 
     /// <summary>
-    /// Saves each hero card's order, set from the grid after a drag. The first hero becomes the
+    /// Saves each shown hero card's order, set from the grid after a drag. The first hero becomes the
     /// selected one, whose weapons the top gun page offers.
     /// </summary>
     public void SaveHeroesSortingOrder() {
         HeroSlide first = null;
         foreach (HeroSlide slide in heroeSlides) {
+            if (!slide.gameObject.activeSelf) {
+                continue;
+            }
             EncryptedPlayerPrefs.SetInt(HeroOrderKey(slide.heroName), slide.order);
             if (first == null || slide.order < first.order) {
                 first = slide;
@@ -158,9 +161,11 @@ public class SliderPage : MonoBehaviour {
     private void LoadHeroesSortingOrder() {
         HeroSlide first = null;
         foreach (HeroSlide slide in heroeSlides) {
+            // Only the heroes that the map counts as unlocked are shown, as only they fight.
+            slide.gameObject.SetActive(EncryptedPlayerPrefs.GetInt(slide.heroName.ToString().ToLower() + "Unlocked", 0) > 0);
             slide.order = GetHeroOrder(slide.heroName);
             slide.initHeroSlide = false;
-            if (first == null || slide.order < first.order) {
+            if (slide.gameObject.activeSelf && (first == null || slide.order < first.order)) {
                 first = slide;
             }
         }

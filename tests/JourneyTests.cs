@@ -50,20 +50,25 @@ public class JourneyTests
             Scenes.Start(null);
             play.Do("wait 5");
             EncryptedPlayerPrefs.SetInt("hunterUnlocked", 1);
+            EncryptedPlayerPrefs.SetInt("hunter_rank", 4);
             play.ReadTutorial();
             play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission1\"", "wait 1",
                 "call SliderPopup OnSliderButtonClick from \"UI Root/Popups/SliderPopup/Next\"", "wait 1");
             const string grid = "UI Root/Popups/SliderPopup/ScrollView/HeroesPage/HeroesGrid/";
             HeroSlide bob = Commands.Find(grid + "BOB").GetComponent<HeroSlide>();
             Assert.Equal(1, bob.order);
+            // The unlocked heroes show, at their ranks; CRASHGIRL does not.
+            Assert.Equal(new[] { "1", "4" }, new[] { "BOB", "HUNTER" }.Select(h => Commands.Find(grid + h).GetComponent<HeroSlide>().rankLabel.text));
+            Assert.False(Commands.Find(grid + "CRASHGIRL").activeSelf);
             bob.GetComponent<OnDragDropHero>().DragTo(10000, 0);
             play.Do("wait 0.1");
-            Assert.Equal(3, bob.order);
-            Assert.Equal(new[] { 1, 2 }, new[] { "HUNTER", "CRASHGIRL" }.Select(h => Commands.Find(grid + h).GetComponent<HeroSlide>().order).OrderBy(o => o));
-            Assert.Equal(3, SliderPage.GetHeroOrder(Hero.Name.BOB));
+            Assert.Equal(2, bob.order);
+            Assert.Equal(1, Commands.Find(grid + "HUNTER").GetComponent<HeroSlide>().order);
+            Assert.Equal(2, SliderPage.GetHeroOrder(Hero.Name.BOB));
+            Assert.Equal("hunter", EncryptedPlayerPrefs.GetString(SliderPage.SELECTED_HERO, ""));
             for (int i = 0; i < 4; i++) play.Do("call SliderPopup OnSliderButtonClick from \"UI Root/Popups/SliderPopup/Next\"", "wait 0.5");
             play.Do("wait 6");
-            Assert.NotEqual(Hero.Name.BOB, Object.FindObjectOfType<MainGameSystem>()._hero._name);
+            Assert.Equal(Hero.Name.HUNTER, Object.FindObjectOfType<MainGameSystem>()._hero._name);
             play.NoExceptions();
         }
     }

@@ -174,6 +174,9 @@ public class ShopJobsTests
         using (Play play = new Play(null)) {
             Returning(play, 0, 0, null);
             OpenSlider(play, 4);
+            // A new player's heroes page holds BOB alone, at rank 1, and the top gun is his.
+            Assert.Equal(new[] { "BOB" }, Commands.Find(Heroes).GetComponent<UIGrid>().GetChildList().Select(t => t.name));
+            Assert.Equal("1", Text(Heroes + "BOB/rankLabel"));
             Assert.Equal("ak74", Commands.Find(TopGun + "RANGE_BUTTON/rangeWeaponPic").GetComponent<UISprite>().spriteName);
             Click(play, TopGun + "RANGE_BUTTON/BuyButton");
             AssertPurse(0, 0);
