@@ -98,6 +98,8 @@ public class Commands
             if (button == null) { output.WriteLine("no button at " + from); return; }
             Collider hit = go.GetComponent<Collider>();
             if (hit != null && !hit.enabled) { output.WriteLine("the button at " + from + " takes no tap: its collider is off"); return; }
+            Behaviour widget = (Behaviour)go.GetComponent(FindType("UIWidget"));
+            if (widget != null && !widget.enabled) { output.WriteLine("the button at " + from + " takes no tap: its widget is not drawn"); return; }
         }
         FieldInfo current = FindType("UIButton").GetField("current", BindingFlags.Static | BindingFlags.Public);
         object before = current.GetValue(null);

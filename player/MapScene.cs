@@ -164,6 +164,8 @@ public static class MapScene
 
         MissionButton survival = MakeMissionButton(map, "Survival", 0, MainGameSystem.PlayMode.SURVIVAL, missions);
         survival.transform.localPosition = new Vector3(-2f * MissionStep, 0f, 0f);
+        // The survival button is always drawn; before mission 110 its tap opens a message.
+        survival.buttonSprite.enabled = true;
         survival.waveRecord = Scenes.Child<UILabel>(survival.gameObject, "waveRecord");
         GameObject survivalPointer = Scenes.Child(survival.gameObject, "SurvivalPointer");
         survival.pointer = survivalPointer.AddComponent<UISprite>();
@@ -653,6 +655,8 @@ public static class MapScene
                 achievement.stars[s] = Sprite(stars, "Star" + (s + 1), "GreyStarIcon");
             }
             GameObject claim = Button(row, "ClaimButton", popup, "OnClaimRewardClick");
+            // The row turns its claim on only while a reward waits.
+            claim.GetComponent<BoxCollider>().enabled = false;
             achievement.reward = Label(claim, "reward");
             Fill(achievement);
             if (achievement.type == GPGSIds.AchievementType.SIMPLE) {

@@ -130,6 +130,23 @@ public class MapJobsTests
         }
     }
 
+    // ---- J3 -------------------------------------------------------------------------------------
+
+    [Fact]
+    public void ANewPlayersUnreachedMissionTakesNoTapWhileMissionOneOpensItsSlider() {
+        using (Play play = new Play(null)) {
+            Map(play);
+            Click(play, "Map/MapMissions/Mission50");
+            play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission50\"", "wait 0.5");
+            Assert.Contains("Mission50 takes no tap: its widget is not drawn", play.Output.ToString());
+            Assert.False(Shown("Popups/SliderPopup"));
+            Click(play, "Map/MapMissions/Mission1");
+            Assert.True(Shown("Popups/SliderPopup"));
+            Assert.Equal(1, LevelManager.Instance.currentLevel);
+            play.NoExceptions();
+        }
+    }
+
     // ---- J4 -------------------------------------------------------------------------------------
 
     [Fact]
@@ -289,6 +306,10 @@ public class MapJobsTests
             const string row = "Popups/AchievementsPopup/ScrollView/FIREMAN/";
             Assert.True(Shown(row + "rewardAvailable"));
             Assert.True(Find(row + "ClaimButton").GetComponent<Collider>().enabled);
+            // A claim before its goal takes no tap.
+            const string killer = "Popups/AchievementsPopup/ScrollView/ZOMBIE_KILLER/";
+            Click(play, killer + "ClaimButton");
+            Assert.Equal(-1, EncryptedPlayerPrefs.GetInt("ACHIEVEMENT_ZOMBIE_KILLER_REWARD", -1));
 
             Click(play, row + "ClaimButton");
             play.Do("wait 1");
@@ -300,6 +321,18 @@ public class MapJobsTests
             Find(row + "ClaimButton").GetComponent<UIButton>().Click();
             play.Do("wait 1");
             Assert.Equal(15, EncryptedPlayerPrefs.GetInt("cash", -1));
+
+            // A hundred kills, counted at the next start, reach its goal: the claim pays 5 once.
+            EncryptedPlayerPrefs.SetInt("bob_kills", 100);
+            EncryptedPlayerPrefs.SetInt("achievements_recheck", 1);
+            PlayerPrefs.Save();
+            Scenes.Start(null);
+            play.Do("wait 5");
+            Click(play, "AchievementsButton");
+            play.Do("wait 1");
+            Click(play, killer + "ClaimButton");
+            Click(play, killer + "ClaimButton");
+            Assert.Equal(20, EncryptedPlayerPrefs.GetInt("cash", -1));
             play.NoExceptions();
         }
     }

@@ -15,10 +15,12 @@ public class UIButton : MonoBehaviour {
         set { mIsEnabled = value; }
     }
 
-    // A tap on the button: runs onClick when the button is enabled and shown, and its collider, if any, is on.
+    // A tap on the button: runs onClick when the button is enabled and shown, its own widget, if any,
+    // is drawn (the UI camera's ray passes over an undrawn one), and its collider, if any, is on.
     public void Click() {
         Collider hit = GetComponent<Collider>();
-        if (!isEnabled || !gameObject.activeInHierarchy || (hit != null && !hit.enabled)) {
+        UIWidget widget = GetComponent<UIWidget>();
+        if (!isEnabled || !gameObject.activeInHierarchy || (hit != null && !hit.enabled) || (widget != null && !widget.enabled)) {
             return;
         }
         UIButton before = current;
