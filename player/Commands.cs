@@ -91,21 +91,18 @@ public class Commands
         if (method == null) { output.WriteLine("no public method " + typeName + "." + words[2] + " with " + args.Count + " arguments"); return; }
         object[] values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
 
-        Component button = null;
+        UIButton button = null;
         if (from != null) {
             GameObject go = Find(from);
-            button = go == null ? null : (Component)go.GetComponent(FindType("UIButton"));
+            button = go == null ? null : go.GetComponent<UIButton>();
             if (button == null) { output.WriteLine("no button at " + from); return; }
-            Collider hit = go.GetComponent<Collider>();
-            if (hit != null && !hit.enabled) { output.WriteLine("the button at " + from + " takes no tap: its collider is off"); return; }
-            Behaviour widget = (Behaviour)go.GetComponent(FindType("UIWidget"));
-            if (widget != null && !widget.enabled) { output.WriteLine("the button at " + from + " takes no tap: its widget is not drawn"); return; }
+            string missed = button.TapMissesBecause();
+            if (missed != null) { output.WriteLine("the button at " + from + " takes no tap: " + missed); return; }
         }
-        FieldInfo current = FindType("UIButton").GetField("current", BindingFlags.Static | BindingFlags.Public);
-        object before = current.GetValue(null);
-        if (button != null) current.SetValue(null, button);
+        UIButton before = UIButton.current;
+        if (button != null) UIButton.current = button;
         PlayerLoop.Guard(() => method.Invoke(target, values));
-        if (button != null) current.SetValue(null, before);
+        if (button != null) UIButton.current = before;
         PlayerLoop.Frame();
     }
 

@@ -15,12 +15,20 @@ public class UIButton : MonoBehaviour {
         set { mIsEnabled = value; }
     }
 
-    // A tap on the button: runs onClick when the button is enabled and shown, its own widget, if any,
-    // is drawn (the UI camera's ray passes over an undrawn one), and its collider, if any, is on.
-    public void Click() {
+    // Why the UI camera's ray passes the button by: its collider is off, or its own widget is not
+    // drawn. Null when a tap reaches it.
+    public string TapMissesBecause() {
         Collider hit = GetComponent<Collider>();
+        if (hit != null && !hit.enabled) {
+            return "its collider is off";
+        }
         UIWidget widget = GetComponent<UIWidget>();
-        if (!isEnabled || !gameObject.activeInHierarchy || (hit != null && !hit.enabled) || (widget != null && !widget.enabled)) {
+        return widget != null && !widget.enabled ? "its widget is not drawn" : null;
+    }
+
+    // A tap on the button: runs onClick when the button is enabled and shown and the tap reaches it.
+    public void Click() {
+        if (!isEnabled || !gameObject.activeInHierarchy || TapMissesBecause() != null) {
             return;
         }
         UIButton before = current;
