@@ -317,6 +317,14 @@ public class Hero : MonoBehaviour
 
 	}
 
+	/// <summary>
+	/// Whether the map counts the hero unlocked ("<hero>Unlocked"); only unlocked heroes fight.
+	/// </summary>
+	public static bool IsUnlocked(Name hero)
+	{
+		return EncryptedPlayerPrefs.GetInt(hero.ToString().ToLower() + "Unlocked", 0) > 0;
+	}
+
 	public static Dictionary<string, float> GetHeroHealth(int rank, Name hero)
 	{
 		Dictionary<string, float> heroParameters = new Dictionary<string, float>();

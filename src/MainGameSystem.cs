@@ -574,7 +574,7 @@ public class MainGameSystem : MonoBehaviour {
                 continue;
             }
             // Only the heroes that the map counts as unlocked fight; the others stay out of the scene.
-            if (EncryptedPlayerPrefs.GetInt(HeroKey(hero, "Unlocked"), 0) == 0) {
+            if (!Hero.IsUnlocked(hero._name)) {
                 hero.gameObject.SetActive(false);
                 continue;
             }

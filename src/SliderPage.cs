@@ -162,7 +162,7 @@ public class SliderPage : MonoBehaviour {
         HeroSlide first = null;
         foreach (HeroSlide slide in heroeSlides) {
             // Only the heroes that the map counts as unlocked are shown, as only they fight.
-            slide.gameObject.SetActive(EncryptedPlayerPrefs.GetInt(slide.heroName.ToString().ToLower() + "Unlocked", 0) > 0);
+            slide.gameObject.SetActive(Hero.IsUnlocked(slide.heroName));
             slide.order = GetHeroOrder(slide.heroName);
             slide.initHeroSlide = false;
             if (slide.gameObject.activeSelf && (first == null || slide.order < first.order)) {
