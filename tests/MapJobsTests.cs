@@ -133,16 +133,24 @@ public class MapJobsTests
     // ---- J3 -------------------------------------------------------------------------------------
 
     [Fact]
-    public void ANewPlayersUnreachedMissionTakesNoTapWhileMissionOneOpensItsSlider() {
+    public void ANewPlayersUnreachedMissionAndUnopenedSliderTakeNoTapWhileMissionOneOpensItsSlider() {
         using (Play play = new Play(null)) {
             Map(play);
             Click(play, "Map/MapMissions/Mission50");
             play.Do("call MapMissions OnMissionClick from \"UI Root/Map/MapMissions/Mission50\"", "wait 0.5");
             Assert.Contains("Mission50 takes no tap: its widget is not drawn", play.Output.ToString());
             Assert.False(Shown("Popups/SliderPopup"));
+            string next = "call SliderPopup OnSliderButtonClick from \"UI Root/Popups/SliderPopup/Next\"";
+            play.Do(next, "wait 0.5");
+            Assert.Contains("SliderPopup/Next takes no tap: it is not on the screen", play.Output.ToString());
             Click(play, "Map/MapMissions/Mission1");
             Assert.True(Shown("Popups/SliderPopup"));
             Assert.Equal(1, LevelManager.Instance.currentLevel);
+            play.Do("wait 0.5");
+            SliderButton nextButton = Find("Popups/SliderPopup/Next").GetComponent<SliderButton>();
+            Assert.Equal(2, nextButton.slideNumber);
+            play.Do(next, "wait 0.5");
+            Assert.Equal(3, nextButton.slideNumber);
             play.NoExceptions();
         }
     }

@@ -15,9 +15,12 @@ public class UIButton : MonoBehaviour {
         set { mIsEnabled = value; }
     }
 
-    // Why the UI camera's ray passes the button by: its collider is off, or its own widget is not
-    // drawn. Null when a tap reaches it.
+    // Why the UI camera's ray passes the button by: it is not on the screen, its collider is off, or
+    // its own widget is not drawn. Null when a tap reaches it.
     public string TapMissesBecause() {
+        if (!gameObject.activeInHierarchy) {
+            return "it is not on the screen";
+        }
         Collider hit = GetComponent<Collider>();
         if (hit != null && !hit.enabled) {
             return "its collider is off";
@@ -28,7 +31,7 @@ public class UIButton : MonoBehaviour {
 
     // A tap on the button: runs onClick when the button is enabled and shown and the tap reaches it.
     public void Click() {
-        if (!isEnabled || !gameObject.activeInHierarchy || TapMissesBecause() != null) {
+        if (!isEnabled || TapMissesBecause() != null) {
             return;
         }
         UIButton before = current;
