@@ -151,12 +151,14 @@ public class Commands
         PlayerLoop.Frame();
     }
 
-    // Two fingers across the middle of the screen land and move apart by d pixels (together when
-    // negative) within one frame, then lift.
+    // Two fingers land across the middle of the screen, move apart by d pixels (together when
+    // negative) in the next frame, then lift.
     void Pinch(float d) {
         Vector2 middle = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
         Vector2 half = new Vector2(200f + d / 2f, 0f), move = new Vector2(d / 2f, 0f);
-        Input.SetTouches(Finger(0, middle - half, -move, TouchPhase.Began), Finger(1, middle + half, move, TouchPhase.Began));
+        Input.SetTouches(Finger(0, middle - half + move, Vector2.zero, TouchPhase.Began), Finger(1, middle + half - move, Vector2.zero, TouchPhase.Began));
+        PlayerLoop.Frame();
+        Input.SetTouches(Finger(0, middle - half, -move, TouchPhase.Moved), Finger(1, middle + half, move, TouchPhase.Moved));
         PlayerLoop.Frame();
         Input.SetTouches(Finger(0, middle - half, Vector2.zero, TouchPhase.Ended), Finger(1, middle + half, Vector2.zero, TouchPhase.Ended));
         PlayerLoop.Frame();

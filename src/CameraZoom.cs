@@ -6,6 +6,7 @@ public class CameraZoom : MonoBehaviour {
     /// <summary>
     /// The scene sets the zoom's step and limits; the field-of-view ones stay 0.
     /// </summary>
+    [SerializeField]
     float orthZoomStep, orthZoomMinSize, orthZoomMaxSize, fieldOfViewStep, fieldOfViewMaxSize,fieldOfViewMinSize, bgTrim;
     public UITexture bg;
 
@@ -40,13 +41,13 @@ public class CameraZoom : MonoBehaviour {
         {
             Touch touchZero = Input.GetTouch(0);
 
-            if (touchZero.phase == TouchPhase.Began)
+            if (touchZero.phase == TouchPhase.Moved)
             {
                 Touch touchOne = Input.GetTouch(1);
 
-                // Both fingers must be in their Began phase this frame, so each pinch changes the
-                // zoom once, not continuously.
-                if (touchOne.phase == TouchPhase.Began)
+                // Both fingers must be moving this frame: a finger's move from last frame is read
+                // from its deltaPosition, which is zero in the frame it lands.
+                if (touchOne.phase == TouchPhase.Moved)
                 {
                     Vector2 touchDeltaPos = Input.GetTouch(0).position - Input.GetTouch(1).position;
 

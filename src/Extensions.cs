@@ -37,10 +37,14 @@ public static class Extensions
         float i = 0;
         while (i <= 1f)
         {
-            target.localScale = Vector2.Lerp(scaleFrom, scaleTo, Mathf.SmoothStep(0f, 1f, i));
+            // The depth scale is kept; only x and y are eased.
+            Vector3 scale = Vector2.Lerp(scaleFrom, scaleTo, Mathf.SmoothStep(0f, 1f, i));
+            scale.z = target.localScale.z;
+            target.localScale = scale;
             i += Time.deltaTime / sec;
             yield return null;
         }
+        target.localScale = new Vector3(scaleTo.x, scaleTo.y, target.localScale.z);
     }
 
     public static IEnumerator SmoothMove(this Transform target, Vector3 startPos, Vector3 endPos, float time, float delay, OnMoveObjectFinished callback)
@@ -48,8 +52,8 @@ public static class Extensions
         yield return new WaitForSeconds(delay);
         if (target != null)
         {
-            // One static field serves every running move, so it holds the callback of the latest
-            // move to pass its delay.
+            // The static field holds the callback of the latest move to pass its delay; each move
+            // calls its own callback when it ends.
             moveObjectFinishedCallback = callback;
             float i = 0;
             while (i <= 1f)
@@ -61,7 +65,7 @@ public static class Extensions
                 yield return null;
             }
 
-            moveObjectFinishedCallback(target.gameObject);
+            callback(target.gameObject);
         }
     }
 
@@ -86,7 +90,7 @@ public static class Extensions
             yield return null;
         }
 
-        alphaObjectFinishedCallback(target.gameObject);
+        callback(target.gameObject);
     }
 
 

@@ -236,14 +236,15 @@ public class FacebookHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// On error, the same request is sent again with no limit or delay. It retries until it
-    /// succeeds.
+    /// On error, the loading popup closes and the player is told that the connection failed.
     /// </summary>
     private void APICallback(IGraphResult result)
     {
         if (result.Error != null)
         {
-            FB.API("me?fields=id,name,email,picture.width(128).height(128)", HttpMethod.GET, APICallback);
+            LM.popupContainer.loadingPopup.show = false;
+            LM.popupContainer.messagePopup.message.text = Localization.Get("fb_login_failed_text");
+            LM.popupContainer.messagePopup.show = true;
             return;
         }
 

@@ -254,9 +254,8 @@ public class FacebookHandlerGame : MonoBehaviour
     {
         if (result.Error != null)
         {
-            // On failure the same /me query is re-issued from its own callback with no limit or
-            // delay, so a persistent Graph error keeps the request loop running.
-            FB.API("/me?fields=id,first_name", HttpMethod.GET, APICallback, null);
+            // On failure the profile is not asked again; the loading popup closes.
+            LM.popupContainer.loadingPopup.show = false;
             return;
         }
 

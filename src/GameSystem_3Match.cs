@@ -45,7 +45,7 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 		float boardHeight = LM.uiElms._board.GetComponent<UITexture> ().height;
 
 		float px = x * _tileSize.x + board.localPosition.x - boardWidth / 2f + _tileSize.x / 2f + _boardPadding.x + _tilesMargin.x * x;
-		float py = (_tilesNum.y - y - 1f) * _tileSize.y + board.localPosition.y - boardHeight / 2f + _tileSize.y / 2f + _boardPadding.y + _tilesMargin.y * y;
+		float py = (_tilesNum.y - y - 1f) * _tileSize.y + board.localPosition.y - boardHeight / 2f + _tileSize.y / 2f + _boardPadding.y + _tilesMargin.y * (_tilesNum.y - y - 1f);
 
 		return new Vector2 (px, py);
 	}
@@ -526,6 +526,8 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 
 			if (first._specialType != MainGameSystem.SpecialBlock.NONE) {
 				first.isBusy = true;
+				// The 5-match block may lie on the partner's blast; busy, it is not set off by it.
+				second.isBusy = true;
 				first._closedType = MainGameSystem.ClosedBlock.FIXED;
 				first.GetComponent<Animator> ().SetInteger ("Count", 0);
 				first.GetComponent<Animator> ().SetTrigger (SpecialTrigger);

@@ -131,6 +131,9 @@ public class HeroItem : MonoBehaviour
 		{
 			levelUpGo.SetActive(true);
 			rankLabel.text = currentRank.ToString();
+			// The bar shows the progress within the new rank.
+			experience = Hero.GetExperienceByRank(currentRank);
+			nextRankExperience = Hero.GetExperienceByRank(currentRank + 1);
 			// The bonus is 100 gold per new rank number, added to the popup's totals. Reaching
 			// rank 6 adds 600 to each.
 			gameEndPopup.totalGoldResult += currentRank * 100;

@@ -297,9 +297,9 @@ public class HeroPopup : MonoBehaviour
                 // 150/200 = 0.75.
                 rankBar.fillAmount = rank >= 50 ? 1 : ((float) exp - rankPrevExp) / (rankNextExp - rankPrevExp);
 
-                curDmgLabel.text = weaponParamsU["damage"] + (isWeaponSelected > 0 ? "(+" + weaponParamsS["damage"] : string.Empty);
+                curDmgLabel.text = weaponParamsU["damage"] + (isWeaponSelected > 0 ? "(+" + weaponParamsS["damage"] + ")" : string.Empty);
 
-                curCritLabel.text = weaponParamsU["crit"] + (isWeaponSelected > 0 ? "(+" + weaponParamsS["crit"] + ")" : ")");
+                curCritLabel.text = weaponParamsU["crit"] + (isWeaponSelected > 0 ? "(+" + weaponParamsS["crit"] + ")" : string.Empty);
             #endregion
 
             killsLabel.text = kills.ToString();

@@ -224,7 +224,7 @@ public partial class LevelManager : MonoBehaviour
             if (EncryptedPlayerPrefs.GetInt("achievements_loaded", 0) == 0)
             {
                 // All 16 weapons owned.
-                if (count == 16) EncryptedPlayerPrefs.SetInt("achievements_pending", 1);
+                if ((!isFB ? count : count + 4) == 16) EncryptedPlayerPrefs.SetInt("achievements_pending", 1);
 
                 // The stored total includes the four default weapons, while _progress keeps the
                 // raw count.
@@ -358,7 +358,7 @@ public partial class LevelManager : MonoBehaviour
             if (EncryptedPlayerPrefs.GetInt("achievements_loaded", 0) == 0)
             {
                 // All five heroes counted.
-                if (count == 5) EncryptedPlayerPrefs.SetInt("achievements_pending", 1);
+                if ((!isFB ? count : count + 1) == 5) EncryptedPlayerPrefs.SetInt("achievements_pending", 1);
 
                 EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_KILL_MACHINE.ToString(), !isFB ? count : count + 1);
                 EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_KILL_MACHINE.ToString() + "_doing", 1);

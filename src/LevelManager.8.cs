@@ -57,9 +57,9 @@ public class LevelManager : MonoBehaviour
 			numbuttons++;
 		}
 
-		// numbuttons was counted before this loop clears mData, so it counts buttons that held
-		// data on entry, not the ones filled here; the flip and reset loops below use that earlier
-		// count.
+		// This loop clears every button's data, so the flip and reset loops below count the
+		// buttons it fills.
+		numbuttons = 0;
 		for (int i = 0; i < buttons.Length; i++)
 		{
 			buttons[i].mData = null;
@@ -74,6 +74,7 @@ public class LevelManager : MonoBehaviour
 				if (i == index + ignore)
 				{
 					yield return StartCoroutine(buttons[i].SetData(mdic[LowerCheck.Hero]));
+					numbuttons++;
 				}
 				else
 				{
@@ -81,6 +82,7 @@ public class LevelManager : MonoBehaviour
 					   continue;
 					
 					yield return StartCoroutine(buttons[i].SetData(mdic[i]));
+					numbuttons++;
 				}
 			}
 		}

@@ -278,10 +278,9 @@ public partial class LevelManager : MonoBehaviour {
         foreach(SettingsItem.ItemType type in (SettingsItem.ItemType[])Enum.GetValues(typeof(SettingsItem.ItemType))){
                 EncryptedPlayerPrefs.SetInt(type.ToString().ToLower(), EncryptedPlayerPrefs.GetInt(type.ToString().ToLower(), 0));
         }
-        // These two are keyed by the numeric enum value, not the lowercase name used above, so
-        // they set different prefs than the loop writes.
-        EncryptedPlayerPrefs.SetInt(((int)SettingsItem.ItemType.MUSIC_ENABLED).ToString(), 1);
-        EncryptedPlayerPrefs.SetInt(((int)SettingsItem.ItemType.SOUND_ENABLED).ToString(), 1);
+        // Music and sound are turned on, under the same lowercase names.
+        EncryptedPlayerPrefs.SetInt(SettingsItem.ItemType.MUSIC_ENABLED.ToString().ToLower(), 1);
+        EncryptedPlayerPrefs.SetInt(SettingsItem.ItemType.SOUND_ENABLED.ToString().ToLower(), 1);
     }
     
     private void UnbusyMap(){

@@ -751,7 +751,7 @@ public class MainGameSystem : MonoBehaviour {
         Transform board = LM.uiElms._board.transform;
         UITexture texture = LM.uiElms._board.GetComponent<UITexture>();
         float px = x * (_tileSize.x + _tilesMargin.x) + board.localPosition.x - texture.width / 2f + _tileSize.x / 2f + _boardPadding.x;
-        float py = (_tilesNum.y - y - 1f) * _tileSize.y + _tilesMargin.y * y + board.localPosition.y - texture.height / 2f + _tileSize.y / 2f + _boardPadding.y;
+        float py = (_tilesNum.y - y - 1f) * (_tileSize.y + _tilesMargin.y) + board.localPosition.y - texture.height / 2f + _tileSize.y / 2f + _boardPadding.y;
         return new Vector2(px, py);
     }
 

@@ -85,8 +85,7 @@ public class MessagePopup : MonoBehaviour
 				sprite.gameObject.SetActive(true);
 				break;
 			case MessageType.BUY_GOLD:
-				// In the "shared" scene the currency sprite stays hidden; the label keeps whatever
-				// state it had before.
+				// In the "shared" scene the currency sprite and its label stay hidden.
 				if (Application.loadedLevelName != "shared")
 				{
 					spriteLabel.color = darkGold;
@@ -97,6 +96,7 @@ public class MessagePopup : MonoBehaviour
 				}
 				else
 				{
+					spriteLabel.gameObject.SetActive(false);
 					sprite.gameObject.SetActive(false);
 				}
 				break;
@@ -111,6 +111,7 @@ public class MessagePopup : MonoBehaviour
 				}
 				else
 				{
+					spriteLabel.gameObject.SetActive(false);
 					sprite.gameObject.SetActive(false);
 				}
 				break;
@@ -155,9 +156,8 @@ public class MessagePopup : MonoBehaviour
 
 	public void OnMessageButtonClick()
 	{
-		// This reads mapLevelData without the fallback used on close, so it expects a map level to
-		// be loaded.
-		LM.PlaySingleShot(LM.mapLevelData.buttonClick);
+		// As on close, the map-level sound is used when map data exists, otherwise the level's own.
+		LM.PlaySingleShot((!(LM.mapLevelData != null)) ? LM.levelData.buttonClick : LM.mapLevelData.buttonClick);
 		switch (messageType)
 		{
 		case MessageType.WEAPON_NEW:

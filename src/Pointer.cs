@@ -64,7 +64,7 @@ public class Pointer : MonoBehaviour
 			// The flag stops a new ping-pong tween from being stacked on every frame.
 			isAnimating = true;
 		}
-		if (!isAnimating && isSurvivalPointer)
+		else if (!isAnimating && isSurvivalPointer)
 		{
 			LeanTween.moveLocalY(base.gameObject, 100f, 0.5f).setLoopPingPong();
 			isAnimating = true;

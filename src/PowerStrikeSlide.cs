@@ -146,8 +146,8 @@ public class PowerStrikeSlide : MonoBehaviour
                         this.infoPopup.GetComponent<PowerInfoPopup>().powerStrike = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString());
                         this.infoPopup.GetComponent<PowerInfoPopup>().startInit = true;
                         this.chargeVideoButtonState = false;
-                        this.busPage._bus.launcher.gameObject.SetActive(true);
-                        this.opensAtMissionLabel.transform.parent.gameObject.SetActive(false);
+                        this.busPage._bus.launcher.gameObject.SetActive(false);
+                        this.opensAtMissionLabel.transform.parent.gameObject.SetActive(true);
                     }
                     break;
                 }

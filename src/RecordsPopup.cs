@@ -44,7 +44,7 @@ public partial class RecordsPopup : MonoBehaviour
 	private bool killsTabInit;
 	private bool survivalTabInit;
 
-	private Dictionary<string, PlayerItem> userTex = new Dictionary<string, PlayerItem>();
+	private Dictionary<PlayerItem, string> userTex = new Dictionary<PlayerItem, string>();
 
 	/// <summary>
 	/// Opening always starts on the mission tab and scales the popup from 0.7 to 1 over 0.3 seconds
@@ -123,8 +123,8 @@ public partial class RecordsPopup : MonoBehaviour
 			// ToList copies the entries because the loop removes from userTex, and a dictionary
 			// cannot change while it is being enumerated.
 			foreach (var item in userTex.ToList()) {
-				if (LM.fbUsersData[item.Key].fbTexture != null) {
-					item.Value.avatarTex.mainTexture = LM.fbUsersData[item.Key].fbTexture;
+				if (LM.fbUsersData[item.Value].fbTexture != null) {
+					item.Key.avatarTex.mainTexture = LM.fbUsersData[item.Value].fbTexture;
 					userTex.Remove(item.Key);
 				}
 			}
@@ -333,9 +333,9 @@ public partial class RecordsPopup : MonoBehaviour
 				pItem.scoreLabel.text = score.ToString();
 				pItem.avatarTex.mainTexture = user.fbTexture;
 				if (user.fbTexture == null) {
-					// The key is fbId, and Add throws on a duplicate key. A second tab built
-					// before the same friend's avatar arrives would add that fbId again.
-					userTex.Add(user.fbId, pItem);
+					// Keyed by the row, so a friend's rows on several tabs each wait for the
+					// avatar.
+					userTex.Add(pItem, user.fbId);
 				}
 			}
 		} else {

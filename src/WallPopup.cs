@@ -274,8 +274,8 @@ public class WallPopup : MonoBehaviour
             }
             else
             {
-                // Rank 1 shares this branch, which leaves next disabled as it was and sets only
-                // the arrow targets.
+                // Rank 1 shares this branch: next leads to page 2.
+                nextButton.disabled = false;
                 nextButton.pageNumber = 2;
                 prevButton.pageNumber = 0;
                 prevButton.disabled = true;
@@ -299,6 +299,7 @@ public class WallPopup : MonoBehaviour
                 }
             }
 
+            nextButton.disabled = false;
             nextButton.pageNumber = 2;
 
             prevButton.pageNumber = 0;

@@ -97,7 +97,7 @@ public class WallSlide : MonoBehaviour
 			wallCashPrice.transform.parent.gameObject.SetActive(false);
 			notAvailableAtMission.transform.parent.gameObject.SetActive(false);
 			soldGo.SetActive(false);
-			wallRankLabel.text = "4";
+			wallRankLabel.text = "1";
 		}
 		
 		wallCount.text = count + " / 3";
@@ -165,7 +165,7 @@ public class WallSlide : MonoBehaviour
 			// from the displayed price.
 			float price = (count == 0) ? wallDic["PRICE"] : wallDic["PRICE"] * 1.5f;
 			
-			if (price > gold)
+			if ((int)price > gold)
 			{
 				LevelManager.Instance.popupContainer.messagePopup.message.text = Localization.Get("Not enough Gold!");
 				LevelManager.Instance.popupContainer.messagePopup.messageType = MessagePopup.MessageType.BUY_GOLD;

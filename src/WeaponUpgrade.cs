@@ -199,7 +199,7 @@ public class WeaponUpgrade : MonoBehaviour {
 		critLabel.text = currDict["critChance"] + "%";
 
 		if(rank <= 0) {
-			rankLabel.text = string.Format(Localization.Get("general_rank"), "general_locked");
+			rankLabel.text = string.Format(Localization.Get("general_rank"), Localization.Get("general_locked"));
 		} else {
 			rankLabel.text = string.Format(Localization.Get("general_rank"), rank);
 		}

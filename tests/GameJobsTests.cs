@@ -142,6 +142,25 @@ public class GameJobsTests
             Assert.Equal(minigun.currentPower / minigun.maxPower, minigun.bar.fillAmount);
             Swap(play, game, PaintRunOfFour(game, Colour.RED));
             Assert.Equal(0f, fire.currentPower);
+            // Rows lie a tile and its margin apart, as columns do.
+            Assert.Equal(game._tileSize.y + game._tilesMargin.y, game.tilePos(0, 0).y - game.tilePos(0, 1).y, 3);
+            play.NoExceptions();
+        }
+    }
+
+    [Fact]
+    public void ALineBlockSwappedWithAFiveMatchBlockOnItsLineFiresTheFiveMatchBlockOnce() {
+        using (Play play = new Play(null)) {
+            MainGameSystem game = JourneyTests.EnterMissionOne(play);
+            Swap(play, game, PaintRunOfFour(game, Colour.ORANGE));
+            Block line = game._tiles.Cast<Block>().Single(b => !Plain(b));
+            int x = (int)line._posInBoard.x, y = (int)line._posInBoard.y;
+            Block five = game._tiles[x, y > 0 ? y - 1 : y + 1];
+            five._specialType = MainGameSystem.SpecialBlock.MATCHED_5;
+            string bullsEye = GPGSIds.Achievement.ACHIEVEMENT_BULLS_EYE.ToString();
+            int fired = EncryptedPlayerPrefs.GetInt(bullsEye, 0);
+            Swap(play, game, new[] { line, five });
+            Assert.Equal(fired + 1, EncryptedPlayerPrefs.GetInt(bullsEye, 0));
             play.NoExceptions();
         }
     }

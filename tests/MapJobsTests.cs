@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -370,7 +371,7 @@ public class MapJobsTests
     }
 
     [Fact]
-    public void FriendsRecordsReadPlacesOneTwoThreeByScore() {
+    public void FriendsRecordsReadPlacesOneTwoThreeByScoreAndALateAvatarReachesTheFriendOnEachTab() {
         using (Play play = new Play(null)) {
             Map(play);
             // Friends' records kept from an earlier connection.
@@ -383,6 +384,16 @@ public class MapJobsTests
                 PlayerItem row = rows.GetChild(i).GetComponent<PlayerItem>();
                 Assert.Equal(new[] { "Ben", "Cid", "Ann" }[i], row.nameLabel.text);
                 Assert.Equal((i + 1).ToString(), row.placeLabel.text);
+            }
+            // Ann's avatar, still on its way when a second tab is built, reaches her row on both.
+            Click(play, "Popups/RecordsPopup/ChainTab");
+            Transform chain = Find("Popups/RecordsPopup/ChainRecords/Grid").transform;
+            Assert.Equal(3, chain.childCount);
+            Texture2D avatar = new Texture2D(1, 1);
+            LevelManager.Instance.fbUsersData["1"].fbTexture = avatar;
+            play.Do("wait 0.1");
+            foreach (Transform grid in new[] { rows, chain }) {
+                Assert.Same(avatar, grid.GetComponentsInChildren<PlayerItem>().Single(r => r.nameLabel.text == "Ann").avatarTex.mainTexture);
             }
             play.NoExceptions();
         }
@@ -424,9 +435,18 @@ public class MapJobsTests
     // ---- hero buttons ---------------------------------------------------------------------------
 
     [Fact]
-    public void TheHeroButtonsHoldTheDataFilesEntriesAndStillOpenTheirHero() {
+    public void TheHeroButtonsHoldTheDataFilesEntriesTurnOverInTurnAndStillOpenTheirHero() {
         using (Play play = new Play(null)) {
             Map(play);
+            // Once filled, the three buttons turn over one by one and come back.
+            Scenes.Start(null);
+            int turned = 0;
+            for (int frame = 0; frame < 150; frame++) {
+                PlayerLoop.Frame();
+                turned = Mathf.Max(turned, Object.FindObjectsOfType<HeroButton>().Count(b => b.transform.localScale.x < 0));
+            }
+            Assert.Equal(3, turned);
+            Assert.DoesNotContain(Object.FindObjectsOfType<HeroButton>(), b => b.transform.localScale.x < 0);
             Assert.NotNull(Commands.Find("MapHeroes").GetComponent<MapHeroes.LevelManager>());
             Assert.Equal("BOB", Find("HeroButtons/BOB").GetComponent<HeroButton>().mData);
             Assert.Equal("HUNTER", Find("HeroButtons/HUNTER").GetComponent<HeroButton>().mData);

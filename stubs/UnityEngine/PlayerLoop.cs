@@ -63,8 +63,9 @@ namespace UnityEngine
 
         /// <summary>Forgets every object, scene and prefab: a fresh player, for the start of a run or a test.</summary>
         public static void Reset() {
-            foreach (GameObject r in roots) Forget(r.transform);
-            roots.Clear(); pendingStart.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
+            // A script's OnDisable may make new objects (an instance asked for once more); they go too.
+            while (roots.Count > 0) { GameObject[] all = roots.ToArray(); roots.Clear(); foreach (GameObject r in all) Forget(r.transform); }
+            pendingStart.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
             scenes.Clear(); sceneOrder.Clear(); prefabMakers.Clear(); prefabs.Clear();
             Exceptions.Clear(); loading = null; pendingScene = null; activeScene = ""; QuitRequested = false;
             Time.Reset(); Input.Reset(); PlayerPrefs.Reload(); SceneWiring.Forget();
