@@ -47,19 +47,8 @@ public class LevelManager : MonoBehaviour
 		
 		int ignore = 1;
 
-		for (int i = 0; i < buttons.Length; i++)
-		{
-			if (buttons[i].mData == null)
-			{
-				continue;
-			}
-
-			numbuttons++;
-		}
-
-		// This loop clears every button's data, so the flip and reset loops below count the
-		// buttons it fills.
-		numbuttons = 0;
+		// This loop clears every button's data and fills those with an entry; they are counted
+		// after it.
 		for (int i = 0; i < buttons.Length; i++)
 		{
 			buttons[i].mData = null;
@@ -74,7 +63,6 @@ public class LevelManager : MonoBehaviour
 				if (i == index + ignore)
 				{
 					yield return StartCoroutine(buttons[i].SetData(mdic[LowerCheck.Hero]));
-					numbuttons++;
 				}
 				else
 				{
@@ -82,9 +70,18 @@ public class LevelManager : MonoBehaviour
 					   continue;
 					
 					yield return StartCoroutine(buttons[i].SetData(mdic[i]));
-					numbuttons++;
 				}
 			}
+		}
+
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			if (buttons[i].mData == null)
+			{
+				continue;
+			}
+
+			numbuttons++;
 		}
 
 		for (int i = 0; i < numbuttons; i++)

@@ -157,7 +157,7 @@ public class MessagePopup : MonoBehaviour
 	public void OnMessageButtonClick()
 	{
 		// As on close, the map-level sound is used when map data exists, otherwise the level's own.
-		LM.PlaySingleShot((!(LM.mapLevelData != null)) ? LM.levelData.buttonClick : LM.mapLevelData.buttonClick);
+		LM.PlaySingleShot((LM.mapLevelData != null) ? LM.mapLevelData.buttonClick : LM.levelData.buttonClick);
 		switch (messageType)
 		{
 		case MessageType.WEAPON_NEW:
