@@ -50,7 +50,7 @@ public class Achievement : MonoBehaviour {
 	//////////////////////////////////////////////////
 	void					Update()
 	{
-		int	nb;
+		int	progress;
 		int[]	goals;
 		int[]	rewards;
 		string display;
@@ -63,7 +63,7 @@ public class Achievement : MonoBehaviour {
 
 		// Saved progress is keyed by the enum name; "<name>_REWARD" holds 1 once the current
 		// reward has been claimed.
-		nb = EncryptedPlayerPrefs.GetInt(name.ToString());
+		progress = EncryptedPlayerPrefs.GetInt(name.ToString());
 		goals = GPGSIds.goals[name];
 		rewards = GPGSIds.rewards[name];
 		received = EncryptedPlayerPrefs.GetInt(name + "_REWARD") == 1;
@@ -76,7 +76,7 @@ public class Achievement : MonoBehaviour {
 		{
 			case GPGSIds.AchievementType.SIMPLE:
 			{
-				if (nb < goals[0])
+				if (progress < goals[0])
 				{
 					reward.text = string.Format(rewards[0] + "");
 				}
@@ -115,11 +115,11 @@ public class Achievement : MonoBehaviour {
 			{
 				// The millionaire goal shows only the running count, not a count over the goal.
 				if (name == GPGSIds.Achievement.ACHIEVEMENT_MILLIONAIRE)
-					goal.text = string.Format("{0}", nb);
+					goal.text = string.Format("{0}", progress);
 				else
-					goal.text = nb + "/" + goals[0];
+					goal.text = progress + "/" + goals[0];
 
-				if (nb < goals[0])
+				if (progress < goals[0])
 				{
 					reward.text = string.Format(rewards[0] + "");
 				}
@@ -154,7 +154,7 @@ public class Achievement : MonoBehaviour {
 			{
 				// Three tiers: below goals[0] nothing is earned, below goals[1] the first star is
 				// earned, below goals[2] the second, and at goals[2] or more all three.
-				if (nb < goals[0])
+				if (progress < goals[0])
 				{
 					title.text = string.Format(
 						Localization.Get(name.ToString().ToLower() + "_title"),
@@ -164,7 +164,7 @@ public class Achievement : MonoBehaviour {
 						goals[0]);
 					reward.text = string.Format(rewards[0] + "");
 				}
-				else if (nb < goals[1])
+				else if (progress < goals[1])
 				{
 					title.text = string.Format(
 						Localization.Get(name.ToString().ToLower() + "_title"),
@@ -186,14 +186,14 @@ public class Achievement : MonoBehaviour {
 					description.text = string.Format(
 						Localization.Get(name.ToString().ToLower() + "_description"),
 						goals[2]);
-					// Because this branch also takes nb >= goals[2], the text and reward are set
+					// Because this branch also takes progress >= goals[2], the text and reward are set
 					// for the second tier first and then replaced just below when the last tier is
 					// reached.
 					reward.text = !received ? string.Format(rewards[1] + "") : string.Format(rewards[2] + "");
 					stars[0].spriteName = "GoldenStarIcon";
 					stars[1].spriteName = "GoldenStarIcon";
 					currentReward = rewards[1];
-					if (nb >= goals[2])
+					if (progress >= goals[2])
 					{
 						stars[2].spriteName = "GoldenStarIcon";
 						reward.text = string.Format(rewards[2] + "");
@@ -211,7 +211,7 @@ public class Achievement : MonoBehaviour {
 
 				// The claim state is shared by every tier, so one received flag decides whether
 				// any earned tier is still claimable.
-				if (nb >= goals[0])
+				if (progress >= goals[0])
 				{
 					if (!received)
 					{
@@ -235,10 +235,10 @@ public class Achievement : MonoBehaviour {
 
 			case GPGSIds.AchievementType.MULTI_INCREMENT:
 			{
-				// With goals {10, 50, 100} and nb 60, the goal shows "60/100" and the first two
+				// With goals {10, 50, 100} and progress 60, the goal shows "60/100" and the first two
 				// stars are gold.
-				display = nb + "/";
-				if (nb < goals[0])
+				display = progress + "/";
+				if (progress < goals[0])
 				{
 					display = display + goals[0];
 					title.text = string.Format(
@@ -249,7 +249,7 @@ public class Achievement : MonoBehaviour {
 						goals[0]);
 					reward.text = string.Format(rewards[0] + "");
 				}
-				else if (nb < goals[1])
+				else if (progress < goals[1])
 				{
 					display = display + goals[1];
 					title.text = string.Format(
@@ -275,7 +275,7 @@ public class Achievement : MonoBehaviour {
 					stars[0].spriteName = "GoldenStarIcon";
 					stars[1].spriteName = "GoldenStarIcon";
 					currentReward = rewards[1];
-					if (nb >= goals[2])
+					if (progress >= goals[2])
 					{
 						stars[2].spriteName = "GoldenStarIcon";
 						reward.text = string.Format(rewards[2] + "");
@@ -289,7 +289,7 @@ public class Achievement : MonoBehaviour {
 					}
 				}
 
-				if (nb >= goals[0])
+				if (progress >= goals[0])
 				{
 					if (!received)
 					{

@@ -109,8 +109,7 @@ public class AchievementsPopup : MonoBehaviour {
                             Debug.Log("NULL");
                             return;
                         }
-                        Scene scene = SceneManager.GetActiveScene();
-                        if (scene.name == "Map") {
+                        if (SceneManager.GetActiveScene().name == "Map") {
                             show = true;
                         }
                         LevelManager.Instance.SendGoogleAchievements();
@@ -122,10 +121,10 @@ public class AchievementsPopup : MonoBehaviour {
         }
     }
 
-    public void MoveToAchievement(Achievement achvmnt) {
+    public void MoveToAchievement(Achievement achievement) {
         // Negates the entry's position to bring it into view in the scroll panel, offset 175 units
         // up.
-        Vector3 _pos = (-achvmnt.transform.localPosition) + new Vector3(0f, 175f);
+        Vector3 _pos = (-achievement.transform.localPosition) + new Vector3(0f, 175f);
         SpringPanel.Begin(scrollView.gameObject, _pos, 1000f);
     }
 

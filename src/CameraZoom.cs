@@ -57,9 +57,9 @@ public class CameraZoom : MonoBehaviour {
                     Vector2 prevTouchDeltaPos = touchZeroPrevPos - touchOnePrevPos;
                     // Positive when the fingers are farther apart than last frame, negative when
                     // closer.
-                    float prevTouchDeltaMag = touchDeltaPos.magnitude - prevTouchDeltaPos.magnitude;
+                    float deltaMagnitudeDiff = touchDeltaPos.magnitude - prevTouchDeltaPos.magnitude;
 
-                    if (prevTouchDeltaMag > 0)
+                    if (deltaMagnitudeDiff > 0)
                     {
                         // The bound is checked before the step, so size can pass the limit by up
                         // to one step.
@@ -71,7 +71,7 @@ public class CameraZoom : MonoBehaviour {
                         // bounds.
                         GetComponent<UIDraggableCamera>().ConstrainToBounds(true);
                     }
-                    else if (prevTouchDeltaMag < 0)
+                    else if (deltaMagnitudeDiff < 0)
                     {
                         if (viewPort.fullSize <= orthZoomMaxSize)
                         {

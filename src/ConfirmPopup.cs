@@ -33,16 +33,16 @@ public class ConfirmPopup : MonoBehaviour {
 
     public void OnButtonNoClick() {
         // Uses the map's click sound on the map, otherwise the level's.
-        AudioClip message = (LM.mapLevelData != null) ? LM.mapLevelData.buttonClick : LM.levelData.buttonClick;
-        LM.PlaySingleShot(message);
+        AudioClip clickSound = (LM.mapLevelData != null) ? LM.mapLevelData.buttonClick : LM.levelData.buttonClick;
+        LM.PlaySingleShot(clickSound);
         // Confirm must be assigned before the dialog is shown; a No answer always closes it.
         confirm(Answer.NO);
         show = false;
     }
 
     public void OnButtonYesClick() {
-        AudioClip message = (LM.mapLevelData != null) ? LM.mapLevelData.buttonClick : LM.levelData.buttonClick;
-        LM.PlaySingleShot(message);
+        AudioClip clickSound = (LM.mapLevelData != null) ? LM.mapLevelData.buttonClick : LM.levelData.buttonClick;
+        LM.PlaySingleShot(clickSound);
         // A Yes answer leaves the dialog open; the handler decides whether to close it.
         confirm(Answer.YES);
     }

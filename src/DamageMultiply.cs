@@ -60,8 +60,7 @@ public class DamageMultiply : MonoBehaviour
 	private void SetText()
 	{
 		// The localized string must contain a {0} placeholder to show the damage value.
-		string text = string.Format(Localization.Get("Intel_Damage"), _damage); 
-		label.text = text;
+		label.text = string.Format(Localization.Get("Intel_Damage"), _damage); 
 	}
 
 }

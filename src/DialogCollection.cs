@@ -48,7 +48,7 @@ public class DialogCollection
 		{
 			System.IO.StreamReader textReader = new StreamReader(stream, Encoding.UTF8);
 
-			DialogCollection cl = serializer.Deserialize(textReader) as DialogCollection;
+			DialogCollection collection = serializer.Deserialize(textReader) as DialogCollection;
 
 
 
@@ -56,7 +56,7 @@ public class DialogCollection
 
 			textReader.Close();
 
-			return cl;
+			return collection;
 
 		}
 	}
@@ -73,13 +73,13 @@ public class DialogCollection
 		using (StringReader textReader = new StringReader(text))
 		{
 
-			DialogCollection cl = serializer.Deserialize(textReader) as DialogCollection;
+			DialogCollection collection = serializer.Deserialize(textReader) as DialogCollection;
 
 
 
 			textReader.Close();
 
-			return cl;
+			return collection;
 
 		}
 	}

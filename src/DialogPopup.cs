@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
 /// <summary>
@@ -61,7 +60,6 @@ public class DialogPopup : MonoBehaviour
 
     public bool show
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         set
         {
             if (!value)
@@ -98,15 +96,15 @@ public class DialogPopup : MonoBehaviour
 
         if (dialog.Dialogs[0].Side == tEmJcLITC8aeWAqhPA.GOZuFrNRq1XKEntOOO.RKjsGMCY9(65546))
         {
-            ((Component)actorLeftSprite).gameObject.SetActive(true);
-            ((Component)actorRightSprite).gameObject.SetActive(false);
+            actorLeftSprite.gameObject.SetActive(true);
+            actorRightSprite.gameObject.SetActive(false);
             actorLeftSprite.mainTexture = texture;
             actorLeftSprite.MakePixelPerfect();
         }
         else if (dialog.Dialogs[0].Side == tEmJcLITC8aeWAqhPA.GOZuFrNRq1XKEntOOO.RKjsGMCY9(65558))
         {
-            ((Component)actorRightSprite).gameObject.SetActive(true);
-            ((Component)actorLeftSprite).gameObject.SetActive(false);
+            actorRightSprite.gameObject.SetActive(true);
+            actorLeftSprite.gameObject.SetActive(false);
             // The right portrait is mirrored so the speaker faces into the box.
             actorRightSprite.flip = UIBasicSprite.Flip.Horizontally;
             actorRightSprite.mainTexture = texture;
@@ -114,8 +112,8 @@ public class DialogPopup : MonoBehaviour
         }
         else
         {
-            ((Component)actorRightSprite).gameObject.SetActive(false);
-            ((Component)actorLeftSprite).gameObject.SetActive(false);
+            actorRightSprite.gameObject.SetActive(false);
+            actorLeftSprite.gameObject.SetActive(false);
         }
 
         // The flag is set only after everything is filled in, so an exception above makes Update
@@ -132,7 +130,6 @@ public class DialogPopup : MonoBehaviour
     }
 
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnScreenTouch()
     {
         LevelManager.Instance.PlaySingleShot(LevelManager.Instance.mapLevelData.sliderSwipe);
@@ -146,23 +143,23 @@ public class DialogPopup : MonoBehaviour
 
             if (dialog.Dialogs[dialogNumber].Side == tEmJcLITC8aeWAqhPA.GOZuFrNRq1XKEntOOO.RKjsGMCY9(65546))
             {
-                ((Component)actorLeftSprite).gameObject.SetActive(true);
-                ((Component)actorRightSprite).gameObject.SetActive(false);
+                actorLeftSprite.gameObject.SetActive(true);
+                actorRightSprite.gameObject.SetActive(false);
                 actorLeftSprite.mainTexture = texture;
                 actorLeftSprite.MakePixelPerfect();
             }
             else if (dialog.Dialogs[dialogNumber].Side == tEmJcLITC8aeWAqhPA.GOZuFrNRq1XKEntOOO.RKjsGMCY9(65558))
             {
-                ((Component)actorRightSprite).gameObject.SetActive(true);
-                ((Component)actorLeftSprite).gameObject.SetActive(false);
+                actorRightSprite.gameObject.SetActive(true);
+                actorLeftSprite.gameObject.SetActive(false);
                 actorRightSprite.flip = UIBasicSprite.Flip.Horizontally;
                 actorRightSprite.mainTexture = texture;
                 actorRightSprite.MakePixelPerfect();
             }
             else
             {
-                ((Component)actorRightSprite).gameObject.SetActive(false);
-                ((Component)actorLeftSprite).gameObject.SetActive(false);
+                actorRightSprite.gameObject.SetActive(false);
+                actorLeftSprite.gameObject.SetActive(false);
             }
 
             actorText.text = dialog.Dialogs[dialogNumber].Speach;
@@ -250,8 +247,7 @@ public class DialogPopup : MonoBehaviour
             HeroButton[] heroButtons = UnityEngine.Object.FindObjectsOfType<HeroButton>();
             for (int k = 0; k < heroButtons.Length; k++)
             {
-                HeroButton item = heroButtons[k];
-                item.initHeroButton = false;
+                heroButtons[k].initHeroButton = false;
             }
         }
 

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
 /// <summary>
@@ -28,12 +27,10 @@ public class DirectionButton : MonoBehaviour
 
     public bool disabled
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
             return _disabled;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         set
         {
             // Disabling greys out the sprite to half brightness and turns off the collider, so the
@@ -52,7 +49,6 @@ public class DirectionButton : MonoBehaviour
         }
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void Start()
     {
         // This guard makes the marker check run only once per instance, even if Start is reached
@@ -76,7 +72,6 @@ public class DirectionButton : MonoBehaviour
         directionButtonInit = true;
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void OnDisable()
     {
         // OnDisable hides the marker and stops its tween, because a loop left running would keep
@@ -91,7 +86,6 @@ public class DirectionButton : MonoBehaviour
         }
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void Update()
     {
     }

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using iBoxDB.LocalServer;
 using UnityEngine.SceneManagement;

@@ -104,9 +104,9 @@ public class FBUtils {
     /// The score of an app score entry; 0 if it has none.
     /// </summary>
     public static int GetScoreFromEntry(object entry) {
-        Dictionary<string, object> score = entry as Dictionary<string, object>;
+        Dictionary<string, object> fields = entry as Dictionary<string, object>;
         object value;
-        if (score == null || !score.TryGetValue("score", out value) || value == null) {
+        if (fields == null || !fields.TryGetValue("score", out value) || value == null) {
             return 0;
         }
         try {

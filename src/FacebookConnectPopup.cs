@@ -36,17 +36,13 @@ public class FacebookConnectPopup : MonoBehaviour
 
 	public void OnButtonCloseClick()
 	{
-		AudioClip pop;
-		pop = LM.mapLevelData.popupClose;
-		LM.PlaySingleShot(pop);
+		LM.PlaySingleShot(LM.mapLevelData.popupClose);
         show = false;
 	}
 
     public void OnFacebookConnectClick()
     {
-        FacebookHandler FB;
-        FB = FindObjectOfType<FacebookHandler>();
-        FB.FBLogin();
+        FindObjectOfType<FacebookHandler>().FBLogin();
         // Hides immediately after starting the login, without waiting for its result.
         show = false;
     }

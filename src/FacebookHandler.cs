@@ -148,9 +148,7 @@ public class FacebookHandler : MonoBehaviour
         var www = new WWW(url);
         yield return www;
 
-        var texture = www.texture;
-
-        callback(texture);
+        callback(www.texture);
     }
 
     /// <summary>
@@ -271,11 +269,11 @@ public class FacebookHandler : MonoBehaviour
         }
 
         Debug.Log(result.RawResult);
-        object scoresh;
-        List<object> scoresn = new List<object>();
-        if (result.ResultDictionary.TryGetValue("data", out scoresh))
-            scoresn = (List<object>)scoresh;
-        HandleScoresData(scoresn);
+        object scoresData;
+        List<object> scoresList = new List<object>();
+        if (result.ResultDictionary.TryGetValue("data", out scoresData))
+            scoresList = (List<object>)scoresData;
+        HandleScoresData(scoresList);
     }
 
     /// <summary>
@@ -285,9 +283,9 @@ public class FacebookHandler : MonoBehaviour
     private static void HandleScoresData(List<object> scoresResponse)
     {
         List<object> newScoresToPost = new List<object>();
-        foreach (var entr in scoresResponse)
+        foreach (var entry in scoresResponse)
         {
-            var currentEntry = (Dictionary<string, object>)entr;
+            var currentEntry = (Dictionary<string, object>)entry;
             var userData = (Dictionary<string, object>)currentEntry["user"];
             var userId = (string)userData["id"];
             if (string.Equals(userId, AccessToken.CurrentAccessToken.UserId))
@@ -311,8 +309,7 @@ public class FacebookHandler : MonoBehaviour
 
         if (invitedFriends != string.Empty)
         {
-            var data = invitedFriends.Split(',');
-            invitedFriendsIds = new List<string>(data);
+            invitedFriendsIds = new List<string>(invitedFriends.Split(','));
         }
 
         return invitedFriendsIds;
@@ -460,8 +457,8 @@ public class FacebookHandler : MonoBehaviour
         // This flag is written under the enum name as is, not lowercased like the other keys.
         EncryptedPlayerPrefs.SetInt(PrefsKeys.HaveMyDataOnFb.ToString(), 1);
 
-        var currentLevel = Convert.ToInt32(jsonResult["level"]);
-        string userRecordInfoStr = jsonResult["taps"].ToString();
+        var keyIndex = Convert.ToInt32(jsonResult["level"]);
+        string hash = jsonResult["taps"].ToString();
         var friendsRecords = jsonResult["friends"] as List<object>;
         missions.pointers[0].userId = AccessToken.CurrentAccessToken.UserId;
 
@@ -471,9 +468,9 @@ public class FacebookHandler : MonoBehaviour
         if (serverAnswerType == "ok")
         {
             StartCoroutine(LM.SetPlayerData(data,
-              userRecordInfoStr,
+              hash,
               response,
-              currentLevel,
+              keyIndex,
               serverAnswerType));
 
             // Pointer scores are mission ids starting at 1, so 0 or a missing level is clamped up.
@@ -487,9 +484,9 @@ public class FacebookHandler : MonoBehaviour
             if (serverAnswerType == "created")
             {
                 StartCoroutine(LM.SetPlayerData(data,
-                  userRecordInfoStr,
+                  hash,
                   response,
-                  currentLevel,
+                  keyIndex,
                   serverAnswerType));
 
                 missions.pointers[0].score = Mathf.Max(1, Convert.ToInt32(data[PrefsKeys.LastLevelPointer.ToString().ToLower()]));
@@ -574,7 +571,7 @@ public class FacebookHandler : MonoBehaviour
             {
                 // New pointers are spawned off-screen at x -5000. The button loop below reparents
                 // them onto the matching mission button.
-                pointer = (Pointer)Instantiate(Resources.Load<Pointer>("Map/Guilds_1/Pointer"), new Vector3(-5000, 0), Quaternion.identity);
+                pointer = Instantiate(Resources.Load<Pointer>("Map/Guilds_1/Pointer"), new Vector3(-5000, 0), Quaternion.identity);
                 pointer.userId = userId;
                 pointer.score = Mathf.Max(1, Convert.ToInt32(userRecordData[PrefsKeys.LastLevelPointer.ToString().ToLower()]));
                 missions.pointers.Add(pointer);
@@ -620,12 +617,12 @@ public class FacebookHandler : MonoBehaviour
                 {
                     if (pointer.score < button.iD)
                     {
-                        ((Behaviour)button.buttonSprite).enabled = false;
+                        button.buttonSprite.enabled = false;
                         button.NumberLabel.text = string.Empty;
                     }
                     else
                     {
-                        ((Behaviour)button.buttonSprite).enabled = true;
+                        button.buttonSprite.enabled = true;
                         button.NumberLabel.text = button.iD.ToString();
 
                         if (pointer.score == button.iD)
@@ -827,7 +824,7 @@ public class FacebookHandler : MonoBehaviour
             }
             else
             {
-                pointer = (Pointer)Instantiate(Resources.Load<Pointer>("Map/Guilds_1/Pointer"), new Vector3(-5000, 0), Quaternion.identity);
+                pointer = Instantiate(Resources.Load<Pointer>("Map/Guilds_1/Pointer"), new Vector3(-5000, 0), Quaternion.identity);
                 pointer.userId = userId;
                 pointer.score = Mathf.Max(1, Convert.ToInt32(userRecordData[PrefsKeys.LastLevelPointer.ToString().ToLower()]));
                 mapMissions.pointers.Add(pointer);
@@ -862,12 +859,12 @@ public class FacebookHandler : MonoBehaviour
                 {
                     if (pointer.score < button.iD)
                     {
-                        ((Behaviour)button.buttonSprite).enabled = false;
+                        button.buttonSprite.enabled = false;
                         button.NumberLabel.text = string.Empty;
                     }
                     else
                     {
-                        ((Behaviour)button.buttonSprite).enabled = true;
+                        button.buttonSprite.enabled = true;
                         button.NumberLabel.text = button.iD.ToString();
 
                         if (pointer.score == button.iD && button.iD == 1)

@@ -123,19 +123,19 @@ public class FacebookHandlerGame : MonoBehaviour
     {
         FB.API(url, HttpMethod.GET, result =>
         {
-            string url2;
+            string imageUrl;
             // On a Graph error the callback is never called, so callers waiting on a texture get
             // no signal.
             if (result.Error == null)
             {
-                url2 = FBUtils.DeserializePictureURLString(result.RawResult);
+                imageUrl = FBUtils.DeserializePictureURLString(result.RawResult);
             }
             else
             {
                 FBUtils.LogError(result.Error);
                 return;
             }
-            StartCoroutine(this.LoadPictureEnumerator(url2, callback));
+            StartCoroutine(this.LoadPictureEnumerator(imageUrl, callback));
         }, null);
     }
 
@@ -175,10 +175,10 @@ public class FacebookHandlerGame : MonoBehaviour
         {
             Debug.Log(result.RawResult);
             scoresList = new List<object>();
-            object scoresh;
-            if (result.ResultDictionary.TryGetValue("data", out scoresh))
+            object scoresData;
+            if (result.ResultDictionary.TryGetValue("data", out scoresData))
             {
-                scoresList = (List<object>)scoresh;
+                scoresList = (List<object>)scoresData;
             }
             HandleScoresData(scoresList);
         }
@@ -217,8 +217,7 @@ public class FacebookHandlerGame : MonoBehaviour
         // An empty stored string yields an empty list instead of a single empty id.
         if (invitedString != string.Empty)
         {
-            string[] fridendsIdA = invitedString.Split(',');
-            friendsIds = new List<string>(fridendsIdA);
+            friendsIds = new List<string>(invitedString.Split(','));
         }
 
         return friendsIds;
@@ -316,13 +315,13 @@ public class FacebookHandlerGame : MonoBehaviour
 
         EncryptedPlayerPrefs.SetInt(SettingsItem.ItemType.DONT_REQUEST_TUTORIAL.ToString().ToLower(), 1); //Don't request tutorial again
 
-        int isFacebookConnected = System.Convert.ToInt32(metaScore[FBUtils.FACEBOOK_KEY]);
+        int keyIndex = System.Convert.ToInt32(metaScore[FBUtils.FACEBOOK_KEY]);
         string nickname = metaScore[FBUtils.NAME_KEY].ToString();
         var friendFinalScores = metaScore[FBUtils.FRIENDS_KEY] as List<object>;
 
         if (status == "SUCCESS" || status == "CREATED")
         {
-            StartCoroutine(LM.SetPlayerData(scoreContent, nickname, content, isFacebookConnected, status));
+            StartCoroutine(LM.SetPlayerData(scoreContent, nickname, content, keyIndex, status));
         }
         else if (status == "COMPLETED")
         {
@@ -396,11 +395,11 @@ public class FacebookHandlerGame : MonoBehaviour
                         if (pictureTexture != null)
                         {
                             LM.fbUsersData[userId].fbTexture = pictureTexture;
-                            PlayerRecord pR = gep.playerRecords.Find(p => p.userID == userId);
+                            PlayerRecord playerRecord = gep.playerRecords.Find(p => p.userID == userId);
 
-                            if (pR != null)
+                            if (playerRecord != null)
                             {
-                                pR.playerAvatar.mainTexture = pictureTexture;
+                                playerRecord.playerAvatar.mainTexture = pictureTexture;
                             }
                         }
                     });
@@ -487,11 +486,11 @@ public class FacebookHandlerGame : MonoBehaviour
                             if (pictureTexture != null)
                             {
                                 LM.fbUsersData[userId].fbTexture = pictureTexture;
-                                PlayerRecord pR = gep.playerRecords.Find(p => p.userID == userId);
+                                PlayerRecord playerRecord = gep.playerRecords.Find(p => p.userID == userId);
 
-                                if (pR != null)
+                                if (playerRecord != null)
                                 {
-                                    pR.playerAvatar.mainTexture = pictureTexture;
+                                    playerRecord.playerAvatar.mainTexture = pictureTexture;
                                 }
                             }
                         });
@@ -530,13 +529,13 @@ public class FacebookHandlerGame : MonoBehaviour
 
     private List<KeyValuePair<string, FbUser>> GetTopPlayers(Dictionary<string, FbUser> fbUsersData)
     {
-        List<KeyValuePair<string, FbUser>> top100 = fbUsersData.ToList();
+        List<KeyValuePair<string, FbUser>> topPlayers = fbUsersData.ToList();
 
         // Here you are sorting the comparison in descending order. So Value of 'pair1' comes first if this value is higher,
         // else value of pair 2 comes first.
-        top100.Sort((pair1, pair2) => pair2.Value.currentMissionScore.CompareTo(pair1.Value.currentMissionScore));
+        topPlayers.Sort((pair1, pair2) => pair2.Value.currentMissionScore.CompareTo(pair1.Value.currentMissionScore));
 
-        return top100;
+        return topPlayers;
     }
 
     private void updateFriendsUI()

@@ -30,14 +30,14 @@ public class FlyingDot : MonoBehaviour {
         // vertically by it.
         float range = (float)Random.Range(0, 400) - 200f;
         Vector2 midPos = (startPos + endPos) / 2;
-        Vector2 midPos2 = new Vector2(midPos.x, midPos.y - range);
+        Vector2 midControl = new Vector2(midPos.x, midPos.y - range);
         // E.g. start (0,0), end (100,0), range 50 gives controls (50,-50) and (100,-50).
-        Vector2 endPos2 = new Vector2(endPos.x, endPos.y - range);
+        Vector2 endControl = new Vector2(endPos.x, endPos.y - range);
 
         Vector3[] pathArray = new Vector3[4];
         pathArray[0] = (Vector3)startPos;
-        pathArray[1] = (Vector3)midPos2;
-        pathArray[2] = (Vector3)endPos2;
+        pathArray[1] = (Vector3)midControl;
+        pathArray[2] = (Vector3)endControl;
         pathArray[3] = (Vector3)endPos;
 
         // Moves along the four-point curve for 1.5 s, then destroys the dot.
@@ -48,10 +48,9 @@ public class FlyingDot : MonoBehaviour {
         Destroy(this.gameObject);
     }
 
-    void SetTrail(Block b) {
+    void SetTrail(Block block) {
         // Only the trail matching the block's type is shown; other types show none.
-        var tp = b._type;
-        switch (tp) {
+        switch (block._type) {
             case MainGameSystem.CommonBlock.PURPLE:
                 trailPurple.gameObject.SetActive(true);
                 trailPurple.GetComponent<Renderer>().material.renderQueue = 3504;

@@ -52,11 +52,11 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 
 	/// <summary>
 	/// Scans one cell of a row or column and extends the current run in store. A run of 3 or more
-	/// is copied into ori when it ends. The return value is the colour the next cell is compared
+	/// is copied into runs when it ends. The return value is the colour the next cell is compared
 	/// with. A DIRTY or FIXED cell ends the run and returns BLUE as a fresh seed colour. An empty
 	/// or busy cell drops the run and returns NONE.
 	/// </summary>
-	MainGameSystem.CommonBlock checkDestroyBlock(MainGameSystem.CommonBlock type, List<List<Block>> ori, int i, int j)
+	MainGameSystem.CommonBlock checkDestroyBlock(MainGameSystem.CommonBlock type, List<List<Block>> runs, int i, int j)
 	{
 		if (_tiles[i, j] == null || _tiles[i, j].isBusy) {
 			store.Clear();
@@ -69,12 +69,12 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 			if (_tiles[i, j]._closedType == MainGameSystem.ClosedBlock.DIRTY ||
 				_tiles[i, j]._closedType == MainGameSystem.ClosedBlock.FIXED) {
 				if (store.Count >= 3)
-					ori.Add(new List<Block>(store));
+					runs.Add(new List<Block>(store));
 				store.Clear();
 				return MainGameSystem.CommonBlock.BLUE;
 			} else {
 				if (store.Count >= 3)
-					ori.Add(new List<Block>(store));
+					runs.Add(new List<Block>(store));
 				type = _tiles[i, j]._type;
 				store.Clear();
 			}
@@ -82,7 +82,7 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 			if (_tiles[i, j]._closedType == MainGameSystem.ClosedBlock.DIRTY ||
 				_tiles[i, j]._closedType == MainGameSystem.ClosedBlock.FIXED) {
 				if (store.Count >= 3)
-					ori.Add(new List<Block>(store));
+					runs.Add(new List<Block>(store));
 				store.Clear();
 				return MainGameSystem.CommonBlock.BLUE;
 			}
@@ -95,9 +95,9 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 		return type;
 	}
 
-	List<Block> findDestroyBlockInList(List<List<Block>> ori, Block b)
+	List<Block> findDestroyBlockInList(List<List<Block>> runs, Block b)
 	{
-		foreach (var e in ori) {
+		foreach (var e in runs) {
 			foreach (var o in e) {
 				if (o == b)
 					return e;
@@ -120,26 +120,26 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 	}
 		
 	/// <summary>
-	/// With ori true this returns a whole row, otherwise a whole column. FIXED blocks are left out,
+	/// With isRow true this returns a whole row, otherwise a whole column. FIXED blocks are left out,
 	/// so specials that are already firing are not hit again.
 	/// </summary>
-	List<Block> findBlockLine(int line, bool ori)
+	List<Block> findBlockLine(int line, bool isRow)
 	{
-		List<Block> b = new List<Block> ();
+		List<Block> blocks = new List<Block> ();
 
-		if (ori) {
+		if (isRow) {
 			for (int i = 0; i < _tilesNum.x; ++i) {
 				if (_tiles[i, line] != null && _tiles[i, line]._closedType != MainGameSystem.ClosedBlock.FIXED)
-					b.Add (_tiles [i, line]);
+					blocks.Add (_tiles [i, line]);
 			}
 		} else {
 			for (int i = 0; i < _tilesNum.y; ++i) {
 				if (_tiles[line, i] != null && _tiles[line, i]._closedType != MainGameSystem.ClosedBlock.FIXED)
-					b.Add (_tiles [line, i]);
+					blocks.Add (_tiles [line, i]);
 			}
 		}
 
-		return b;
+		return blocks;
 	}
 
 	/// <summary>
@@ -597,19 +597,19 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 
 		GameObject go = null;
 
-		string n = "";
+		string suffix = "";
 
 		if (t == MainGameSystem.SpecialBlock.MATCHED_4_HOR) {
 			go = Instantiate (LM.levelData.match4_Hor_BlockPrefab);
-			n = "_hor";
+			suffix = "_hor";
 		} else if (t == MainGameSystem.SpecialBlock.MATCHED_4_VER) {
 			go = Instantiate (LM.levelData.match4_Ver_BlockPrefab);
-			n = "_ver";
+			suffix = "_ver";
 		} else if (t == MainGameSystem.SpecialBlock.MATCHED_5) {
 			go = Instantiate (LM.levelData.match5_BlockPrefab);
 		} else if (t == MainGameSystem.SpecialBlock.MATCHED_CROSS) {
 			go = Instantiate (LM.levelData.match5_Cross_BlockPrefab);
-			n = "_cross";
+			suffix = "_cross";
 		}
 
 		go.transform.parent = LM.uiElms._panel.transform;
@@ -629,7 +629,7 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 		UISprite us = blockScript.GetComponent<UISprite> ();
 
 		if (t != MainGameSystem.SpecialBlock.MATCHED_5)
-			us.spriteName = "Block" + b._type.ToString ().ToLower () + "_light" + n;
+			us.spriteName = "Block" + b._type.ToString ().ToLower () + "_light" + suffix;
 
 		us.width = (int)_tileSize.x;
 		us.height = (int)_tileSize.y;
@@ -646,7 +646,7 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 	/// <param name="specials">special blocks which may not activate again</param>
 	int destroyBlocks(List<Block> v, Block focusTo = null, bool useMoreMatch = true, MainGameSystem.SpecialBlock t = MainGameSystem.SpecialBlock.MATCHED_4_HOR, Block[] specials = null)
 	{
-		Block validator = null;
+		Block eligibleFocus = null;
 		int destroyCount = 0;
 		// For a group of more than 3 with no given focus, this picks where the new special block
 		// goes. The loop visits v[Count-1] down to v[1] and keeps the last eligible one, that is
@@ -661,9 +661,9 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 					focusTo._closedType == MainGameSystem.ClosedBlock.DIRTY || 
 					focusTo._specialType != MainGameSystem.SpecialBlock.NONE)
 					continue;
-				validator = v [v.Count - i];
+				eligibleFocus = v [v.Count - i];
 			}
-			focusTo = validator;
+			focusTo = eligibleFocus;
 		}
 
 		List<Block> activatedSpecials = new List<Block>();
@@ -684,7 +684,7 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 				_tiles[(int)e._posInBoard.x, (int)e._posInBoard.y]._specialType == MainGameSystem.SpecialBlock.NONE)
 				_tiles[(int)e._posInBoard.x, (int)e._posInBoard.y] = null;
 
-			bool validateSpecial = (e._specialType == MainGameSystem.SpecialBlock.MATCHED_4_HOR
+			bool isSpecial = (e._specialType == MainGameSystem.SpecialBlock.MATCHED_4_HOR
 				|| e._specialType == MainGameSystem.SpecialBlock.MATCHED_4_VER
 				|| e._specialType == MainGameSystem.SpecialBlock.MATCHED_5
 				|| e._specialType == MainGameSystem.SpecialBlock.MATCHED_CROSS);
@@ -748,12 +748,12 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 				//Instantiate fly dot!!!
 				flyingListSource = -gauge.transform.InverseTransformPoint(0, 0, 0);
 				if (e != null && e.flyingDot != null) {
-					FlyingList fying = e.flyingDot;
+					FlyingList dot = e.flyingDot;
 					// Only about half of the counted blocks show a flying dot, since
 					// Random.Range(0, 2) with int bounds yields 0 or 1.
 					if (UnityEngine.Random.Range (0, 2) == 1) {
-						fying.gameObject.SetActive (true);
-						fying.generate (LM.uiElms._panel, flyingListSource);
+						dot.gameObject.SetActive (true);
+						dot.generate (LM.uiElms._panel, flyingListSource);
 					}
 				}
 			}
@@ -765,7 +765,7 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 			if (focusTo == null) {
 				if (e._closedType != MainGameSystem.ClosedBlock.CHAINED &&
 				    e._closedType != MainGameSystem.ClosedBlock.DIRTY) {
-					if (validateSpecial)
+					if (isSpecial)
 						activatedSpecials.Add (e);
 					else {
 
@@ -841,7 +841,7 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 			{
 				if (e._closedType != MainGameSystem.ClosedBlock.CHAINED &&
 					e._closedType != MainGameSystem.ClosedBlock.DIRTY) {
-					if (validateSpecial)
+					if (isSpecial)
 						activatedSpecials.Add (e);
 					else {
 
@@ -1184,40 +1184,40 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 			return;
 
 		// Go up from bottom
-		for (int a_idx = 0; a_idx < _tilesNum.x; ++a_idx) {
+		for (int column = 0; column < _tilesNum.x; ++column) {
 			// Each column is walked from the bottom up. Filling the lowest gaps first lets each
 			// gap take the nearest free block above it.
-			for (int b_idx = (int)_tilesNum.y - 1; b_idx >= 0; --b_idx) {
-				if (_tiles [a_idx, b_idx] != null)
+			for (int row = (int)_tilesNum.y - 1; row >= 0; --row) {
+				if (_tiles [column, row] != null)
 					continue;
 
 				Block b = null;
 
-				if (b_idx == 0) {
+				if (row == 0) {
 					// Queue entries are (prefab index, column, row). The top row always gets a new
 					// block.
 					blocksQueue.Add (
 						new Vector3(
-							UnityEngine.Random.Range (0, LM.levelData.blockPrefabs.Length), a_idx, b_idx
+							UnityEngine.Random.Range (0, LM.levelData.blockPrefabs.Length), column, row
 						)
 					);
 				} else {
 					// Linear searching
-					for (int a = b_idx - 1; a >= 0; --a) {
-						b = _tiles [a_idx, a];
+					for (int above = row - 1; above >= 0; --above) {
+						b = _tiles [column, above];
 
 						// Locked blocks and empty cells are stepped over, so a locked block never
 						// falls. A free block above it can drop past it.
 						if (b != null && b._closedType == MainGameSystem.ClosedBlock.NONE) {
-							_tiles [a_idx, a] = null;
+							_tiles [column, above] = null;
 							break;
 						}
 
 						// Nothing to fall down, a new block comes from the top
-						if (a == 0) {
+						if (above == 0) {
 							blocksQueue.Add (
 								new Vector3(
-									UnityEngine.Random.Range (0, LM.levelData.blockPrefabs.Length), a_idx, b_idx
+									UnityEngine.Random.Range (0, LM.levelData.blockPrefabs.Length), column, row
 								)
 							);
 						}
@@ -1225,9 +1225,9 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 				}
 
 				if (b != null && b._closedType == MainGameSystem.ClosedBlock.NONE) {
-					b.moveToY (tilePos (a_idx, b_idx).y);
-					_tiles [a_idx, b_idx] = b;
-					_tiles [a_idx, b_idx]._posInBoard = new Vector2 (a_idx, b_idx);
+					b.moveToY (tilePos (column, row).y);
+					_tiles [column, row] = b;
+					_tiles [column, row]._posInBoard = new Vector2 (column, row);
 				}
 			}
 		}
@@ -1250,18 +1250,18 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 			// The fill state is cleared only when the queue is empty.
 			if (blockTimer >= 0.05f) {
 				Vector3 v = blocksQueue [0];
-				var x = (int)v.x;
-				var y = (int)v.y;
-				var z = (int)v.z;
+				var prefabIndex = (int)v.x;
+				var column = (int)v.y;
+				var row = (int)v.z;
 
-				Block b = pushNewItem (x, y, z);
+				Block b = pushNewItem (prefabIndex, column, row);
 
 				if (b) {
 					// In the queue entry, y is the column and z is the row, so the order of the
 					// tilePos arguments is correct.
-					b.moveToY (tilePos (y, z).y);
-					_tiles [y, z] = b;
-					_tiles [y, z]._posInBoard = new Vector2 (y, z);
+					b.moveToY (tilePos (column, row).y);
+					_tiles [column, row] = b;
+					_tiles [column, row]._posInBoard = new Vector2 (column, row);
 				}
 				blocksQueue.Remove (blocksQueue [0]);
 
@@ -1375,10 +1375,10 @@ public class GameSystem_3Match : GameSystem_SpecialMode
 			sparkle.transform.localScale = new Vector3 (1, 1, 1);
 			sparkle.transform.localPosition = current.transform.localPosition;
 
-			float val = Vector3.Distance (blocks [i].transform.localPosition, sparkle.transform.localPosition);
+			float distance = Vector3.Distance (blocks [i].transform.localPosition, sparkle.transform.localPosition);
 
 			ParticleSystem particles = sparkle.GetComponent<ParticleSystem> ();
-			particles.startSize = val/800;
+			particles.startSize = distance/800;
 
 			sparkle.transform.localRotation = Quaternion.LookRotation (blocks [i].transform.localPosition - sparkle.transform.localPosition);
 

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public class GameSystem_SpecialMode : MainGameSystem
@@ -15,19 +14,17 @@ public class GameSystem_SpecialMode : MainGameSystem
 
 	private bool isTabletBlinking;
 
-	private int displayMiliseconds;
+	private int displayTenths;
 
 	private int displaySeconds;
 
 	private int displayMinutes;
 
-	[MethodImpl(MethodImplOptions.NoInlining)]
 	protected void Start()
 	{
 		base.Start();
 	}
 
-	[MethodImpl(MethodImplOptions.NoInlining)]
 	protected override void InitLevel()
 	{
 		// Normal and survival play use the base setup. Other modes reuse the monster with order 1
@@ -48,22 +45,19 @@ public class GameSystem_SpecialMode : MainGameSystem
 		base.Invoke("ShowupTablet", 3f);
 	}
 
-	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void ShowupTablet()
 	{
 		if (playMode == PlayMode.TIME_LIMIT)
 		{
-			displayMiliseconds = (int)(timeLimit * 10f % 10f);
+			displayTenths = (int)(timeLimit * 10f % 10f);
 			displaySeconds = (int)timeLimit % 60;
 			displayMinutes = (int)timeLimit / 60;
-			string text = string.Format("{0}:{1}:{2}", displayMinutes, displaySeconds, displayMiliseconds);
-			LM.uiElms._tabletLabel.text = text;
+			LM.uiElms._tabletLabel.text = string.Format("{0}:{1}:{2}", displayMinutes, displaySeconds, displayTenths);
 			// Each tutorial is shown once per device, tracked by its own PlayerPrefs flag for time
 			// and move stages.
 			if (UnityEngine.PlayerPrefs.GetInt("KEY_SPECIAL_STAGE_TABLET_SHOWUP_TUTORIAL", 0) == 0)
 			{
-				string message = Localization.Get(tEmJcLITC8aeWAqhPA.GOZuFrNRq1XKEntOOO.RKjsGMCY9(57406));
-				LM.popupContainer.messagePopup.message.text = message;
+				LM.popupContainer.messagePopup.message.text = Localization.Get(tEmJcLITC8aeWAqhPA.GOZuFrNRq1XKEntOOO.RKjsGMCY9(57406));
 				LM.popupContainer.current = PopupsContainer.PopupType.TUTORIAL_POPUP;
 				LM.popupContainer.messagePopup.show = true;
 				UnityEngine.PlayerPrefs.SetInt("KEY_SPECIAL_STAGE_TABLET_SHOWUP_TUTORIAL", 1);
@@ -74,8 +68,7 @@ public class GameSystem_SpecialMode : MainGameSystem
 			LM.uiElms._tabletLabel.text = moveLimit.ToString();
 			if (UnityEngine.PlayerPrefs.GetInt("KEY_COLOR_STAGE_TABLET_SHOWUP_TUTORIAL", 0) == 0)
 			{
-				string message2 = Localization.Get(tEmJcLITC8aeWAqhPA.GOZuFrNRq1XKEntOOO.RKjsGMCY9(57406));
-				LM.popupContainer.messagePopup.message.text = message2;
+				LM.popupContainer.messagePopup.message.text = Localization.Get(tEmJcLITC8aeWAqhPA.GOZuFrNRq1XKEntOOO.RKjsGMCY9(57406));
 				LM.popupContainer.current = PopupsContainer.PopupType.TUTORIAL_POPUP;
 				LM.popupContainer.messagePopup.show = true;
 				UnityEngine.PlayerPrefs.SetInt("KEY_COLOR_STAGE_TABLET_SHOWUP_TUTORIAL", 1);
@@ -86,7 +79,6 @@ public class GameSystem_SpecialMode : MainGameSystem
 		EventDelegate.Add(twPos.onFinished, OnTabletMoved);
 	}
 
-	[MethodImpl(MethodImplOptions.NoInlining)]
 	protected override GameObject createMonster(int type)
 	{
 		if (playMode != PlayMode.SURVIVAL)
@@ -99,12 +91,12 @@ public class GameSystem_SpecialMode : MainGameSystem
 		monsterAttackIncr = 0;
 		LM.uiElms._monsterBlock.fillAmount = 0f;
 		MonsterCollection.MonsterContainer monsterContainer = monsterCollection.monsters[monsterIdSurvival - 1];
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Enemies/" + monsterContainer.PrefabName));
-		gameObject.transform.parent = LM.uiElms._panelCharacters.transform;
-		gameObject.transform.localPosition = LM.uiElms._monsterSpawnPoint.localPosition + new Vector3(0f, 0f, zIndexMonster);
-		gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-		gameObject.GetComponent<Renderer>().material.renderQueue = 3001;
-		_monster = gameObject.GetComponent<Monster>();
+		GameObject monsterObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Enemies/" + monsterContainer.PrefabName));
+		monsterObject.transform.parent = LM.uiElms._panelCharacters.transform;
+		monsterObject.transform.localPosition = LM.uiElms._monsterSpawnPoint.localPosition + new Vector3(0f, 0f, zIndexMonster);
+		monsterObject.transform.localScale = new Vector3(1f, 1f, 1f);
+		monsterObject.GetComponent<Renderer>().material.renderQueue = 3001;
+		_monster = monsterObject.GetComponent<Monster>();
 		_monster.startSpecialInit = true;
 		_monster.specialEnemy = monsterContainer;
 		_monster.monsterRankSurvival = monsterRankSurvival;
@@ -127,10 +119,9 @@ public class GameSystem_SpecialMode : MainGameSystem
 		// Only the first stage delays the monster's talk sound by one second.
 		float delayTime = (_currentStage <= 1) ? 1f : 0f;
 		StartCoroutine(_monster.PlaySingleShotDelayed(_monster.talkAudio[0], delayTime));
-		return gameObject;
+		return monsterObject;
 	}
 
-	[MethodImpl(MethodImplOptions.NoInlining)]
 	protected override void PlayMonsterDamage()
 	{
 		if (playMode == PlayMode.NORMAL || playMode == PlayMode.SURVIVAL)
@@ -186,7 +177,6 @@ public class GameSystem_SpecialMode : MainGameSystem
 		_gameState = GameState.GAME_PLAYING;
 	}
 
-	[MethodImpl(MethodImplOptions.NoInlining)]
 	protected override void RestoreLimitPoints()
 	{
 		base.RestoreLimitPoints();
@@ -214,7 +204,6 @@ public class GameSystem_SpecialMode : MainGameSystem
 		}
 	}
 
-	[MethodImpl(MethodImplOptions.NoInlining)]
 	public override void ResurrectHero(int reviveValue)
 	{
 		base.ResurrectHero(reviveValue);
@@ -251,13 +240,11 @@ public class GameSystem_SpecialMode : MainGameSystem
 		_monster.entryPlay();
 	}
 
-	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void OnTabletMoved()
 	{
 		startCounter = true;
 	}
 
-	[MethodImpl(MethodImplOptions.NoInlining)]
 	protected override void updatePlayerAttack()
 	{
 		if (playMode == PlayMode.NORMAL || playMode == PlayMode.SURVIVAL)
@@ -431,7 +418,6 @@ public class GameSystem_SpecialMode : MainGameSystem
 		blockAfterAttackNum = 0;
 	}
 
-	[MethodImpl(MethodImplOptions.NoInlining)]
 	protected void Update()
 	{
 		base.Update();
@@ -447,11 +433,10 @@ public class GameSystem_SpecialMode : MainGameSystem
 				}
 				// Tenths digit, not milliseconds: 75.38 gives 3, with 15 seconds and 1 minute
 				// shown as "1:15:3". Fields are not zero-padded.
-				displayMiliseconds = (int)(timeLimit * 10f % 10f);
+				displayTenths = (int)(timeLimit * 10f % 10f);
 				displaySeconds = (int)timeLimit % 60;
 				displayMinutes = (int)timeLimit / 60;
-				string text = string.Format("{0}:{1}:{2}", displayMinutes, displaySeconds, displayMiliseconds);
-				LM.uiElms._tabletLabel.text = text;
+				LM.uiElms._tabletLabel.text = string.Format("{0}:{1}:{2}", displayMinutes, displaySeconds, displayTenths);
 				// Ceiling so the shown second changes once per whole second: 9.3 and 9.01 both
 				// give 10, and the alerts fire once as it drops to 9.
 				int currentSeconds = Mathf.CeilToInt(timeLimit);
@@ -564,7 +549,6 @@ public class GameSystem_SpecialMode : MainGameSystem
 		}
 	}
 
-	[MethodImpl(MethodImplOptions.NoInlining)]
 	protected void LateUpdate()
 	{
 		base.LateUpdate();

@@ -436,11 +436,11 @@ public class Hero : MonoBehaviour
 	/// </summary>
 	public static int GetRankByExperience(float exp)
 	{
-		float exp1 = 220.0f;
-		float prevExp = exp1;
+		float threshold = 220.0f;
+		float prevExp = threshold;
 		int rank;
 
-		if (exp < exp1)
+		if (exp < threshold)
 		{
 			return 1;
 		}
@@ -449,14 +449,14 @@ public class Hero : MonoBehaviour
 		// [threshold(r-1), threshold(r)).
 		for (rank = 3; rank <= 50; rank++)
 		{
-			exp1 = Mathf.Round(prevExp * 1.08f) + 250.0f;
+			threshold = Mathf.Round(prevExp * 1.08f) + 250.0f;
 
-			if (exp >= prevExp && exp < exp1)
+			if (exp >= prevExp && exp < threshold)
 			{
 				return rank - 1;
 			}
 
-			prevExp = exp1;
+			prevExp = threshold;
 		}
 
 		// Experience at or beyond the rank-50 threshold is capped at 50.

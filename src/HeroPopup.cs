@@ -192,35 +192,34 @@ public class HeroPopup : MonoBehaviour
             kills = EncryptedPlayerPrefs.GetInt(heroName.ToString().ToLower() + "_kills", 0);
 
             #region UPGRADE RANK AND WEAPONS
-            Dictionary<string, float> weaponParamsS = new Dictionary<string, float>();
+            Dictionary<string, float> meleeWeaponParams = new Dictionary<string, float>();
 
-            string weaponU;
+            string rangeWeapon;
 
             // CRASHGIRL stores range and melee weapons under separate keys. Other heroes have a
             // single weapon key.
             if(heroName == Hero.Name.CRASHGIRL)
-                weaponU = EncryptedPlayerPrefs.GetString(heroName.ToString().ToLower() + "_range_weapon", Weapon.Name.RIFLE.ToString().ToLower());
+                rangeWeapon = EncryptedPlayerPrefs.GetString(heroName.ToString().ToLower() + "_range_weapon", Weapon.Name.RIFLE.ToString().ToLower());
             else
-                weaponU = EncryptedPlayerPrefs.GetString(heroName.ToString().ToLower() + "_weapon", Weapon.Name.RIFLE.ToString().ToLower());
+                rangeWeapon = EncryptedPlayerPrefs.GetString(heroName.ToString().ToLower() + "_weapon", Weapon.Name.RIFLE.ToString().ToLower());
 
-            int weaponRankU = EncryptedPlayerPrefs.GetInt(weaponU + "_rank", 0);
+            int rangeWeaponRank = EncryptedPlayerPrefs.GetInt(rangeWeapon + "_rank", 0);
 
-            Dictionary<string, float> weaponParamsU = Hero.GetWeaponParameters(weaponU, weaponRankU);
+            Dictionary<string, float> rangeWeaponParams = Hero.GetWeaponParameters(rangeWeapon, rangeWeaponRank);
 
-            string weaponS = string.Empty;
+            string meleeWeapon = string.Empty;
 
-            // isWeaponSelected is the rank of the melee weapon, not a flag. It stays 0 for every
-            // hero except CRASHGIRL, so the "(+" parts below appear only when her melee weapon has
-            // rank above 0.
-            int isWeaponSelected = 0;
+            // meleeWeaponRank stays 0 for every hero except CRASHGIRL, so the "(+" parts below
+            // appear only when her melee weapon has rank above 0.
+            int meleeWeaponRank = 0;
 
             if(heroName == Hero.Name.CRASHGIRL)
             {
-                weaponS = EncryptedPlayerPrefs.GetString(heroName.ToString().ToLower() + "_melee_weapon", Weapon.Name.KNIFE_RANGE.ToString().ToLower());
+                meleeWeapon = EncryptedPlayerPrefs.GetString(heroName.ToString().ToLower() + "_melee_weapon", Weapon.Name.KNIFE_RANGE.ToString().ToLower());
 
-                isWeaponSelected = EncryptedPlayerPrefs.GetInt(weaponS + "_rank", 0);
+                meleeWeaponRank = EncryptedPlayerPrefs.GetInt(meleeWeapon + "_rank", 0);
 
-                weaponParamsS = Hero.GetWeaponParameters(weaponS, isWeaponSelected);
+                meleeWeaponParams = Hero.GetWeaponParameters(meleeWeapon, meleeWeaponRank);
             }
 
                 #region HERO RANK
@@ -237,9 +236,9 @@ public class HeroPopup : MonoBehaviour
 
                     wb.heroName = heroName;
 
-                    wb.weapon1Name = weaponU;
+                    wb.weapon1Name = rangeWeapon;
 
-                    wb.weapon2Name = weaponS;
+                    wb.weapon2Name = meleeWeapon;
 
                     // Weapon slots 6 and up belong only to CRASHGIRL, and slots 4 and 5 only to
                     // the other heroes. The same split is applied to both the buttons and the
@@ -297,9 +296,9 @@ public class HeroPopup : MonoBehaviour
                 // 150/200 = 0.75.
                 rankBar.fillAmount = rank >= 50 ? 1 : ((float) exp - rankPrevExp) / (rankNextExp - rankPrevExp);
 
-                curDmgLabel.text = weaponParamsU["damage"] + (isWeaponSelected > 0 ? "(+" + weaponParamsS["damage"] + ")" : string.Empty);
+                curDmgLabel.text = rangeWeaponParams["damage"] + (meleeWeaponRank > 0 ? "(+" + meleeWeaponParams["damage"] + ")" : string.Empty);
 
-                curCritLabel.text = weaponParamsU["crit"] + (isWeaponSelected > 0 ? "(+" + weaponParamsS["crit"] + ")" : string.Empty);
+                curCritLabel.text = rangeWeaponParams["crit"] + (meleeWeaponRank > 0 ? "(+" + meleeWeaponParams["crit"] + ")" : string.Empty);
             #endregion
 
             killsLabel.text = kills.ToString();

@@ -129,8 +129,8 @@ public class HeroSlide : MonoBehaviour
         hpBar.fillAmount = hp / maxHp;
         // Price scales with missing health and truncates toward zero: restore price 100, hp 30 of
         // 120 gives 75.
-        int rangPrice = (int)(heroHealthSet["hpRestorePrice"] * (1.0f - (hp / heroHealthSet["hp"])));
-        restorePriceLabel.text = rangPrice.ToString();
+        int restorePrice = (int)(heroHealthSet["hpRestorePrice"] * (1.0f - (hp / heroHealthSet["hp"])));
+        restorePriceLabel.text = restorePrice.ToString();
         // Exact float comparison; a full hero gets a disabled button and a price of 0.
         if (maxHp == hp)
         {

@@ -40,13 +40,13 @@ public class LevelCollection
 		using (FileStream stream = new FileStream(path, FileMode.Open))
 		{
 
-			LevelCollection cl = serializer.Deserialize(stream) as LevelCollection;
+			LevelCollection collection = serializer.Deserialize(stream) as LevelCollection;
 
 
 
 			stream.Close();
 
-			return cl;
+			return collection;
 
 		}
 	}
@@ -63,26 +63,25 @@ public class LevelCollection
 		using (StringReader textReader = new StringReader(text))
 		{
 
-			LevelCollection cl = serializer.Deserialize(textReader) as LevelCollection;
+			LevelCollection collection = serializer.Deserialize(textReader) as LevelCollection;
 
 
 
 			textReader.Close();
 
-			return cl;
+			return collection;
 
 		}
 	}
 
 	/// <summary>
-	/// Matches the numeric id attribute despite the parameter name, returning the first hit or
-	/// null; levels must not be null.
+	/// Matches the numeric id attribute, returning the first hit or null; levels must not be null.
 	/// </summary>
-	public LevelCollection.LevelContainer GetLevelByName(int name)
+	public LevelCollection.LevelContainer GetLevelByName(int id)
 	{
 		for (int i = 0; i < levels.Length; i++)
 		{
-			if (levels[i].Name == name)
+			if (levels[i].Name == id)
 			{
 				return levels[i];
 			}

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Completed;
 using DalneNex;
 using Proyecto26;
@@ -17,7 +16,6 @@ public partial class LevelManager : MonoBehaviour
     /// profile. With isFB, items granted by default are left out of the counts, then the stored
     /// totals for those achievements add the same number back.
     /// </summary>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void InitialCheckAchievements(bool isFB = false)
     {
         var count = 0;
@@ -415,11 +413,9 @@ public partial class LevelManager : MonoBehaviour
             EncryptedPlayerPrefs.SetInt("achievements_loaded", 1);
         }
 
-        var activeScene = SceneManager.GetActiveScene();
-
         // In the menu, the authenticator's init flag is cleared before the send. FindObjectOfType
         // returns null when no such object exists, and the access would then throw.
-        if (activeScene.name == "Menu")
+        if (SceneManager.GetActiveScene().name == "Menu")
         {
             FindObjectOfType<GPGSAuthenticate>().init = false;
         }

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -48,8 +47,7 @@ public partial class LevelManager : MonoBehaviour
     /// Each callback below ignores its success flag and always zeroes the listed stored counters,
     /// so progress is reset even when the unlock failed.
     /// </summary>
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    static void UnlockAchievement1(bool success)
+    static void OnButcherReset3(bool success)
     {
         // Keys combine the achievement id with a fixed suffix; a suffix number is reused across
         // different achievements, so the id prefix keeps them apart.
@@ -57,106 +55,91 @@ public partial class LevelManager : MonoBehaviour
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_BUTCHER + "_key6", 0);
     }
     
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    static void UnlockAchievement2(bool success)
+    static void OnSamuraiReset1(bool success)
     {
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_SAMURAI + "_key1", 0);
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_SAMURAI + "_key2", 0);
     }
     
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    static void UnlockAchievement3(bool success)
+    static void OnSamuraiReset2(bool success)
     {
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_SAMURAI + "_key3", 0);
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_SAMURAI + "_key4", 0);
     }
     
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    static void UnlockAchievement4(bool success)
+    static void OnSamuraiReset3(bool success)
     {
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_SAMURAI + "_key5", 0);
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_SAMURAI + "_key6", 0);
     }
     
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    static void UnlockAchievement5(bool success)
+    static void OnSapperReset(bool success)
     {
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_SAPPER + "_key7", 0);
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_SAPPER + "_key8", 0);
     }
     
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    static void UnlockAchievement6(bool success)
+    static void OnBullsEyeReset1(bool success)
     {
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_BULLS_EYE + "_key1", 0);
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_BULLS_EYE + "_key2", 0);
     }
     
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    static void UnlockAchievement7(bool success)
+    static void OnBullsEyeReset2(bool success)
     {
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_BULLS_EYE + "_key3", 0);
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_BULLS_EYE + "_key4", 0);
     }
     
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    static void UnlockAchievement8(bool success)
+    static void OnBullsEyeReset3(bool success)
     {
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_BULLS_EYE + "_key5", 0);
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_BULLS_EYE + "_key6", 0);
     }
     
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    static void UnlockAchievement9(bool success)
+    static void OnArrowDestroyerReset1(bool success)
     {
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_ARROW_DESTROYER + "_key1", 0);
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_ARROW_DESTROYER + "_key2", 0);
     }
     
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    static void UnlockAchievement10(bool success)
+    static void OnArrowDestroyerReset2(bool success)
     {
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_ARROW_DESTROYER + "_key3", 0);
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_ARROW_DESTROYER + "_key4", 0);
     }
     
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    static void UnlockAchievement11(bool success)
+    static void OnArrowDestroyerReset3(bool success)
     {
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_ARROW_DESTROYER + "_key5", 0);
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_ARROW_DESTROYER + "_key6", 0);
     }
     
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    static void UnlockAchievement12(bool success)
+    static void OnComboMasterReset1(bool success)
     {
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_COMBO_MASTER + "_key1", 0);
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_COMBO_MASTER + "_key2", 0);
     }
     
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    static void UnlockAchievement13(bool success)
+    static void OnComboMasterReset2(bool success)
     {
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_COMBO_MASTER + "_key3", 0);
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_COMBO_MASTER + "_key4", 0);
     }
     
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    static void UnlockAchievement14(bool success)
+    static void OnComboMasterReset3(bool success)
     {
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_COMBO_MASTER + "_key5", 0);
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_COMBO_MASTER + "_key6", 0);
     }
     
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    static void UnlockAchievement15(bool success)
+    static void OnOnTheEdgeReset(bool success)
     {
         // This achievement and the next reset only a single counter.
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_ON_THE_EDGE + "_key7", 0);
     }
     
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    static void UnlockAchievement16(bool success)
+    static void OnUpgradedReset(bool success)
     {
         EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_UPGRADED + "_key7", 0);
     }
@@ -164,7 +147,6 @@ public partial class LevelManager : MonoBehaviour
     /// <summary>
     /// Only logs that a response arrived; the response text itself is not used.
     /// </summary>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private static void HandleResponse(string response)
     {
         Debug.Log("Response received");

@@ -31,15 +31,15 @@ IEnumerator MyprocessRequest(bool getMissionRecord, OnResponse callback)
 	WWW www = new WWW(url, form);
 	yield return www;
 	
-	string responses;
+	string response;
 	
 	if (!string.IsNullOrEmpty (www.error)) {
 		Debug.Log ("request error in ver : "+www.error);
-		responses = "null";
+		response = "null";
 	} 
 	else
 	{
-		responses = www.text;
+		response = www.text;
 	}
 	
 	// Stored in a field, so a later request replaces this callback.
@@ -47,7 +47,7 @@ IEnumerator MyprocessRequest(bool getMissionRecord, OnResponse callback)
 	
 	if (responseCallback != null) 
 	{
-		responseCallback (responses);
+		responseCallback (response);
 	}
 	
 	yield return true;

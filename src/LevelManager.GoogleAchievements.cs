@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -20,11 +19,6 @@ public partial class LevelManager : MonoBehaviour
     private const string FlagSuffix = "_doing";
     private const string ScoreSuffix = "_progress";
 
-    /// <summary>
-    /// NoInlining keeps this method as a separate frame in stack traces and leaves it out of JIT
-    /// inlining.
-    /// </summary>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void SendGoogleAchievements()
     {
         // Nothing is queued while signed out; the saved flags and scores stay in local storage, so
@@ -151,10 +145,10 @@ public partial class LevelManager : MonoBehaviour
     {
         if (IsAchievementFlagSet(achievement, flagSuffix))
         {
-            int gold = GetAchievementScore(achievement, scoreSuffix);
+            int score = GetAchievementScore(achievement, scoreSuffix);
             // The whole saved score is sent on every call rather than the change since the last
             // one, so each run adds the full total again to the service's step count.
-            IncrementGoogleAchievement(achievementId, gold);
+            IncrementGoogleAchievement(achievementId, score);
         }
     }
 

@@ -163,7 +163,7 @@ public partial class LevelManager : MonoBehaviour
 
         string json = Json.Serialize(data);
         string friendsJson = Json.Serialize(LevelManager.friends);
-        string link = EncryptedPlayerPrefs.Md5(json + EncryptedPlayerPrefs.keys[keyIndex] + keyIndex);
+        string hash = EncryptedPlayerPrefs.Md5(json + EncryptedPlayerPrefs.keys[keyIndex] + keyIndex);
 
         string url = "https://game-server.example/FusionBladeServer/unityWWW.php";
 
@@ -177,7 +177,7 @@ public partial class LevelManager : MonoBehaviour
         }
 
         form.AddField("requestIndex", keyIndex);
-        form.AddField("md5Str", link);
+        form.AddField("md5Str", hash);
         form.AddField("version", ver);
         form.AddField("facebookAccessToken", AccessToken.CurrentAccessToken.TokenString);
 

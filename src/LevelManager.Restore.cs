@@ -55,17 +55,17 @@ public partial class LevelManager : MonoBehaviour {
 
 	/// <summary>
 	/// Coroutine that restores a saved game from pData into EncryptedPlayerPrefs once the supplied
-	/// hash matches mData. index selects the key from EncryptedPlayerPrefs.keys and must lie within
+	/// hash matches savedData. index selects the key from EncryptedPlayerPrefs.keys and must lie within
 	/// that array.
 	/// </summary>
-	private IEnumerator fx(string type, int index, string hash, string mData) {
-		// The hash covers mData, the indexed key, the index and type in that order, so changing
+	private IEnumerator RestorePlayerData(string type, int index, string hash, string savedData) {
+		// The hash covers savedData, the indexed key, the index and type in that order, so changing
 		// any of them or their order rejects every existing save.
-		if (hash != EncryptedPlayerPrefs.Md5(mData + EncryptedPlayerPrefs.keys[index] + index + type)) {
+		if (hash != EncryptedPlayerPrefs.Md5(savedData + EncryptedPlayerPrefs.keys[index] + index + type)) {
 			Debug.Log("Cheater");
-			ald.popupContainer.loadingPopup.show = false;
-			ald.popupContainer.messagePopup.message.text = Localization.Get("Congratilations!You have started new game of Gun Hero!");
-			ald.popupContainer.messagePopup.show = true;
+			Instance.popupContainer.loadingPopup.show = false;
+			Instance.popupContainer.messagePopup.message.text = Localization.Get("Congratilations!You have started new game of Gun Hero!");
+			Instance.popupContainer.messagePopup.show = true;
 			yield break;
 		}
 		int restoredCash = Convert.ToInt32(pData["cash"]);
@@ -76,11 +76,10 @@ public partial class LevelManager : MonoBehaviour {
 				int savedCash = EncryptedPlayerPrefs.GetInt("cash", 0);
 				savedCash += 10;
 				EncryptedPlayerPrefs.SetInt("cash", savedCash);
-				Scene b = SceneManager.GetActiveScene();
 				// The cash label exists only on the map scene, so other scenes just keep the
 				// stored value.
-				if (b.name == Levels.MAP) {
-					ald.mapUiElms._cashLabel.setNumberTo(savedCash, 10, string.Empty, false);
+				if (SceneManager.GetActiveScene().name == Levels.MAP) {
+					Instance.mapUiElms._cashLabel.setNumberTo(savedCash, 10, string.Empty, false);
 				}
 				yield break;
 			}
@@ -129,11 +128,11 @@ public partial class LevelManager : MonoBehaviour {
 		RestoreSavedString("progress_string_3");
 
 		string[] weapons = {
-			ald.rifle, ald.mossberg, ald.shotgun, ald.m16, ald.ak74, ald.bow, ald.adv_bow, ald.crossbow,
-			ald.adv_crossbow, ald.autocross, ald.knife_melee, ald.chainsaw, ald.katana, ald.knife_range,
-			ald.shuriken, ald.axe
+			Instance.rifle, Instance.mossberg, Instance.shotgun, Instance.m16, Instance.ak74, Instance.bow, Instance.adv_bow, Instance.crossbow,
+			Instance.adv_crossbow, Instance.autocross, Instance.knife_melee, Instance.chainsaw, Instance.katana, Instance.knife_range,
+			Instance.shuriken, Instance.axe
 		};
-		// Each weapon name from ald forms a key such as name + "_free_ammo", so those names must
+		// Each weapon name from Instance forms a key such as name + "_free_ammo", so those names must
 		// match the ones used when the save was made.
 		foreach (string weapon in weapons) {
 			RestoreSavedInt(weapon + "_free_ammo");
@@ -149,10 +148,10 @@ public partial class LevelManager : MonoBehaviour {
 		// Each achievement writes its value under its enum name, and the next loop writes its
 		// status under name + "_status".
 		foreach (GPGSIds.Achievement achievement in restoredAchievements) {
-			RestoreSavedInt(((Enum)achievement).ToString());
+			RestoreSavedInt(achievement.ToString());
 		}
 		foreach (GPGSIds.Achievement achievement in restoredAchievements) {
-			RestoreSavedInt(((Enum)achievement).ToString() + "_status");
+			RestoreSavedInt(achievement.ToString() + "_status");
 		}
 
 		// Indices 0 to 260 inclusive; absent indices are skipped, so a sparse set of keys is fine.
@@ -165,19 +164,18 @@ public partial class LevelManager : MonoBehaviour {
 		// Waits one second before updating the map UI and rechecking achievements.
 		yield return new WaitForSeconds(1f);
 
-		Scene c = SceneManager.GetActiveScene();
-		if (c.name == Levels.MAP) {
-			ald.mapUiElms._goldLabel.setNumberTo(Convert.ToInt32(pData["gold"]), 10, string.Empty, false);
-			ald.mapUiElms._cashLabel.setNumberTo(restoredCash, 10, string.Empty, false);
+		if (SceneManager.GetActiveScene().name == Levels.MAP) {
+			Instance.mapUiElms._goldLabel.setNumberTo(Convert.ToInt32(pData["gold"]), 10, string.Empty, false);
+			Instance.mapUiElms._cashLabel.setNumberTo(restoredCash, 10, string.Empty, false);
 			// Clearing these flags makes the hero popup and buttons initialise again from the
 			// restored values.
-			ald.popupContainer.heroPopup.initHeroesParams = false;
+			Instance.popupContainer.heroPopup.initHeroesParams = false;
 			HeroButton[] heroButtons = FindObjectsOfType<HeroButton>();
 			foreach (HeroButton heroButton in heroButtons) {
 				heroButton.initHeroButton = false;
 			}
 		}
-		ald.InitialCheckAchievements(true);
+		Instance.InitialCheckAchievements(true);
 		yield return true;
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -9,7 +8,6 @@ using UnityEngine.SceneManagement;
 
 public partial class LevelManager : MonoBehaviour
 {
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public int GetGoldRewardForVideo(int lastLevel)
     {
         float rewardGold = 185;
@@ -28,7 +26,6 @@ public partial class LevelManager : MonoBehaviour
         return 200;
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public int GetZombucksRewardForVideo(int lastLevel)
     {
         float rewardZombucks = 1.958f;
@@ -46,7 +43,6 @@ public partial class LevelManager : MonoBehaviour
         return 2;
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void InitPreferences()
     {
         // A nonzero flag means defaults were already written, so saved progress is not

@@ -11,13 +11,8 @@ public partial class LevelManager : MonoBehaviour {
     // Prefix, followed by the mission id, of a mission score in a player's server record.
     public readonly string LEVEL_KEY = "level";
 
-    // The saved game being restored by fx.
+    // The saved game being restored by RestorePlayerData.
     private Dictionary<string, object> pData;
-
-    // The live level manager, whose labels and popups a restore updates.
-    private LevelManager ald {
-        get { return Instance; }
-    }
 
     /// <summary>
     /// Coroutine: posts the player's progress to the game server and hands its reply to callback.
@@ -48,7 +43,7 @@ public partial class LevelManager : MonoBehaviour {
             popupContainer.loadingPopup.show = false;
             yield break;
         }
-        yield return fx(status, keyIndex, hash, savedData);
+        yield return RestorePlayerData(status, keyIndex, hash, savedData);
     }
 
     /// <summary>

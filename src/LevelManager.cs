@@ -158,10 +158,9 @@ public partial class LevelManager : MonoBehaviour {
         levelData = FindObjectOfType<LevelData>();
         mapLevelData = FindObjectOfType<MapLevelData>();
         popupContainer = FindObjectOfType<PopupsContainer>();
-        Scene scene = SceneManager.GetActiveScene();
         // Cash and gold are reread from prefs on each map load so the labels reflect changes made
         // during a mission.
-        if(scene.name == GameManager.sceneData[SceneItem.WORLD_MAP]){
+        if(SceneManager.GetActiveScene().name == GameManager.sceneData[SceneItem.WORLD_MAP]){
             //get rid of mem leaks ;( - images never get removed, so do it manually
             UnityEngine.Resources.UnloadUnusedAssets();
             
@@ -187,8 +186,7 @@ public partial class LevelManager : MonoBehaviour {
         // speed on the next Update.
         Time.timeScale = speed;
         if(Input.GetKeyDown(KeyCode.Escape)){
-            Scene scene = SceneManager.GetActiveScene();
-            if(scene.name == GameManager.sceneData[SceneItem.WORLD_MAP]){
+            if(SceneManager.GetActiveScene().name == GameManager.sceneData[SceneItem.WORLD_MAP]){
                 Application.Quit();
             }
         }

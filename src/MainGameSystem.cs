@@ -492,7 +492,7 @@ public class MainGameSystem : MonoBehaviour {
                 colour = CommonBlock.NONE;
                 break;
         }
-        GameObject go = (GameObject)Instantiate(prefab);
+        GameObject go = Instantiate(prefab);
         go.transform.parent = LM.uiElms._panel.transform;
         go.transform.localScale = Vector3.one;
         Block b = go.GetComponent<Block>();
@@ -761,7 +761,7 @@ public class MainGameSystem : MonoBehaviour {
     /// </summary>
     public Block pushNewItem(int prefabIndex, int x, int y) {
         GameObject prefab = LM.levelData.blockPrefabs[prefabIndex];
-        GameObject go = (GameObject)Instantiate(prefab);
+        GameObject go = Instantiate(prefab);
         go.transform.parent = LM.uiElms._panel.transform;
         go.transform.localScale = Vector3.one;
         Vector2 top = tilePos(x, 0);
@@ -968,7 +968,7 @@ public class MainGameSystem : MonoBehaviour {
                 break;
         }
         b._closedType = type;
-        GameObject go = prefab != null ? (GameObject)Instantiate(prefab) : new GameObject();
+        GameObject go = prefab != null ? Instantiate(prefab) : new GameObject();
         go.name = effect;
         go.transform.parent = b.transform;
         go.transform.localPosition = new Vector3(0f, 0f, -1f);

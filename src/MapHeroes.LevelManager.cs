@@ -15,33 +15,32 @@ public class LevelManager : MonoBehaviour
 
 		var hash = LowerCheck.Sha1 + LowerCheck.Md5 + LowerCheck.Score;
 
-		var mData =  DataManager.Shared.mData [LowerCheck.MiscData];
+		var miscData =  DataManager.Shared.mData [LowerCheck.MiscData];
 
 		int index = 0;
 		if (DataManager.Shared.mData [LowerCheck.SelectTrain] != null)
 		{
-			var type = DataManager.Shared.mData [LowerCheck.SelectTrain] as string;
-			var pData = Body.psDict [type];
-			index = (int)pData["MiscType"];
+			var heroName = DataManager.Shared.mData [LowerCheck.SelectTrain] as string;
+			var heroData = Body.psDict [heroName];
+			index = (int)heroData["MiscType"];
 		}
 		else if (DataManager.Shared.mData [LowerCheck.SelectPara] != null)
 		{
-			var type = DataManager.Shared.mData [LowerCheck.SelectPara] as string;
-			var pData = Body.psDict [type];
-			index = (int)pData["MiscType"];
+			var heroName = DataManager.Shared.mData [LowerCheck.SelectPara] as string;
+			var heroData = Body.psDict [heroName];
+			index = (int)heroData["MiscType"];
 		}
 
 		HeroButton[] buttons = new HeroButton[2];
 		int numbuttons = 0;
 		{
 			var holders = GameObject.FindGameObjectsWithTag("HeroButton");
-			var cs = new List<HeroButton>();
+			var found = new List<HeroButton>();
 			for (int i = 0; i < holders.Length; i++)
 			{
-				var c = holders[i].GetComponent<HeroButton>();
-				cs.Add(c);
+				found.Add(holders[i].GetComponent<HeroButton>());
 			}
-			buttons = cs.ToArray();
+			buttons = found.ToArray();
 
 		}
 		
@@ -53,23 +52,23 @@ public class LevelManager : MonoBehaviour
 		{
 			buttons[i].mData = null;
 			
-			if (mData is Dictionary<object, object>)
+			if (miscData is Dictionary<object, object>)
 			{
-				var mdic = (Dictionary<object, object>)mData;
+				var entries = (Dictionary<object, object>)miscData;
 				
 				// The button at index + ignore gets the Hero entry; e.g. a MiscType of 0 puts it
 				// on button 1. Other buttons take the entry keyed by their own position, if
 				// present.
 				if (i == index + ignore)
 				{
-					yield return StartCoroutine(buttons[i].SetData(mdic[LowerCheck.Hero]));
+					yield return StartCoroutine(buttons[i].SetData(entries[LowerCheck.Hero]));
 				}
 				else
 				{
-					if (!mdic.ContainsKey(i))
+					if (!entries.ContainsKey(i))
 					   continue;
 					
-					yield return StartCoroutine(buttons[i].SetData(mdic[i]));
+					yield return StartCoroutine(buttons[i].SetData(entries[i]));
 				}
 			}
 		}

@@ -32,8 +32,7 @@ public class MapMissions : MonoBehaviour
 		int completedLvl;
 		MissionButton[] missions;
 		Vector3 camPos;
-		MissionButton missionHero;
-		MissionButton[] findMissionHeroes;
+		MissionButton mission;
 		int x;
 		
 		if (LM.LMLoaded && !initMissions) 
@@ -53,28 +52,27 @@ public class MapMissions : MonoBehaviour
 			// (index playerLvl - 1, clamped to 0), which centres that button in view; this assumes
 			// GetComponentsInChildren returns buttons in mission order.
 			camPos = -missions[playerLvl <= 0 ? 0 : playerLvl - 1].transform.InverseTransformPoint(0f, 0f, 0f);
-			findMissionHeroes = missions;
-			for (x = 0; x < findMissionHeroes.Length; x++) 
+			for (x = 0; x < missions.Length; x++) 
 			{
-				missionHero = findMissionHeroes[x];
+				mission = missions[x];
 				// At mission 260 there is no next button to walk to, so the final button is drawn
 				// as done and the pointer stays on it.
-				if(playerLvl == 260 && missionHero.iD == playerLvl)
+				if(playerLvl == 260 && mission.iD == playerLvl)
 				{
-					missionHero.buttonSprite.enabled = true;
-					missionHero.NumberLabel.text = missionHero.iD.ToString();
-					myPointer.transform.parent = missionHero.transform;
+					mission.buttonSprite.enabled = true;
+					mission.NumberLabel.text = mission.iD.ToString();
+					myPointer.transform.parent = mission.transform;
 					myPointer.transform.localPosition = new Vector3(0, 33f, 0);
-					SetMissionButtonSprite(missionHero);
+					SetMissionButtonSprite(mission);
 					EncryptedPlayerPrefs.SetInt (EPPrefs.ACHIEVED_LEVEL, 260);
 				}
-				else if(missionHero.iD <= playerLvl)
+				else if(mission.iD <= playerLvl)
 				{
-					missionHero.buttonSprite.enabled = true;
-					missionHero.NumberLabel.text = missionHero.iD.ToString();
-					if(missionHero.iD != playerLvl)
+					mission.buttonSprite.enabled = true;
+					mission.NumberLabel.text = mission.iD.ToString();
+					if(mission.iD != playerLvl)
 					{
-						SetMissionButtonSprite(missionHero);
+						SetMissionButtonSprite(mission);
 					}
 					else
 					{
@@ -83,29 +81,29 @@ public class MapMissions : MonoBehaviour
 						// after the pointer arrives.
 						if(completedLvl == playerLvl)
 						{
-							prevMissionButton = missionHero;
+							prevMissionButton = mission;
 						}
 						else
 						{
-							SetMissionButtonSprite(missionHero);
+							SetMissionButtonSprite(mission);
 						}
-						myPointer.transform.parent = missionHero.transform;
+						myPointer.transform.parent = mission.transform;
 						myPointer.transform.localPosition = new Vector3(0, 33f, 0);
 					}
 				}
-				else if(missionHero.iD - completedLvl <= 0)
+				else if(mission.iD - completedLvl <= 0)
 				{
-					missionHero.buttonSprite.enabled = true;
-					missionHero.NumberLabel.text = missionHero.iD.ToString();
-					if(missionHero.iD == completedLvl)
+					mission.buttonSprite.enabled = true;
+					mission.NumberLabel.text = mission.iD.ToString();
+					if(mission.iD == completedLvl)
 					{
-						myPointer.transform.parent = missionHero.transform;
+						myPointer.transform.parent = mission.transform;
 						myPointer.transform.localPosition = new Vector3(0, 33f, 0);
 					}
 				}
-				else if(missionHero.iD - completedLvl == 1 && completedLvl == playerLvl)
+				else if(mission.iD - completedLvl == 1 && completedLvl == playerLvl)
 				{
-					targetMissionButton = missionHero;
+					targetMissionButton = mission;
 				}
 			}
 			print(EncryptedPlayerPrefs.GetInt(EPPrefs.SURVIVAL_RECORD, 0));
@@ -127,7 +125,7 @@ public class MapMissions : MonoBehaviour
 	
 	public void OnMissionClick()
 	{
-		MissionButton missionHero;
+		MissionButton mission;
 		DialogCollection.DialogContainer dialogContainer;
 		Hatch hatch;
 		
@@ -136,27 +134,27 @@ public class MapMissions : MonoBehaviour
 		if(LM.isMapBusy)
 			return;
 		
-		missionHero = UIButton.current.GetComponent<MissionButton>();
-		LM.currentLevel = missionHero.iD;
-		LM.missionPlayMode = missionHero.playMode;
+		mission = UIButton.current.GetComponent<MissionButton>();
+		LM.currentLevel = mission.iD;
+		LM.missionPlayMode = mission.playMode;
 		LM.levelHint = LM.hintsArray [UnityEngine.Random.Range (0, LM.hintsArray.Length)];
 		
 		// Mission 0 is survival mode and needs achieved level 110, the same mission whose arrival
 		// announces survival.
-		if(missionHero.iD == 0 && EncryptedPlayerPrefs.GetInt(EPPrefs.ACHIEVED_LEVEL, 1) < 110)
+		if(mission.iD == 0 && EncryptedPlayerPrefs.GetInt(EPPrefs.ACHIEVED_LEVEL, 1) < 110)
 		{
 			LM.popupContainer.messagePopup.message.text = string.Format(Localization.Get(LTypes.NOT_AVAILABLE), 110);
 			LM.popupContainer.messagePopup.show = true;
 			return;
 		}
 		
-		dialogContainer = LM.dCollection.GetDialogById(missionHero.iD);
+		dialogContainer = LM.dCollection.GetDialogById(mission.iD);
 		LM.popupContainer.loadingPopup.show = true;
 		// The dialog shows only while no hint flag is saved for this mission; otherwise the intro
 		// slider opens directly.
-		if(dialogContainer != null && EncryptedPlayerPrefs.GetInt (EPPrefs.LEVEL_HINT + missionHero.iD, 0) == 0)
+		if(dialogContainer != null && EncryptedPlayerPrefs.GetInt (EPPrefs.LEVEL_HINT + mission.iD, 0) == 0)
 		{
-			LM.popupContainer.dialogPopup.dialogId = missionHero.iD;
+			LM.popupContainer.dialogPopup.dialogId = mission.iD;
 			LM.popupContainer.dialogPopup.show = true;
 		}
 		else 
@@ -167,7 +165,7 @@ public class MapMissions : MonoBehaviour
 		}
 		
 		hatch = FindObjectOfType<Hatch>();
-		hatch.mission.text = (missionHero.iD > 0) ? Localization.Get(LTypes.MISSION) + " " + missionHero.iD : Localization.Get(LTypes.MISSION_SURVIVAL);
+		hatch.mission.text = (mission.iD > 0) ? Localization.Get(LTypes.MISSION) + " " + mission.iD : Localization.Get(LTypes.MISSION_SURVIVAL);
 		hatch.hintLabel.text = Localization.Get(LM.levelHint);
 	}
 	
@@ -175,15 +173,15 @@ public class MapMissions : MonoBehaviour
 	{
 		Dictionary<string, float> wallParameters;
 		WeaponCollection.WeaponContainer weapon;
-		WeaponCollection.Rank i;
+		WeaponCollection.Rank rank;
 		PowerStrikeCollection.Rank psRank;
-		string weaponLoc;
+		string weaponName;
 		string psName;
 		string currentPowerStrike;
 		string[] names;
 		string name;
 		int wall;
-		int max;
+		int count;
 		
 		// SmoothMove may finish for other objects; only the pointer's arrival triggers the
 		// announcements.
@@ -272,8 +270,8 @@ public class MapMissions : MonoBehaviour
 			EncryptedPlayerPrefs.SetString(EPPrefs.ROBOT, name);
 			
 			// The achievement counter defaults to 1, so the first unlock stores 2.
-			max = EncryptedPlayerPrefs.GetInt(GPGSIds.Achievement.ACHIEVEMENT_KILL_MACHINE.ToString(), 1) + 1;
-			if(max >= GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_KILL_MACHINE][0])
+			count = EncryptedPlayerPrefs.GetInt(GPGSIds.Achievement.ACHIEVEMENT_KILL_MACHINE.ToString(), 1) + 1;
+			if(count >= GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_KILL_MACHINE][0])
 			{
 				// The achievement is flagged for sending only once it reaches its first goal and
 				// has not yet been reported.
@@ -283,7 +281,7 @@ public class MapMissions : MonoBehaviour
 					UnityEngine.Object.FindObjectOfType<GPGSAuthenticate>().init = false;
 				}
 			}
-			EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_KILL_MACHINE.ToString(), max);
+			EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_KILL_MACHINE.ToString(), count);
 			EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_KILL_MACHINE.ToString() + EPPrefs.IS_OPENED, 1);
 			EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_KILL_MACHINE.ToString() + EPPrefs.IS_COMPLITE, 
 			                            EncryptedPlayerPrefs.GetInt(GPGSIds.Achievement.ACHIEVEMENT_KILL_MACHINE.ToString() + EPPrefs.IS_COMPLITE, 0) + 1);
@@ -292,15 +290,15 @@ public class MapMissions : MonoBehaviour
 		names = Enum.GetNames(typeof(Weapon.Name));
 		for(int WPos = 0; WPos < names.Length; WPos++)
 		{
-			weaponLoc = names[WPos];
-			name = weaponLoc.ToLower();
+			weaponName = names[WPos];
+			name = weaponName.ToLower();
 			// Each weapon has ranks 1 to 5; a rank is announced when it opens at this mission and
 			// the saved opened rank is lower.
 			for(int j = 1; j <= 5; j++)
 			{
-				weapon = LM.wCollection.GetWeaponByName(weaponLoc);
-				i = weapon.GetRankById(j);
-				if(i.OpenAtMission == targetMissionButton.iD)
+				weapon = LM.wCollection.GetWeaponByName(weaponName);
+				rank = weapon.GetRankById(j);
+				if(rank.OpenAtMission == targetMissionButton.iD)
 				{
 					if(EncryptedPlayerPrefs.GetInt(name + EPPrefs.OPENED_RANK, 0) < j)
 					{
@@ -344,7 +342,7 @@ public class MapMissions : MonoBehaviour
 	
 	IEnumerator MovePointer (Vector3 camPos)
 	{
-		Transform missionPostion;
+		Transform oldButton;
 		Vector3 moveToPos;
 
 		// The walk starts one second after setup; the camera then slides over two seconds to
@@ -355,11 +353,11 @@ public class MapMissions : MonoBehaviour
 		myPointer.GetComponent<AudioSource>().Play();
 		LeanTween.moveLocal(uiCamera.gameObject, camPos, 2).setEase(LeanTweenType.easeInOutCubic).setOnComplete(OnFinishedMove);
 
-		missionPostion = myPointer.transform.parent;
+		oldButton = myPointer.transform.parent;
 		// The pointer is moved to this object's space so it can travel between buttons; its old
 		// button's local position plus the 33 unit offset keeps it in place.
 		myPointer.transform.parent = transform;
-		myPointer.transform.localPosition = missionPostion.localPosition + new Vector3(0, 33, 0);
+		myPointer.transform.localPosition = oldButton.localPosition + new Vector3(0, 33, 0);
 		moveToPos = targetMissionButton.transform.localPosition + new Vector3(0, 33, 0);
 
 		// The pointer waits one more second, then moves for one second, ending at the same offset

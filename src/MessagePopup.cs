@@ -149,8 +149,7 @@ public class MessagePopup : MonoBehaviour
 	public void OnButtonCloseClick()
 	{
 		// The map-level sound is used when map data exists, otherwise the level's own sound.
-		AudioClip audioClip = ((!(LM.mapLevelData != null)) ? LM.levelData.popupClose : LM.mapLevelData.popupClose);
-		LM.PlaySingleShot(audioClip);
+		LM.PlaySingleShot((LM.mapLevelData != null) ? LM.mapLevelData.popupClose : LM.levelData.popupClose);
 		show = false;
 	}
 
@@ -195,9 +194,9 @@ public class MessagePopup : MonoBehaviour
 				mapMissions.survivalButton.pointer.gameObject.SetActive(true);
 				// Moving the camera to the negated local position of the world origin brings the
 				// survival button to the centre of the view.
-				Vector3 vector = -mapMissions.survivalButton.transform.InverseTransformPoint(0f, 0f, 0f);
+				Vector3 cameraPosition = -mapMissions.survivalButton.transform.InverseTransformPoint(0f, 0f, 0f);
 				mapMissions.uiCamera.GetComponent<UIViewport>().fullSize = 0.7f;
-				mapMissions.uiCamera.transform.localPosition = vector;
+				mapMissions.uiCamera.transform.localPosition = cameraPosition;
 			}
 			break;
 		}

@@ -236,10 +236,10 @@ public class Monster : MonoBehaviour {
 		// The first three levels start the enemy at 80% health while _maxhp stays at the full
 		// value, so the health bar begins partly empty. For example, a rank 1 BASIC gets 270 * 80
 		// / 100 = 216 HP out of 270.
-		float _Hp = LM.currentLevel > 3 ? monsterParameters["HP"] : monsterParameters["HP"] * 80 / 100;
+		float startHp = LM.currentLevel > 3 ? monsterParameters["HP"] : monsterParameters["HP"] * 80 / 100;
 
 		_rank = enemy.Rank;
-		_hp = _Hp; 
+		_hp = startHp; 
         _maxhp = monsterParameters["HP"];
 
 		// In the time and move limit modes, melee attack is set to 999999 so a single melee hit is
@@ -252,15 +252,13 @@ public class Monster : MonoBehaviour {
 		// BOSS. For all other names, _rangedAttackPoint keeps whatever value it already had.
 		if(_name == Name.BUTCHER || _name == Name.COP || _name == Name.MARINE || _name == Name.PROFESSOR || _name == Name.SPITTLE) _rangedAttackPoint = monsterParameters["RANGED"];
 
-		MonsterPower TempMonsterPower;
 		if(enemy.MonsterBlock != PowerStrike.Power.NONE){
 
 			LM.uiElms._monsterBlock.spriteName = enemy.MonsterBlock.ToString().ToLower() + "_block";
 			Extensions.Search(LM.uiElms._monsterBlock.transform.parent, "Label").GetComponent<UISprite>().spriteName = enemy.MonsterBlock.ToString().ToLower() + "_block_label";
 			LM.uiElms._monsterBlock.transform.parent.gameObject.SetActive(true);
 
-			TempMonsterPower = enemy.MonsterPower;
-			switch (TempMonsterPower) {
+			switch (enemy.MonsterPower) {
 			case MonsterPower.DIRTY:
 				LM.uiElms._monsterPower.spriteName = "power_dirty1";
 				LM.uiElms._monsterPower.width = 60;
@@ -344,15 +342,13 @@ public class Monster : MonoBehaviour {
 			_tempPower = monsterPowerList[Random.Range(0, monsterPowerList.Length)];
 		}
 		
-		MonsterPower TempMonsterPower;
 		if(specialEnemy.MonsterBlock != PowerStrike.Power.NONE){
 			
 			LM.uiElms._monsterBlock.spriteName = specialEnemy.MonsterBlock.ToString().ToLower() + "_block";
 			Extensions.Search(LM.uiElms._monsterBlock.transform.parent, "Label").GetComponent<UISprite>().spriteName = specialEnemy.MonsterBlock.ToString().ToLower() + "_block_label";
 			LM.uiElms._monsterBlock.transform.parent.gameObject.SetActive(true);
 
-			TempMonsterPower = specialEnemy.MonsterPower;
-			switch (TempMonsterPower) {
+			switch (specialEnemy.MonsterPower) {
 			case MonsterPower.DIRTY:
 				LM.uiElms._monsterPower.spriteName = "power_dirty1";
 				LM.uiElms._monsterPower.width = 60;

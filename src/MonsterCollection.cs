@@ -40,13 +40,13 @@ public class MonsterCollection
 		using (FileStream stream = new FileStream(path, FileMode.Open))
 		{
 
-			MonsterCollection cl = serializer.Deserialize(stream) as MonsterCollection;
+			MonsterCollection collection = serializer.Deserialize(stream) as MonsterCollection;
 
 
 
 			stream.Close();
 
-			return cl;
+			return collection;
 
 		}
 	}
@@ -63,13 +63,13 @@ public class MonsterCollection
 		using (StringReader textReader = new StringReader(text))
 		{
 
-			MonsterCollection cl = serializer.Deserialize(textReader) as MonsterCollection;
+			MonsterCollection collection = serializer.Deserialize(textReader) as MonsterCollection;
 
 
 
 			textReader.Close();
 
-			return cl;
+			return collection;
 
 		}
 	}

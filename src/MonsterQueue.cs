@@ -58,11 +58,11 @@ public class MonsterQueue : MonoBehaviour
 
 	void Start ()
 	{
-		MainGameSystem _mainGame = FindObjectOfType<MainGameSystem>();
+		MainGameSystem mainGame = FindObjectOfType<MainGameSystem>();
 
-		if (_mainGame != null)
+		if (mainGame != null)
 		{
-			if (_mainGame.playMode == MainGameSystem.PlayMode.SURVIVAL)
+			if (mainGame.playMode == MainGameSystem.PlayMode.SURVIVAL)
 			{
 				// In survival mode the whole indicator is switched off.
 				back.gameObject.SetActive(false);

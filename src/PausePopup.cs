@@ -108,13 +108,13 @@ public class PausePopup : MonoBehaviour
 		}
 		// Values are rounded to one decimal, for example 0.46 becomes 0.5, so small slider moves
 		// do not write prefs on every frame.
-		float num = (float)Math.Round(UIProgressBar.current.value, 1);
-		if (musicValue != num)
+		float volume = (float)Math.Round(UIProgressBar.current.value, 1);
+		if (musicValue != volume)
 		{
-			AM.audio.volume = num;
-			AM.initVolume = num;
-			musicValue = num;
-			PlayerPrefs.SetFloat("music_value", num);
+			AM.audio.volume = volume;
+			AM.initVolume = volume;
+			musicValue = volume;
+			PlayerPrefs.SetFloat("music_value", volume);
 		}
 	}
 
@@ -124,8 +124,8 @@ public class PausePopup : MonoBehaviour
 		{
 			return;
 		}
-		float num = (float)Math.Round(UIProgressBar.current.value, 1);
-		if (sfxValue == num)
+		float volume = (float)Math.Round(UIProgressBar.current.value, 1);
+		if (sfxValue == volume)
 		{
 			return;
 		}
@@ -133,18 +133,18 @@ public class PausePopup : MonoBehaviour
 		MainGameSystem mainGameSystem = UnityEngine.Object.FindObjectOfType<MainGameSystem>();
 		if (mainGameSystem != null && mainGameSystem._hero != null)
 		{
-			mainGameSystem._hero.audio.volume = num;
+			mainGameSystem._hero.audio.volume = volume;
 		}
 		if (mainGameSystem != null && mainGameSystem._monster != null)
 		{
-			mainGameSystem._monster.audio.volume = num;
+			mainGameSystem._monster.audio.volume = volume;
 		}
 		if (mainGameSystem != null && mainGameSystem._bus != null)
 		{
-			mainGameSystem._bus.audio.volume = num;
+			mainGameSystem._bus.audio.volume = volume;
 		}
-		LM.levelData.audio.volume = num;
-		sfxValue = num;
-		PlayerPrefs.SetFloat("sfx_value", num);
+		LM.levelData.audio.volume = volume;
+		sfxValue = volume;
+		PlayerPrefs.SetFloat("sfx_value", volume);
 	}
 }

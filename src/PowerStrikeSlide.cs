@@ -49,13 +49,13 @@ public class PowerStrikeSlide : MonoBehaviour
                 // With the collider on, the button takes clicks and the icon turns blue.
                 this.chargeVideoGo.GetComponent<Collider>().enabled = true;
                 this.chargeVideoGo.GetComponentInChildren<UILabel>().text = Localization.Get("CHARGE_SELECTED");
-                UISprite[] componentsInChildren = this.chargeVideoGo.GetComponentsInChildren<UISprite>();
-                for (int i = 0; i < componentsInChildren.Length; i++)
+                UISprite[] spritesOn = this.chargeVideoGo.GetComponentsInChildren<UISprite>();
+                for (int i = 0; i < spritesOn.Length; i++)
                 {
-                    UISprite uISprite = componentsInChildren[i];
-                    if (uISprite.gameObject.name == "icon")
+                    UISprite sprite = spritesOn[i];
+                    if (sprite.gameObject.name == "icon")
                     {
-                        uISprite.color = new Color32(87, 144, 244, byte.MaxValue);
+                        sprite.color = new Color32(87, 144, 244, byte.MaxValue);
                     }
                 }
                 return;
@@ -63,13 +63,13 @@ public class PowerStrikeSlide : MonoBehaviour
             // With the collider off, the button ignores clicks and the icon turns grey.
             this.chargeVideoGo.GetComponent<Collider>().enabled = false;
             this.chargeVideoGo.GetComponentInChildren<UILabel>().text = Localization.Get("OPEN_BY_VIDEO");
-            UISprite[] componentsInChildren2 = this.chargeVideoGo.GetComponentsInChildren<UISprite>();
-            for (int j = 0; j < componentsInChildren2.Length; j++)
+            UISprite[] spritesOff = this.chargeVideoGo.GetComponentsInChildren<UISprite>();
+            for (int j = 0; j < spritesOff.Length; j++)
             {
-                UISprite uISprite2 = componentsInChildren2[j];
-                if (uISprite2.gameObject.name == "icon")
+                UISprite sprite = spritesOff[j];
+                if (sprite.gameObject.name == "icon")
                 {
-                    uISprite2.color = Color.grey;
+                    sprite.color = Color.grey;
                 }
             }
         }
@@ -91,7 +91,7 @@ public class PowerStrikeSlide : MonoBehaviour
         }
         // The strikes open in turn up to the last one announced, as the bus popup shows them: the
         // minigun and medkit stand for bus2, the flamethrower bus3, the icethrower bus4, the launcher bus5.
-        string text = "bus" + (2 + System.Array.IndexOf(new string[] { "minigun", "flamethrower", "icethrower", "launcher" }, EncryptedPlayerPrefs.GetString(EPPrefs.ROBOT, "minigun")));
+        string busName = "bus" + (2 + System.Array.IndexOf(new string[] { "minigun", "flamethrower", "icethrower", "launcher" }, EncryptedPlayerPrefs.GetString(EPPrefs.ROBOT, "minigun")));
         PowerStrikeCollection.Rank rankById;
         // Each power is available from a different vehicle onward: MINIGUN on every vehicle,
         // MEDKIT from bus2, FLAMETHROWER from bus3, ICETHROWER from bus4 and LAUNCHER only on
@@ -100,21 +100,21 @@ public class PowerStrikeSlide : MonoBehaviour
         {
             case PowerStrike.Name.MEDKIT:
                 {
-                    if (text == "bus2" || text == "bus3" || text == "bus4" || text == "bus5")
+                    if (busName == "bus2" || busName == "bus3" || busName == "bus4" || busName == "bus5")
                     {
                         // The saved level is both shown as the rank and used to look up the price
                         // of the next charge.
-                        int num = EncryptedPlayerPrefs.GetInt("medkit_activated", 0);
-                        bool flag2 = EncryptedPlayerPrefs.GetInt("medkit_used", 0) == 1;
-                        this.rankLabel.text = num.ToString();
+                        int rank = EncryptedPlayerPrefs.GetInt("medkit_activated", 0);
+                        bool used = EncryptedPlayerPrefs.GetInt("medkit_used", 0) == 1;
+                        this.rankLabel.text = rank.ToString();
                         this.rankLabel.transform.parent.gameObject.SetActive(true);
-                        rankById = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString()).GetRankById(num);
+                        rankById = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString()).GetRankById(rank);
                         this.infoPopup.GetComponent<PowerInfoPopup>().powerStrike = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString());
-                        this.infoPopup.GetComponent<PowerInfoPopup>()._rank = num;
+                        this.infoPopup.GetComponent<PowerInfoPopup>()._rank = rank;
                         this.infoPopup.GetComponent<PowerInfoPopup>().startInit = true;
                         this.chargeVideoGo.SetActive(true);
                         // A charge already granted hides the price and disables the video button.
-                        if (flag2)
+                        if (used)
                         {
                             this.chargedGo.SetActive(true);
                             this.chargePriceLabel.transform.parent.gameObject.SetActive(false);
@@ -154,14 +154,14 @@ public class PowerStrikeSlide : MonoBehaviour
             case PowerStrike.Name.MINIGUN:
                 {
                     // MINIGUN has no vehicle check, so this branch runs for every vehicle.
-                    int int2 = EncryptedPlayerPrefs.GetInt("minigun_activated", 0);
-                    bool flag3 = EncryptedPlayerPrefs.GetInt("minigun_used", 0) == 1;
-                    this.rankLabel.text = int2.ToString();
-                    rankById = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString()).GetRankById(int2);
+                    int rank = EncryptedPlayerPrefs.GetInt("minigun_activated", 0);
+                    bool used = EncryptedPlayerPrefs.GetInt("minigun_used", 0) == 1;
+                    this.rankLabel.text = rank.ToString();
+                    rankById = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString()).GetRankById(rank);
                     this.infoPopup.GetComponent<PowerInfoPopup>().powerStrike = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString());
-                    this.infoPopup.GetComponent<PowerInfoPopup>()._rank = int2;
+                    this.infoPopup.GetComponent<PowerInfoPopup>()._rank = rank;
                     this.infoPopup.GetComponent<PowerInfoPopup>().startInit = true;
-                    if (flag3)
+                    if (used)
                     {
                         this.chargedGo.SetActive(true);
                         this.chargePriceLabel.transform.parent.gameObject.SetActive(false);
@@ -186,18 +186,18 @@ public class PowerStrikeSlide : MonoBehaviour
                 {
                     // The flamethrower model on the vehicle is shown only when the power is
                     // available and hidden otherwise.
-                    if (text == "bus3" || text == "bus4" || text == "bus5")
+                    if (busName == "bus3" || busName == "bus4" || busName == "bus5")
                     {
-                        int int3 = EncryptedPlayerPrefs.GetInt("flamethrower_activated", 0);
-                        bool flag4 = EncryptedPlayerPrefs.GetInt("flamethrower_used", 0) == 1;
-                        this.rankLabel.text = int3.ToString();
+                        int rank = EncryptedPlayerPrefs.GetInt("flamethrower_activated", 0);
+                        bool used = EncryptedPlayerPrefs.GetInt("flamethrower_used", 0) == 1;
+                        this.rankLabel.text = rank.ToString();
                         this.rankLabel.transform.parent.gameObject.SetActive(true);
-                        rankById = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString()).GetRankById(int3);
+                        rankById = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString()).GetRankById(rank);
                         this.infoPopup.GetComponent<PowerInfoPopup>().powerStrike = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString());
-                        this.infoPopup.GetComponent<PowerInfoPopup>()._rank = int3;
+                        this.infoPopup.GetComponent<PowerInfoPopup>()._rank = rank;
                         this.infoPopup.GetComponent<PowerInfoPopup>().startInit = true;
                         this.chargeVideoGo.SetActive(true);
-                        if (flag4)
+                        if (used)
                         {
                             this.chargedGo.SetActive(true);
                             this.chargePriceLabel.transform.parent.gameObject.SetActive(false);
@@ -235,18 +235,18 @@ public class PowerStrikeSlide : MonoBehaviour
                 {
                     // The icethrower model on the vehicle is shown only when the power is
                     // available and hidden otherwise.
-                    if (text == "bus4" || text == "bus5")
+                    if (busName == "bus4" || busName == "bus5")
                     {
-                        int int4 = EncryptedPlayerPrefs.GetInt("icethrower_activated", 0);
-                        bool flag5 = EncryptedPlayerPrefs.GetInt("icethrower_used", 0) == 1;
-                        this.rankLabel.text = int4.ToString();
+                        int rank = EncryptedPlayerPrefs.GetInt("icethrower_activated", 0);
+                        bool used = EncryptedPlayerPrefs.GetInt("icethrower_used", 0) == 1;
+                        this.rankLabel.text = rank.ToString();
                         this.rankLabel.transform.parent.gameObject.SetActive(true);
-                        rankById = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString()).GetRankById(int4);
+                        rankById = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString()).GetRankById(rank);
                         this.chargeVideoGo.SetActive(true);
                         this.infoPopup.GetComponent<PowerInfoPopup>().powerStrike = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString());
-                        this.infoPopup.GetComponent<PowerInfoPopup>()._rank = int4;
+                        this.infoPopup.GetComponent<PowerInfoPopup>()._rank = rank;
                         this.infoPopup.GetComponent<PowerInfoPopup>().startInit = true;
-                        if (flag5)
+                        if (used)
                         {
                             this.chargedGo.SetActive(true);
                             this.chargePriceLabel.transform.parent.gameObject.SetActive(false);
@@ -283,18 +283,18 @@ public class PowerStrikeSlide : MonoBehaviour
             case PowerStrike.Name.LAUNCHER:
                 {
                     // Only "bus5" makes the launcher available.
-                    if (text == "bus5")
+                    if (busName == "bus5")
                     {
-                        int num2 = EncryptedPlayerPrefs.GetInt("launcher_activated", 0);
-                        bool flag6 = EncryptedPlayerPrefs.GetInt("launcher_used", 0) == 1;
-                        this.rankLabel.text = num2.ToString();
+                        int rank = EncryptedPlayerPrefs.GetInt("launcher_activated", 0);
+                        bool used = EncryptedPlayerPrefs.GetInt("launcher_used", 0) == 1;
+                        this.rankLabel.text = rank.ToString();
                         this.rankLabel.transform.parent.gameObject.SetActive(true);
-                        rankById = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString()).GetRankById(num2);
+                        rankById = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString()).GetRankById(rank);
                         this.infoPopup.GetComponent<PowerInfoPopup>().powerStrike = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString());
-                        this.infoPopup.GetComponent<PowerInfoPopup>()._rank = num2;
+                        this.infoPopup.GetComponent<PowerInfoPopup>()._rank = rank;
                         this.infoPopup.GetComponent<PowerInfoPopup>().startInit = true;
                         this.chargeVideoGo.SetActive(true);
-                        if (flag6)
+                        if (used)
                         {
                             this.chargedGo.SetActive(true);
                             this.chargePriceLabel.transform.parent.gameObject.SetActive(false);
@@ -338,7 +338,7 @@ public class PowerStrikeSlide : MonoBehaviour
         // The rank is read from the lower-cased name plus "_activated", so an enum member such as
         // FLAMETHROWER reads "flamethrower_activated"; renaming an enum member changes which saved key
         // is read.
-        int @int = EncryptedPlayerPrefs.GetInt(this._name.ToString().ToLower() + "_activated", 0);
+        int rank = EncryptedPlayerPrefs.GetInt(this._name.ToString().ToLower() + "_activated", 0);
         // A charge already marked used blocks another purchase, so gold is never taken twice for
         // the same charge.
         if (EncryptedPlayerPrefs.GetInt(this._name.ToString().ToLower() + "_used", 0) == 1)
@@ -346,22 +346,22 @@ public class PowerStrikeSlide : MonoBehaviour
             return;
         }
         // Rank 0 returns before any gold is spent.
-        if (@int == 0)
+        if (rank == 0)
         {
             return;
         }
-        PowerStrikeCollection.Rank rankById = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString()).GetRankById(@int);
-        int num = EncryptedPlayerPrefs.GetInt("gold", 0);
+        PowerStrikeCollection.Rank rankById = LevelManager.Instance.psCollection.GetPowerStrikeByName(this._name.ToString()).GetRankById(rank);
+        int gold = EncryptedPlayerPrefs.GetInt("gold", 0);
         // The price may equal the whole balance; with 100 gold and a price of 100 the purchase
         // goes through and leaves 0.
-        if (rankById.BuyForMission <= num)
+        if (rankById.BuyForMission <= gold)
         {
             // The price is cast to int before subtracting, so the stored gold stays an int.
-            num -= (int)rankById.BuyForMission;
-            EncryptedPlayerPrefs.SetInt("gold", num);
+            gold -= (int)rankById.BuyForMission;
+            EncryptedPlayerPrefs.SetInt("gold", gold);
             // The label is updated from the value just saved, so the display matches the stored
             // balance.
-            LevelManager.Instance.mapUiElms._goldLabel.setNumberTo(num, 10, string.Empty, false);
+            LevelManager.Instance.mapUiElms._goldLabel.setNumberTo(gold, 10, string.Empty, false);
             EncryptedPlayerPrefs.SetInt(this._name.ToString().ToLower() + "_used", 1);
             // Setting startInit makes the next Update redraw this slide once, and the popup flag
             // does the same for the info popup, so both show the charged state.

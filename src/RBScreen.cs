@@ -1,6 +1,5 @@
 public class RBScreen : UnityEngine.MonoBehaviour
 {
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	private void Start()
 	{
 		// Invoke looks up the method by name after two seconds, so the string must match a method
@@ -8,12 +7,10 @@ public class RBScreen : UnityEngine.MonoBehaviour
 		Invoke(tEmJcLITC8aeWAqhPA.GOZuFrNRq1XKEntOOO.RKjsGMCY9(69282), 2f);
 	}
 
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	private void Update()
 	{
 	}
 
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	private void LoadPreloader()
 	{
 		// The scene named here must be in the build settings or loading fails.

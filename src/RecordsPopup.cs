@@ -227,14 +227,12 @@ public partial class RecordsPopup : MonoBehaviour
 
 	public void OnFbConnectClick()
 	{
-		var fbScript = FindObjectOfType<FacebookHandler>();
-		fbScript.FBLogin();
+		FindObjectOfType<FacebookHandler>().FBLogin();
 	}
 
 	public void OnInviteClick()
 	{
-		var fbScript = FindObjectOfType<FacebookHandler>();
-		fbScript.InviteFriends();
+		FindObjectOfType<FacebookHandler>().InviteFriends();
 	}
 
 	/// <summary>

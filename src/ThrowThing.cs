@@ -4,13 +4,11 @@ public class ThrowThing : UnityEngine.MonoBehaviour
 
 	public bool stopRotate;
 
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	private void Start()
 	{
 		mgs = UnityEngine.Object.FindObjectOfType<MainGameSystem>();
 	}
 
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	private void Update()
 	{
 		if (!stopRotate)
@@ -24,9 +22,9 @@ public class ThrowThing : UnityEngine.MonoBehaviour
 		{
 			return;
 		}
-		float value = UnityEngine.Vector3.Distance(base.transform.localPosition, mgs._monster.transform.localPosition);
+		float distance = UnityEngine.Vector3.Distance(base.transform.localPosition, mgs._monster.transform.localPosition);
 		// Within 250 local units of the monster, the spin stops and the angle is fixed.
-		if (!(value <= 250f))
+		if (!(distance <= 250f))
 		{
 			return;
 		}

@@ -212,8 +212,7 @@ public class TopGunSlide : MonoBehaviour
 		}
 		// The melee slot may have been shown or hidden above, so the grid is laid out again for
 		// the active children.
-		UIGrid grid = base.GetComponentInChildren<UIGrid>();
-		grid.Reposition();
+		base.GetComponentInChildren<UIGrid>().Reposition();
 		this.startInit = false;
 	}
 

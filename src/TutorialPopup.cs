@@ -93,7 +93,7 @@ public class TutorialPopup : MonoBehaviour
 	
 	public void OnSliderButtonClick ()
 	{
-		SliderButton sb = UIButton.current.GetComponent<SliderButton>();
+		SliderButton clickedButton = UIButton.current.GetComponent<SliderButton>();
 		Vector3 position = new Vector3(0,0,0);
 				
 		AudioClip sfx = (LM.mapLevelData != null)?LM.mapLevelData.sliderSwipe:LM.levelData.sliderSwipe;
@@ -101,9 +101,9 @@ public class TutorialPopup : MonoBehaviour
 		LM.PlaySingleShot(sfx);
 		
 		// A button at slide 0 means paging back from the first slide, which closes the popup.
-		if(sb.slideNumber > 0)
+		if(clickedButton.slideNumber > 0)
 		{
-			if(sb.slideNumber == 6)	
+			if(clickedButton.slideNumber == 6)	
 			{
 				show = false;
 				return; 
@@ -111,13 +111,13 @@ public class TutorialPopup : MonoBehaviour
 			
 			// The target comes from the pressed button's number before both counters shift, so
 			// next and prev stay two apart.
-			position = -(tuts[sb.slideNumber-1].transform.localPosition);
-			if(sb.direction == SliderButton.Direction.NEXT)
+			position = -(tuts[clickedButton.slideNumber-1].transform.localPosition);
+			if(clickedButton.direction == SliderButton.Direction.NEXT)
 			{ 	
 				nextButton.slideNumber ++;
 				prevButton.slideNumber ++;
 			}
-			else if(sb.direction == SliderButton.Direction.PREV)
+			else if(clickedButton.direction == SliderButton.Direction.PREV)
 			{
 				nextButton.slideNumber --;
 				prevButton.slideNumber --;	

@@ -78,14 +78,12 @@ public class UIElements : UnityEngine.MonoBehaviour
 
 	public UnityEngine.GameObject damageMultiply;
 
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	private void Awake()
 	{
 		// Reset the hatch scale before any Start runs, so its Animator begins from unit scale.
 		_hatch.transform.localScale = UnityEngine.Vector3.one;
 	}
 
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	private void Start()
 	{
 		// Replaces the prefab reference with a scene instance, so later code using this field
@@ -103,7 +101,6 @@ public class UIElements : UnityEngine.MonoBehaviour
 		sparkCenter.GetComponent<UnityEngine.Renderer>().material.renderQueue = 4001;
 	}
 
-	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	private void Update()
 	{
 	}

@@ -123,16 +123,16 @@ public class WallPopup : MonoBehaviour
         LM.PlaySingleShot(LM.mapLevelData.sliderSwipe);
 
         // get direction button
-        DirectionButton db = UIButton.current.GetComponent<DirectionButton>();
+        DirectionButton clickedButton = UIButton.current.GetComponent<DirectionButton>();
 
         // Pages are 1-based: page 1 is walls[0]. Negating the wall's local position scrolls the
         // panel so that wall sits at the view origin.
-        Vector3 nextScroll = -walls[db.pageNumber - 1].transform.localPosition;
+        Vector3 nextScroll = -walls[clickedButton.pageNumber - 1].transform.localPosition;
 
         // update selection to the next button selection
         foreach (DirectionButton wallButton in wallButtons)
         {
-            if (wallButton.pageNumber == db.pageNumber)
+            if (wallButton.pageNumber == clickedButton.pageNumber)
             {
                 wallButton.selected.SetActive(true);
             }
@@ -142,14 +142,14 @@ public class WallPopup : MonoBehaviour
             }
         }
 
-        if (db.direction == DirectionButton.Direction.NEXT)
+        if (clickedButton.direction == DirectionButton.Direction.NEXT)
         {
             // Both arrows shift together, so next stays one page ahead of the shown page and prev
             // one page behind.
             nextButton.pageNumber++;
             prevButton.pageNumber++;
         }
-        else if (db.direction == DirectionButton.Direction.PREV)
+        else if (clickedButton.direction == DirectionButton.Direction.PREV)
         {
             nextButton.pageNumber--;
             prevButton.pageNumber--;
@@ -184,14 +184,14 @@ public class WallPopup : MonoBehaviour
         LM.PlaySingleShot(LM.mapLevelData.sliderSwipe);
 
         // get direction button
-        DirectionButton db = UIButton.current.GetComponent<DirectionButton>();
+        DirectionButton clickedButton = UIButton.current.GetComponent<DirectionButton>();
 
-        Vector3 nextScroll = -walls[db.pageNumber - 1].transform.localPosition;
+        Vector3 nextScroll = -walls[clickedButton.pageNumber - 1].transform.localPosition;
 
         // update selection to the next button selection
         foreach (DirectionButton wallButton in wallButtons)
         {
-            if (wallButton.pageNumber == db.pageNumber)
+            if (wallButton.pageNumber == clickedButton.pageNumber)
             {
                 wallButton.selected.SetActive(true);
             }
@@ -203,8 +203,8 @@ public class WallPopup : MonoBehaviour
 
         // A direct page pick sets both arrow targets from the chosen page, so arrow state stays
         // consistent after a jump. Picking page 3 gives next 4 and prev 2.
-        nextButton.pageNumber = db.pageNumber + 1;
-        prevButton.pageNumber = db.pageNumber - 1;
+        nextButton.pageNumber = clickedButton.pageNumber + 1;
+        prevButton.pageNumber = clickedButton.pageNumber - 1;
 
         if (nextButton.pageNumber > 5)
         {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 
 /// <summary>
 /// One row of the wall-upgrade list; Update refreshes it once each time startInit is set, and the
@@ -57,16 +56,16 @@ public class WallUpgrade : MonoBehaviour
             int mission = EncryptedPlayerPrefs.GetInt("lastlevelpointer", 1);
 
 
-            Dictionary<string, float>						wallen = new Dictionary<string, float>();
+            Dictionary<string, float>						wallParameters = new Dictionary<string, float>();
 				
-            wallen = Wall.GetWallParameters(wallNumber);
+            wallParameters = Wall.GetWallParameters(wallNumber);
 
             rank.text = wallNumber.ToString();
-            hp.text = wallen["hp"].ToString();
-            damage.text = wallen["damage"].ToString();
+            hp.text = wallParameters["hp"].ToString();
+            damage.text = wallParameters["damage"].ToString();
 
-            upgradePrice.text = wallen["goldPerUpgrade"].ToString();
-            earlyAccessPrice.text = wallen["goldPerEarlyAccess"].ToString();
+            upgradePrice.text = wallParameters["goldPerUpgrade"].ToString();
+            earlyAccessPrice.text = wallParameters["goldPerEarlyAccess"].ToString();
 
             
             // Exactly one of three states applies: this row is the wall in use, an older wall, or
@@ -110,7 +109,7 @@ public class WallUpgrade : MonoBehaviour
 
                     // The +1 means a wall counts as open one mission early, e.g. lastlevelpointer 4
                     // opens a wall whose missionRequirement is 5.
-                    if (mission + 1 >= wallen["missionRequirement"])
+                    if (mission + 1 >= wallParameters["missionRequirement"])
                     {
 
                         earlyAccessLabel.transform.parent.gameObject.SetActive(false);
@@ -145,14 +144,14 @@ public class WallUpgrade : MonoBehaviour
                         if (wallNumber > 1)
                         {
 
-                            Dictionary<string, float>					previousWallen = new Dictionary<string, float>();
+                            Dictionary<string, float>					previousWallParameters = new Dictionary<string, float>();
 	                    
-                            previousWallen = Wall.GetWallParameters(wallNumber - 1);
+                            previousWallParameters = Wall.GetWallParameters(wallNumber - 1);
 
                             // Early access needs the previous wall's mission reached and this to
                             // be the next wall, e.g. wall 4 with rank 3 needs lastlevelpointer at
                             // least wall 3's requirement.
-                            if (mission >= previousWallen["missionRequirement"] && wallNumber - wallPopup.rank <= 1)
+                            if (mission >= previousWallParameters["missionRequirement"] && wallNumber - wallPopup.rank <= 1)
                             {
 
                                 cashButtonState = true;
@@ -170,7 +169,7 @@ public class WallUpgrade : MonoBehaviour
                         upgradePrice.transform.parent.gameObject.SetActive(false);
 
                         opensAtMission.transform.parent.gameObject.SetActive(true);
-                        opensAtMission.text = string.Format(Localization.Get("label_wall_upgrade_opens_at"), wallen["missionRequirement"]);
+                        opensAtMission.text = string.Format(Localization.Get("label_wall_upgrade_opens_at"), wallParameters["missionRequirement"]);
 
                     }
 
@@ -208,9 +207,9 @@ public class WallUpgrade : MonoBehaviour
         int										gold = EncryptedPlayerPrefs.GetInt("gold", 0);
 
 
-        Dictionary<string, float>				wallen = new Dictionary<string, float>();
+        Dictionary<string, float>				wallParameters = new Dictionary<string, float>();
 
-        wallen = Wall.GetWallParameters(rank);
+        wallParameters = Wall.GetWallParameters(rank);
 
 
         // Wall 5 and above is paid for in cash while lower walls cost gold, both priced by
@@ -218,7 +217,7 @@ public class WallUpgrade : MonoBehaviour
         if (rank >= 5)
         {
 
-            if (wallen["goldPerUpgrade"] > cash)
+            if (wallParameters["goldPerUpgrade"] > cash)
             {
 
                 wallPopup.LM.popupContainer.messagePopup.message.text = Localization.Get("label_wall_upgrade_not_enough_money");
@@ -233,7 +232,7 @@ public class WallUpgrade : MonoBehaviour
 
             // The float price is truncated to int before it is subtracted; the check above already
             // ensures the balance stays at or above zero.
-            cash -= (int)wallen["goldPerUpgrade"];
+            cash -= (int)wallParameters["goldPerUpgrade"];
 
             EncryptedPlayerPrefs.SetInt("cash", cash);
 
@@ -243,7 +242,7 @@ public class WallUpgrade : MonoBehaviour
         else
         {
 
-            if (wallen["goldPerUpgrade"] > gold)
+            if (wallParameters["goldPerUpgrade"] > gold)
             {
 
                 wallPopup.LM.popupContainer.messagePopup.message.text = Localization.Get("label_wall_upgrade_not_enough_money");
@@ -256,7 +255,7 @@ public class WallUpgrade : MonoBehaviour
 
             }
 
-            gold -= (int)wallen["goldPerUpgrade"];
+            gold -= (int)wallParameters["goldPerUpgrade"];
 
             EncryptedPlayerPrefs.SetInt("gold", gold);
 
@@ -266,13 +265,13 @@ public class WallUpgrade : MonoBehaviour
 
 
         // The stored value is the highest wall rank already counted for the builder achievement.
-        var achievements = EncryptedPlayerPrefs.GetInt(GPGSIds.Achievement.ACHIEVEMENT_BUILDER.ToString(), 0);
+        var builderRank = EncryptedPlayerPrefs.GetInt(GPGSIds.Achievement.ACHIEVEMENT_BUILDER.ToString(), 0);
 
         // True when this purchase crosses any of the first three goal thresholds for the first
         // time, e.g. stored 1, goal 2, new rank 2.
-        if ((achievements < GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][0] && rank >= GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][0])
-            || (achievements < GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][1] && rank >= GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][1])
-            || (achievements < GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][2] && rank >= GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][2]))
+        if ((builderRank < GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][0] && rank >= GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][0])
+            || (builderRank < GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][1] && rank >= GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][1])
+            || (builderRank < GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][2] && rank >= GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][2]))
         {
 
             EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_BUILDER.ToString() + "_v_CLk9GPEJ3R1b2eMk", 0);
@@ -348,15 +347,15 @@ public class WallUpgrade : MonoBehaviour
         rank++;
 
         
-        Dictionary<string, float>					wallen = new Dictionary<string, float>();
+        Dictionary<string, float>					wallParameters = new Dictionary<string, float>();
 	                                                
-        wallen = Wall.GetWallParameters(rank);
+        wallParameters = Wall.GetWallParameters(rank);
 
         
         int											cash = EncryptedPlayerPrefs.GetInt("cash", 0);
 
 
-        if (wallen["goldPerEarlyAccess"] > cash)
+        if (wallParameters["goldPerEarlyAccess"] > cash)
         {
 
             wallPopup.LM.popupContainer.messagePopup.message.text = Localization.Get("label_wall_upgrade_not_enough_money");
@@ -369,18 +368,18 @@ public class WallUpgrade : MonoBehaviour
 
         }
 
-        cash -= (int)wallen["goldPerEarlyAccess"];
+        cash -= (int)wallParameters["goldPerEarlyAccess"];
 
         EncryptedPlayerPrefs.SetInt("cash", cash);
 
         wallPopup.LM.mapUiElms._cashLabel.setNumberTo(cash, 10, string.Empty, false);
 
 
-        var achievements = EncryptedPlayerPrefs.GetInt(GPGSIds.Achievement.ACHIEVEMENT_BUILDER.ToString(), 0);
+        var builderRank = EncryptedPlayerPrefs.GetInt(GPGSIds.Achievement.ACHIEVEMENT_BUILDER.ToString(), 0);
 
-        if ((achievements < GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][0] && rank >= GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][0])
-            || (achievements < GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][1] && rank >= GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][1])
-            || (achievements < GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][2] && rank >= GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][2]))
+        if ((builderRank < GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][0] && rank >= GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][0])
+            || (builderRank < GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][1] && rank >= GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][1])
+            || (builderRank < GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][2] && rank >= GPGSIds.goals[GPGSIds.Achievement.ACHIEVEMENT_BUILDER][2]))
         {
 
             EncryptedPlayerPrefs.SetInt(GPGSIds.Achievement.ACHIEVEMENT_BUILDER.ToString() + "_v_CLk9GPEJ3R1b2eMk", 0);
@@ -418,13 +417,11 @@ public class WallUpgrade : MonoBehaviour
     bool cashButtonState
     {
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
             return _cashButtonState;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         set
         {
             _cashButtonState = value;
@@ -467,13 +464,11 @@ public class WallUpgrade : MonoBehaviour
     bool goldButtonState
     {
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
             return _goldButtonState;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         set
         {
             _goldButtonState = value;

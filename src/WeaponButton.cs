@@ -47,11 +47,11 @@ public class WeaponButton : MonoBehaviour  {
 
 		// An unmatched heroName or weaponNumber leaves weaponName as it was, possibly null, so the
 		// lookups below use whatever name was last set.
-		int rank;
+		int slot;
 		switch(heroName){
 		case Hero.Name.CRASHGIRL:
-			rank=weaponNumber;
-			switch(rank){
+			slot=weaponNumber;
+			switch(slot){
 			case 1:
 				weaponName=Weapon.Name.KNIFE_MELEE.ToString().ToLower();
 				break;
@@ -75,8 +75,8 @@ public class WeaponButton : MonoBehaviour  {
 			break;
 	
 		case Hero.Name.BOB:
-			rank=weaponNumber;
-			switch(rank){
+			slot=weaponNumber;
+			switch(slot){
 			case 1:
 				weaponName=Weapon.Name.RIFLE.ToString().ToLower();
 				break;
@@ -96,8 +96,8 @@ public class WeaponButton : MonoBehaviour  {
 			break;
 
 		case Hero.Name.HUNTER:
-			rank=weaponNumber;
-			switch(rank){
+			slot=weaponNumber;
+			switch(slot){
 			case 1:
 				weaponName=Weapon.Name.BOW.ToString().ToLower();
 				break;

@@ -142,16 +142,16 @@ public class WeaponUpgrade : MonoBehaviour {
 			}
 		}
 
-		string str;
+		string equippedWeapon;
 		if(heroPopup.heroName == Hero.Name.CRASHGIRL) {
 			// This hero's equipped melee weapon is stored under its own melee key. The default is
 			// the same for both.
-			str = EncryptedPlayerPrefs.GetString(heroPopup.heroName.ToString().ToLower() + "_melee_weapon", Weapon.Name.RIFLE.ToString().ToLower());
+			equippedWeapon = EncryptedPlayerPrefs.GetString(heroPopup.heroName.ToString().ToLower() + "_melee_weapon", Weapon.Name.RIFLE.ToString().ToLower());
 		} else {
-			str = EncryptedPlayerPrefs.GetString(heroPopup.heroName.ToString().ToLower() + "_weapon", Weapon.Name.RIFLE.ToString().ToLower());
+			equippedWeapon = EncryptedPlayerPrefs.GetString(heroPopup.heroName.ToString().ToLower() + "_weapon", Weapon.Name.RIFLE.ToString().ToLower());
 		}
 
-		if(str == weaponName) {
+		if(equippedWeapon == weaponName) {
 			// doSpring scrolls to the equipped row. lastViewedWeapon scrolls to the row viewed
 			// last, equipped or not.
 			if(heroPopup.doSpring || heroPopup.lastViewedWeapon == weaponName) {
@@ -175,11 +175,11 @@ public class WeaponUpgrade : MonoBehaviour {
 		if(heroPopup.heroName == Hero.Name.CRASHGIRL) {
 			// Ranged weapons have their own equipped slot. Their result here replaces the equip
 			// state set above; the three melee weapons keep that one.
-			string cashWeapon = EncryptedPlayerPrefs.GetString(heroPopup.heroName.ToString().ToLower() + "_range_weapon", Weapon.Name.KNIFE_RANGE.ToString().ToLower());
+			string equippedRangeWeapon = EncryptedPlayerPrefs.GetString(heroPopup.heroName.ToString().ToLower() + "_range_weapon", Weapon.Name.KNIFE_RANGE.ToString().ToLower());
 			if(weaponName != Weapon.Name.KNIFE_MELEE.ToString().ToLower()
 				&& weaponName != Weapon.Name.CHAINSAW.ToString().ToLower()
 				&& weaponName != Weapon.Name.KATANA.ToString().ToLower()) {
-				if(cashWeapon == weaponName) {
+				if(equippedRangeWeapon == weaponName) {
 					equipButton.SetActive(false);
 					equipped.SetActive(true);
 				} else {

@@ -5,7 +5,7 @@ using Xunit;
 using Colour = MainGameSystem.CommonBlock;
 using Object = UnityEngine.Object;
 
-/// <summary>The game scene's jobs: the board, survival, the bus strikes, the pause popup and the mission's result.</summary>
+/// <summary>The game scene: the board, survival, the bus strikes, the pause popup and the mission's result.</summary>
 public class GameJobsTests
 {
     // ---- helpers -------------------------------------------------------------------------------
@@ -124,7 +124,7 @@ public class GameJobsTests
 
     static Color Tint(UILabel label) { Color c = label.color; c.a = 1f; return c; }
 
-    // ---- J17 -----------------------------------------------------------------------------------
+    // ---- the board: matches, special blocks and gauges -----------------------------------------
 
     [Fact]
     public void ARunOfFourLeavesALineBlockAndItsColourFillsOnlyItsOpenStrikeGauge() {
@@ -178,7 +178,7 @@ public class GameJobsTests
         }
     }
 
-    // ---- J18 -----------------------------------------------------------------------------------
+    // ---- the time and move limits --------------------------------------------------------------
 
     [Fact]
     public void TheClockWaitsForItsFirstMessageTurnsYellowAndRedTakesTheMedkitsTimeAndAtZeroTheMissionIsLost() {
@@ -236,7 +236,7 @@ public class GameJobsTests
         }
     }
 
-    // ---- J19 -----------------------------------------------------------------------------------
+    // ---- survival ------------------------------------------------------------------------------
 
     [Fact]
     public void SurvivalOpensAtLevel110AndSendsStrongerWavesKeepingTheWaveRecord() {
@@ -265,7 +265,7 @@ public class GameJobsTests
         }
     }
 
-    // ---- J20 -----------------------------------------------------------------------------------
+    // ---- the bus strikes and the wall copies ---------------------------------------------------
 
     [Fact]
     public void AChargedMinigunSendsTheBusInToShootTheMonsterOnceAndBackHome() {
@@ -412,7 +412,7 @@ public class GameJobsTests
         }
     }
 
-    // ---- J21 -----------------------------------------------------------------------------------
+    // ---- pausing and quitting a mission --------------------------------------------------------
 
     [Fact]
     public void EscapePausesTheBoardAndTheVolumeSlidersSaveRoundedValues() {
@@ -476,7 +476,7 @@ public class GameJobsTests
         }
     }
 
-    // ---- J22 -----------------------------------------------------------------------------------
+    // ---- the mission's result ------------------------------------------------------------------
 
     [Fact]
     public void WinningMissionOneShowsBobsExperienceAndLevelUpAndContinueKeepsThemAndOpensMissionTwo() {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The world map's jobs as a player reaches them: progress on the path, survival, the bus,
+/// <summary>The world map as a player reaches it: progress on the path, survival, the bus,
 /// the wall, achievements, records, the tutorial pages and the back key.</summary>
 public class MapJobsTests
 {
@@ -42,7 +42,7 @@ public class MapJobsTests
 
     static MessagePopup Message() { return LevelManager.Instance.popupContainer.messagePopup; }
 
-    // ---- J2 -------------------------------------------------------------------------------------
+    // ---- a won mission: the pointer and the announcements ---------------------------------------
 
     [Fact]
     public void AWonMissionWalksThePointerOnAndTheStrikeOpenedThereJumpsToTheBus() {
@@ -131,7 +131,7 @@ public class MapJobsTests
         }
     }
 
-    // ---- J3 -------------------------------------------------------------------------------------
+    // ---- taps on the mission path and the slider ------------------------------------------------
 
     [Fact]
     public void ANewPlayersUnreachedMissionAndUnopenedSliderTakeNoTapWhileMissionOneOpensItsSlider() {
@@ -156,7 +156,7 @@ public class MapJobsTests
         }
     }
 
-    // ---- J4 -------------------------------------------------------------------------------------
+    // ---- the survival button --------------------------------------------------------------------
 
     [Fact]
     public void SurvivalIsLockedBeforeMission110() {
@@ -184,7 +184,7 @@ public class MapJobsTests
         }
     }
 
-    // ---- J7 -------------------------------------------------------------------------------------
+    // ---- the bus popup's strike upgrades --------------------------------------------------------
 
     const string Bus = "Popups/BusPopup/";
 
@@ -255,7 +255,7 @@ public class MapJobsTests
         }
     }
 
-    // ---- J8 -------------------------------------------------------------------------------------
+    // ---- the wall popup -------------------------------------------------------------------------
 
     const string Walls = "Popups/WallPopup/ScrollView/";
 
@@ -301,7 +301,7 @@ public class MapJobsTests
         }
     }
 
-    // ---- J11 ------------------------------------------------------------------------------------
+    // ---- the achievements popup -----------------------------------------------------------------
 
     [Fact]
     public void EveryAchievementRowIsTitledAndAClaimedRewardAddsItsCashOnce() {
@@ -346,7 +346,7 @@ public class MapJobsTests
         }
     }
 
-    // ---- J13 ------------------------------------------------------------------------------------
+    // ---- the records popup ----------------------------------------------------------------------
 
     [Fact]
     public void OfflineRecordsShowOneYouRowWithTheLocalRecordOnEachTab() {
@@ -399,7 +399,7 @@ public class MapJobsTests
         }
     }
 
-    // ---- J14 ------------------------------------------------------------------------------------
+    // ---- the tutorial ---------------------------------------------------------------------------
 
     [Fact]
     public void ANewPlayersMapOpensTheTutorialOnceAndItsStartLeadsToThePromo() {
@@ -460,7 +460,7 @@ public class MapJobsTests
         }
     }
 
-    // ---- J15 ------------------------------------------------------------------------------------
+    // ---- the back key, dragging and pinching ----------------------------------------------------
 
     [Fact]
     public void EscapeOnTheMapQuits() {

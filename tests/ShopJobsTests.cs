@@ -79,7 +79,7 @@ public class ShopJobsTests
         Assert.Equal(cash.ToString(), Text("UI Root/MapUIElements/Cash"));
     }
 
-    // ---- J5b ------------------------------------------------------------------------------------
+    // ---- the slider's heroes page ---------------------------------------------------------------
     [Fact]
     public void RestoringAHurtHeroOnTheHeroesPageCostsTheShownGoldAndFillsTheirHealth() {
         using (Play play = new Play(null)) {
@@ -103,7 +103,7 @@ public class ShopJobsTests
         }
     }
 
-    // ---- J5c ------------------------------------------------------------------------------------
+    // ---- the slider's bus page ------------------------------------------------------------------
     [Fact]
     public void AStrikeChargedWithGoldOnTheBusPageStartsFullInTheMission() {
         using (Play play = new Play(null)) {
@@ -144,7 +144,7 @@ public class ShopJobsTests
         }
     }
 
-    // ---- J5d ------------------------------------------------------------------------------------
+    // ---- the slider's wall page -----------------------------------------------------------------
     [Fact]
     public void WallCopiesCostThePriceThenHalfAsMuchAgainThenFiveCash() {
         using (Play play = new Play(null)) {
@@ -168,7 +168,7 @@ public class ShopJobsTests
         }
     }
 
-    // ---- J5e ------------------------------------------------------------------------------------
+    // ---- the slider's top gun page --------------------------------------------------------------
     [Fact]
     public void TheFirstTopGunIsFreeAndTheHeroFightsTheMissionWithIt() {
         using (Play play = new Play(null)) {
@@ -265,7 +265,7 @@ public class ShopJobsTests
         }
     }
 
-    // ---- J6 -------------------------------------------------------------------------------------
+    // ---- the hero popup -------------------------------------------------------------------------
     [Fact]
     public void InTheHeroPopupTheHeroUnlocksAndEquipsAWeaponRestoresHealthAndRaisesMaxHealth() {
         using (Play play = new Play(null)) {
@@ -327,7 +327,7 @@ public class ShopJobsTests
         }
     }
 
-    // ---- J9 -------------------------------------------------------------------------------------
+    // ---- the store's purchases ------------------------------------------------------------------
     [Fact]
     public void AStorePurchaseAddsThePackOnlyWhenTheStoreCompletesIt() {
         using (Play play = new Play(null)) {
@@ -363,7 +363,7 @@ public class ShopJobsTests
         }
     }
 
-    // ---- J10 ------------------------------------------------------------------------------------
+    // ---- the store's free gold tasks ------------------------------------------------------------
     [Fact]
     public void FreeGoldVideosPayForTheMissionReachedAndALikeIsMarkedDone() {
         using (Play play = new Play(null)) {

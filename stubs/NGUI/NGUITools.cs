@@ -4,7 +4,7 @@ using UnityEngine;
 public static class NGUITools {
     // A copy of the prefab as the parent's child, at the parent's origin and scale.
     public static GameObject AddChild(GameObject parent, GameObject prefab) {
-        GameObject go = UnityEngine.Object.Instantiate(prefab) as GameObject;
+        GameObject go = UnityEngine.Object.Instantiate(prefab);
         if (go != null && parent != null) {
             Transform t = go.transform;
             t.parent = parent.transform;

@@ -61,7 +61,7 @@ namespace UnityEngine
         }
 
         // Shallow copy used by Instantiate for assets that are not game objects.
-        internal Object CopyAsset() { Object o = (Object)MemberwiseClone(); return o; }
+        internal Object CopyAsset() { return (Object)MemberwiseClone(); }
     }
 
     [Flags]

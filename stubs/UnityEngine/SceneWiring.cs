@@ -83,8 +83,7 @@ namespace UnityEngine
             for (Type t = from.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType) {
                 foreach (FieldInfo f in t.GetFields(Fields)) {
                     if (f.IsInitOnly || f.IsLiteral) continue;
-                    object v = f.GetValue(from);
-                    f.SetValue(to, Remap(v, map));
+                    f.SetValue(to, Remap(f.GetValue(from), map));
                 }
             }
         }
