@@ -79,11 +79,11 @@ public class GameSystem_SpecialMode : MainGameSystem
 		EventDelegate.Add(twPos.onFinished, OnTabletMoved);
 	}
 
-	protected override GameObject createMonster(int type)
+	protected override GameObject createMonster(int index)
 	{
 		if (playMode != PlayMode.SURVIVAL)
 		{
-			return base.createMonster(type);
+			return base.createMonster(index);
 		}
 		LM.uiElms._shade.transform.localPosition = _shadeHidePos;
 		monsterAttacks = false;

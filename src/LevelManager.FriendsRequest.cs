@@ -6,10 +6,11 @@ using Facebook.MiniJSON;
 public partial class LevelManager : MonoBehaviour {
 
 /// <summary>
-/// Coroutine; run via StartCoroutine. On a transport error the callback gets the literal string
-/// "null", not a null reference, so callers must compare text.
+/// Coroutine: asks the game server for the Facebook friends' records and hands its reply to
+/// callback; getMissionRecord also asks for the current mission's scores. On a transport error the
+/// callback gets the literal string "null", not a null reference, so callers must compare text.
 /// </summary>
-IEnumerator MyprocessRequest(bool getMissionRecord, OnResponse callback)
+public IEnumerator GetFriendsRecords(OnResponse callback, bool getMissionRecord)
 {
 	string serializedFriends = Json.Serialize (friends);
 	string url = "https://game-server.example/test_api.php";

@@ -7,7 +7,12 @@ using Facebook.MiniJSON;
 
 public partial class LevelManager : MonoBehaviour
 {
-    public IEnumerator UnityWWW2(bool showLoader, bool getMissionRecord, OnResponse callback)
+    /// <summary>
+    /// Coroutine: posts the player's progress to the game server and hands its reply to callback.
+    /// showLoader shows the loading popup meanwhile; getMissionRecord also asks for the current
+    /// mission's records.
+    /// </summary>
+    public IEnumerator SavePlayerData(OnResponse callback, bool showLoader, bool getMissionRecord)
     {
         popupContainer.loadingPopup.infoText = "UPDATING";
         popupContainer.loadingPopup.show = showLoader;

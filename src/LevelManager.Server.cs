@@ -15,23 +15,6 @@ public partial class LevelManager : MonoBehaviour {
     private Dictionary<string, object> pData;
 
     /// <summary>
-    /// Coroutine: posts the player's progress to the game server and hands its reply to callback.
-    /// showLoader shows the loading popup meanwhile; getMissionRecord also asks for the current
-    /// mission's records.
-    /// </summary>
-    public IEnumerator SavePlayerData(OnResponse callback, bool showLoader, bool getMissionRecord){
-        return UnityWWW2(showLoader, getMissionRecord, callback);
-    }
-
-    /// <summary>
-    /// Coroutine: asks the game server for the Facebook friends' records and hands its reply to
-    /// callback; getMissionRecord also asks for the current mission's scores.
-    /// </summary>
-    public IEnumerator GetFriendsRecords(OnResponse callback, bool getMissionRecord){
-        return MyprocessRequest(getMissionRecord, callback);
-    }
-
-    /// <summary>
     /// Coroutine: restores the saved game the server sent back. savedData is the saved text that
     /// hash checks, made with the key at keyIndex and the reply's status; data is that text read.
     /// </summary>

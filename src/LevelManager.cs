@@ -238,7 +238,7 @@ public partial class LevelManager : MonoBehaviour {
     private void OnDisable(){
     }
 
-    #region mox methods
+    #region helper methods
     /// <summary>
     /// The temporary object is destroyed after the clip length, which matches the play time only
     /// while the time scale is 1.

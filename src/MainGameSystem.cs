@@ -1448,10 +1448,10 @@ public class MainGameSystem : MonoBehaviour {
     }
 
     /// <summary>
-    /// Brings the level's enemy number type (from 0) out of the hatch.
+    /// Brings the level's enemy number index (from 0) out of the hatch.
     /// </summary>
-    protected virtual GameObject createMonster(int type) {
-        LevelCollection.Enemy enemy = levelContainer.enemies[Mathf.Clamp(type, 0, levelContainer.enemies.Length - 1)];
+    protected virtual GameObject createMonster(int index) {
+        LevelCollection.Enemy enemy = levelContainer.enemies[Mathf.Clamp(index, 0, levelContainer.enemies.Length - 1)];
         monsterAttacks = false;
         monsterTargets = false;
         monsterAttackIncr = 0;

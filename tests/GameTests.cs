@@ -6,7 +6,7 @@ using Colour = MainGameSystem.CommonBlock;
 using Object = UnityEngine.Object;
 
 /// <summary>The game scene: the board, survival, the bus strikes, the pause popup and the mission's result.</summary>
-public class GameJobsTests
+public class GameTests
 {
     // ---- helpers -------------------------------------------------------------------------------
 
@@ -297,7 +297,7 @@ public class GameJobsTests
             Scenes.Start(null);
             play.Do("wait 5");
             play.ReadTutorial();
-            ShopJobsTests.OpenSlider(play, 2);
+            ShopTests.OpenSlider(play, 2);
             Click(play, "UI Root/Popups/SliderPopup/ScrollView/BusPage/MEDKIT/ChargeVideoButton");
             for (int i = 0; i < 3; i++) Click(play, "UI Root/Popups/SliderPopup/Next");
             play.Do("wait 6");
@@ -387,7 +387,7 @@ public class GameJobsTests
             EncryptedPlayerPrefs.SetInt("current_wall", 1);
             EncryptedPlayerPrefs.SetInt("gold", 300);
             const string slider = "UI Root/Popups/SliderPopup/";
-            ShopJobsTests.OpenSlider(play, 3);
+            ShopTests.OpenSlider(play, 3);
             Click(play, slider + "ScrollView/WallPage/WallSlide/GoldButton");
             Click(play, slider + "ScrollView/WallPage/WallSlide/GoldButton");
             for (int i = 0; i < 2; i++) Click(play, slider + "Next");
@@ -405,7 +405,7 @@ public class GameJobsTests
             Assert.Equal(new[] { "40", "20", "40", "20", "40", "20", "0" }, seen);
 
             play.Do("key Escape", "wait 0.5", "call PausePopup OnExitButtonClick", "wait 0.5", "call ConfirmPopup OnButtonYesClick", "wait 5");
-            ShopJobsTests.OpenSlider(play, 3);
+            ShopTests.OpenSlider(play, 3);
             Assert.Equal("0 / 3", Text(slider + "ScrollView/WallPage/WallSlide/wallCountBox/wallCount"));
             Assert.True(Commands.Find(slider + "ScrollView/WallPage/WallSlide/GoldButton").activeSelf);
             play.NoExceptions();

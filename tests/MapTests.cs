@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>The world map as a player reaches it: progress on the path, survival, the bus,
 /// the wall, achievements, records, the tutorial pages and the back key.</summary>
-public class MapJobsTests
+public class MapTests
 {
     /// <summary>Starts once, saves the given progress (key, value pairs) and starts again on the map.</summary>
     static void Map(Play play, params object[] saved) {

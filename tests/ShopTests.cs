@@ -7,7 +7,7 @@ using Xunit;
 /// Spending and earning: the mission slider's heroes, bus, wall and top gun pages, the hero popup,
 /// the store and its free gold tasks, each reached from the start and clicked as the map wires them.
 /// </summary>
-public class ShopJobsTests
+public class ShopTests
 {
     const string Slider = "UI Root/Popups/SliderPopup/";
     const string Heroes = Slider + "ScrollView/HeroesPage/HeroesGrid/";
