@@ -6,9 +6,6 @@ public static class Extensions
     public delegate void OnMoveObjectFinished(GameObject go);
     public delegate void OnAlphaObjectFinished(GameObject go);
 
-    public static OnMoveObjectFinished moveObjectFinishedCallback;
-    public static OnAlphaObjectFinished alphaObjectFinishedCallback;
-
     /// <summary>
     /// Depth-first: the node itself is checked first, then children in index order; the first match
     /// wins, otherwise null.
@@ -52,9 +49,6 @@ public static class Extensions
         yield return new WaitForSeconds(delay);
         if (target != null)
         {
-            // The static field holds the callback of the latest move to pass its delay; each move
-            // calls its own callback when it ends.
-            moveObjectFinishedCallback = callback;
             float i = 0;
             while (i <= 1f)
             {
@@ -75,8 +69,6 @@ public static class Extensions
         yield return new WaitForSeconds(delay);
         if (target == null)
             yield break;
-
-        alphaObjectFinishedCallback = callback;
 
         Color _color = target.GetComponent<Renderer>().material.color;
         float i = 0;
